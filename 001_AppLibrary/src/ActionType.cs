@@ -1,0 +1,8 @@
+namespace BELRIDOR.AppLibrary
+	{
+	public enum ActionType
+		{
+		Set,
+		Reset
+		}
+	}

@@ -1,0 +1,21 @@
+using System.Windows;
+using System.Windows.Controls;
+using BELRIDOR.TemplateObjectModel;
+using BELRIDOR.ApplicationLibrary.Properties;
+using BELRIDOR.AppLibrary;
+
+
+namespace BELRIDOR.AppLibrary
+{
+	/// <summary>
+	/// Interaction logic for TablePatternBorderPageContent.xaml
+	/// </summary>
+	public partial class TablePatternBorderPageContent : UserControl
+	{
+		public TablePatternBorderPageContent()
+		{
+			this.InitializeComponent();
+
+		}
+	}
+}

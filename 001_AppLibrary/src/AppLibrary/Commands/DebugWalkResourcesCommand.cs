@@ -1,0 +1,8 @@
+namespace BELRIDOR.AppLibrary
+	{
+	public class DebugWalkResourcesCommand : Command
+		{
+		public DebugWalkResourcesCommand()
+			{ Text = "Walk Resources"; }
+		}
+	}

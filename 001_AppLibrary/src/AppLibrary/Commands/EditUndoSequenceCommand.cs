@@ -1,0 +1,8 @@
+namespace BELRIDOR.AppLibrary
+	{
+	public class EditUndoSequenceCommand : Command
+		{
+		public EditUndoSequenceCommand()
+			{ Text = "Undo"; }
+		}
+	}

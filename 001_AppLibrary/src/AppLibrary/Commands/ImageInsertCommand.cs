@@ -1,0 +1,8 @@
+namespace BELRIDOR.AppLibrary
+	{
+	public class ImageInsertCommand : Command
+		{
+		public ImageInsertCommand()
+			{ Text = "Insert Image..."; }
+		}
+	}

@@ -1,0 +1,8 @@
+namespace BELRIDOR.AppLibrary
+	{
+	public class TableDeleteCommand : Command
+		{
+		public TableDeleteCommand()
+			{ Text = "Delete Table"; }
+		}
+	}

@@ -1,0 +1,62 @@
+using System.Windows.Controls;
+using System.Windows.Input;
+
+
+using BELRIDOR.FoundationLibrary;
+
+namespace BELRIDOR.AppLibrary
+    {
+    public class RadioButtonBasicDialogPage : DialogPage<RadioButtonBasicPageContent>
+        {
+
+        public RadioButtonBasicDialogPage()
+            {
+            Title = "Radio Button";
+
+            EnableOperations = true;
+
+            InitializeComponent();
+            }
+
+        protected override void InitializeComponent1()
+            {
+            base.InitializeComponent1();
+            }
+
+        protected override void InitialLoadFromBag()
+            {
+            base.InitialLoadFromBag();
+            }
+
+        protected override bool OnSelectedItemChanged(object c)
+            { 
+            return base.OnSelectedItemChanged(c);
+            }
+
+        protected override bool OnTextChanged(object c)
+            {
+            return base.OnTextChanged(c);
+            }
+
+        protected override void OnPreviewKeyUp(KeyEventArgs e)
+            {
+
+            base.OnPreviewKeyUp(e);
+            }
+
+        public override bool AcceptInput()
+            {
+            return base.AcceptInput();
+            }
+
+        public override bool ValidateInput()
+            {
+            return base.ValidateInput();
+            }
+
+        public override bool OnCommand(CommandContext cc)
+            {
+            return base.OnCommand(cc);
+            }
+        }
+    }

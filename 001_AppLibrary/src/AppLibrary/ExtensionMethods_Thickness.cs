@@ -1,0 +1,44 @@
+using System.Windows;
+using BELRIDOR.FoundationLibrary;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+using System.Windows.Interop;
+
+namespace BELRIDOR.AppLibrary
+{
+	public static class ExtensionMethods_Thickness
+	{
+		public static Thickness Patch(this Thickness self)
+		{
+			var rv = self;
+
+			if (self.IsNaN())
+				return rv;
+
+			if (rv.Left.IsNaN())
+				rv.Left = 0;
+			if (rv.Right.IsNaN())
+				rv.Right = 0;
+			if (rv.Top.IsNaN())
+				rv.Top = 0;
+			if (rv.Bottom.IsNaN())
+				rv.Bottom = 0;
+
+			return rv;
+		}
+
+		public static bool IsNaN(this Thickness self)
+		{
+			if
+			(
+				self.Left.IsNaN() &&
+				self.Right.IsNaN() &&
+				self.Top.IsNaN() &&
+				self.Bottom.IsNaN()
+			)
+				return true;
+
+			return false;
+		}
+	}
+}

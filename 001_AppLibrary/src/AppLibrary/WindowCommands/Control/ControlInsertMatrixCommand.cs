@@ -1,0 +1,12 @@
+using gfd = BELRIDOR.FoundationLibrary;
+
+namespace BELRIDOR.AppLibrary
+{
+    public class ControlInsertMatrixCommand : Command
+    {
+        public ControlInsertMatrixCommand()
+        {
+            Text = "Insert Matrix...";
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using fdn = BELRIDOR.FoundationLibrary;
+using System.Windows;
+
+namespace BELRIDOR.AppLibrary
+{
+    public class MiscStopCommand : Command
+    {
+        public MiscStopCommand()
+        {
+            Text = "Stop";
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using gfd = BELRIDOR.FoundationLibrary;
+using System.Windows.Markup;
+using BELRIDOR.FoundationLibrary;
+
+namespace BELRIDOR.AppLibrary
+{
+    public class PaneLayoutReloadCommand : Command
+    {
+        public PaneLayoutReloadCommand()
+        {
+            Text = "Reload Window Layout...";
+        }
+    }
+}

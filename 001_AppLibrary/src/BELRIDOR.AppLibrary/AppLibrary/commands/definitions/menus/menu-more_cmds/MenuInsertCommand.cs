@@ -1,0 +1,13 @@
+using BELRIDOR.FoundationLibrary;
+
+namespace BELRIDOR.AppLibrary
+{
+	public class MenuInsertCommand : MenuCommand
+	{
+		public MenuInsertCommand()
+		{
+			Text = "Insert";
+		}	
+	}
+	
+}

@@ -1,0 +1,13 @@
+using BELRIDOR.FoundationLibrary;
+
+namespace BELRIDOR.AppLibrary
+{
+	public class ViewZoomIncreaseCommand : Command
+	{
+		public ViewZoomIncreaseCommand()
+		{
+			Text = "Zoom in";
+			IconLabelRelationship = IconLabelRelationship.Icon;
+		}
+	}
+}

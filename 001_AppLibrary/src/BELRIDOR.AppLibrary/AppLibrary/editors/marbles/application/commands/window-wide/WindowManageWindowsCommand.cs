@@ -1,0 +1,12 @@
+using BELRIDOR.FoundationLibrary;
+
+namespace BELRIDOR.AppLibrary
+{
+	public class WindowManageWindowsCommand : Command
+	{
+		public WindowManageWindowsCommand()
+		{
+			Text = "Windows".Ellipses();
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace BELRIDOR.AppLibrary {
+    public class StylesImportCommand: Command {
+        public StylesImportCommand() {
+            this.Text = "Import...";
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace BELRIDOR.AppLibrary
+{
+    public class MenuWindowCommand : MenuCommand
+    {
+        public MenuWindowCommand( )
+        {
+            this.Text = "Window";
+        }
+    }
+}

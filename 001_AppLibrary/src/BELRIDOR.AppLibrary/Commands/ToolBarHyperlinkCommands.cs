@@ -1,0 +1,10 @@
+namespace BELRIDOR.AppLibrary
+{
+    public class HyperlinkBrowseCommand : Command
+    {
+        public HyperlinkBrowseCommand()
+        {
+            this.Text = "Browse...";
+        }
+    }
+}

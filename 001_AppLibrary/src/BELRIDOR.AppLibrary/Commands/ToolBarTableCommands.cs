@@ -1,0 +1,10 @@
+namespace BELRIDOR.AppLibrary
+{
+    public class TableDeleteRowsCommand : Command
+    {
+        public TableDeleteRowsCommand()
+        {
+            this.Text = "Delete Row(s)";
+        }
+    }
+}

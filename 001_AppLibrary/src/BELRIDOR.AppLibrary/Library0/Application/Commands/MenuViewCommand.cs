@@ -1,0 +1,17 @@
+namespace BELRIDOR.AppLibrary
+{
+    /// <summary>This object contains the edit menu (View part).</summary>
+    public class MenuViewCommand : MenuCommand
+    {
+        // ****************************
+        // ******* Constructors *******
+        // ****************************
+
+        /// <summary>Default constructor</summary>
+        public MenuViewCommand()
+        {
+            Text = "View";
+        }
+    }
+
+}

@@ -1,0 +1,19 @@
+using BELRIDOR.FoundationLibrary;
+
+namespace BELRIDOR.AppLibrary
+{
+    /// <summary>
+    /// ImageCapturePaneCommand
+    /// </summary>
+
+    public class ImageCapturePaneCommand : Command
+    {
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public ImageCapturePaneCommand()
+        {
+            Text = "Capture Pane...";
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace BELRIDOR.AppLibrary
+	{
+	public enum BrushType
+		{
+		None,
+		Solid,
+		Linear,
+		Radial
+		}
+	}

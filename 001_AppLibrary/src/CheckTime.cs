@@ -1,0 +1,9 @@
+namespace BELRIDOR.AppLibrary
+	{
+	public enum CheckTime
+		{
+		Startup,
+		Timer,
+		User
+		}
+	}

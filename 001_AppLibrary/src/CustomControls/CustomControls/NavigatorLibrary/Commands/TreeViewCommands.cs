@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using Microsoft.Windows.Controls;
+
+using BELRIDOR.FoundationLibrary;
+
+namespace BELRIDOR.AppLibrary
+{
+    public class TreeOpenBookCommand : Command
+    {
+        public TreeOpenBookCommand()
+            : base()
+        {
+            Text = "Open";
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace BELRIDOR.AppLibrary
+	{
+	public class DebugThrowCommandExceptionCommand : Command
+		{
+		public DebugThrowCommandExceptionCommand()
+			{
+			Text = "Throw a 'command' exception";
+			}
+		}
+	}

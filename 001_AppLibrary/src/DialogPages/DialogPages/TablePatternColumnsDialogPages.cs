@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+
+using BELRIDOR.Utils;
+using BELRIDOR.SearchLibrary;
+using BELRIDOR;
+
+namespace BELRIDOR.AppLibrary
+{
+    public class TablePatternColumnsDialogPage : TablePatternBasicDialogPage
+    {
+        public TablePatternColumnsDialogPage()
+            : base()
+        {
+            CurrentViewType = ViewType.Columns;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace BELRIDOR.AppLibrary
+	{
+	public enum DialogType
+		{
+		StandardOKCancel,
+		OK,
+		Cancel,
+		Close,
+		Wizard,
+		NonClosable
+		}
+	}

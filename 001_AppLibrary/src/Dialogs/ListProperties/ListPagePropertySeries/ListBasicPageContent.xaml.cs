@@ -1,0 +1,28 @@
+using System.Windows;
+using System.Windows.Controls;
+
+using BELRIDOR.TheTestFactory;
+
+using Microsoft.Win32;
+
+
+using BELRIDOR.CustomEditor;
+using BELRIDOR.ApplicationLibrary;
+using BELRIDOR.LocalCache;
+
+namespace BELRIDOR.AppLibrary
+{
+    public partial class ListBasicPageContent : UserControl
+    {
+
+        #region Constructor
+        public ListBasicPageContent()
+        {
+            this.InitializeComponent();
+        }
+
+
+        #endregion
+
+    }
+}

@@ -1,0 +1,10 @@
+namespace BELRIDOR.AppLibrary
+{
+    public class TreeCloseBookCommand : Command
+    {
+        public TreeCloseBookCommand()
+        {
+            Text = "Close";
+        }
+    }
+}

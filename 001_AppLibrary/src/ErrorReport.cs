@@ -1,0 +1,10 @@
+using System;
+
+namespace BELRIDOR.AppLibrary
+	{
+	public enum ErrorReport
+		{
+		Exception,
+		BugReport
+		}
+	}

@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using System.Runtime.Serialization.Json;
+using System.Windows;
+using System.Windows.Input;
+using Collections;
+
+namespace BELRIDOR.AppLibrary
+{
+    #region Dialog Page 1: List Box
+    public class ListBoxBasicDialogPage : DialogPage<ListBoxBasicPageContent>
+    {
+        public override bool OnCommand(CommandContext cc)
+        {
+            return base.OnCommand(cc);
+        }
+
+        public ListBoxBasicDialogPage()
+        {
+            Title = "List Box";
+            EnableOperations = true;
+            InitializeComponent();
+        }
+
+        override protected void InitializeComponent1()
+        {
+            base.InitializeComponent1();
+            Content.sync_SelectionMode.ItemsSource = new SelectionModeUIValueCollection(true, false);
+        }
+
+        override protected void InitialLoadFromBag()
+        {
+            base.InitialLoadFromBag();
+        }
+
+        override protected bool OnSelectedItemChanged(object c)
+        {
+            return base.OnSelectedItemChanged(c);
+        }
+
+        override protected bool OnTextChanged(object c)
+        {
+            return base.OnTextChanged(c);
+        }
+        
+        override protected void OnPreviewKeyUp(System.Windows.Input.KeyEventArgs e)
+        {
+            base.OnPreviewKeyUp(e);
+        }
+        
+        public override bool AcceptInput()
+        {
+            return base.AcceptInput();
+        }
+
+        public override bool ValidateInput()
+        {
+            return base.ValidateInput();
+        }
+
+    }
+    #endregion
+}

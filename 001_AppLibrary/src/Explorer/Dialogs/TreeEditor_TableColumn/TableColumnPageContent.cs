@@ -1,0 +1,48 @@
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using Source = System.Data;
+using BELRIDOR.FoundationLibrary;
+
+namespace BELRIDOR.AppLibrary
+{
+    public class TableColumnBasicDialogPage : DialogPage<TableColumnBasicPageContent>
+    {
+        public TableColumnBasicDialogPage()
+        {
+            Title = "Column";
+            EnableOperations = true;
+            InitializeComponent();
+        }
+
+        protected override void InitializeComponent1()
+        {
+            base.InitializeComponent1();
+        }
+        protected override void InitialLoadFromBag()
+        {
+            base.InitialLoadFromBag();
+        }
+        protected override bool OnSelectedItemChanged(object c)
+        {
+            return base.OnSelectedItemChanged(c);
+        }
+        protected override bool OnTextChanged(object c)
+        {
+            return base.OnTextChanged(c);
+        }
+        protected override void OnPreviewKeyUp(KeyEventArgs e)
+        {
+            base.OnPreviewKeyUp(e);
+        }
+        public override bool AcceptInput()
+        {
+            return base.AcceptInput();
+        }
+        public override bool ValidateInput()
+        {
+            return base.ValidateInput();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace BELRIDOR.AppLibrary
+	{
+	public enum ExtendedDialogResult
+		{
+		Cancel,
+		Close,
+		OK,
+		Yes,
+		No,
+		Apply
+		}
+	}

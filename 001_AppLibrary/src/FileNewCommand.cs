@@ -1,0 +1,11 @@
+namespace BELRIDOR.AppLibrary
+	{
+	public class FileNewCommand : Command
+		{
+		public FileNewCommand()
+			{
+			Text = "New File...";
+			InputGestureText = "Ctrl+N";
+			}
+		}
+	}

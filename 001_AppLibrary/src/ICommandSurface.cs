@@ -1,0 +1,9 @@
+using System.Windows;
+
+namespace BELRIDOR.AppLibrary
+	{
+	public interface ICommandSurface
+		{
+		void UpdateControls();
+		}
+	}

@@ -1,0 +1,7 @@
+namespace BELRIDOR.AppLibrary
+	{
+	public interface IFileTemplateProvider
+		{
+		void InitTemplateSelector(TemplateSelector sel);
+		}
+	}

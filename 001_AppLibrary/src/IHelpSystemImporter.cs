@@ -1,0 +1,9 @@
+using BELRIDOR.FoundationLibrary;
+
+namespace BELRIDOR.AppLibrary
+	{
+	public interface IHelpSystemImporter : IController
+		{
+		void Import(IUrl source, IUrl target);
+		}
+	}

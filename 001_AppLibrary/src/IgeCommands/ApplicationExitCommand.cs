@@ -1,0 +1,8 @@
+namespace BELRIDOR.AppLibrary {
+	public class ApplicationExitCommand: Command {
+		public ApplicationExitCommand ()
+		{
+			Text = "Exit";
+		}
+	}
+}

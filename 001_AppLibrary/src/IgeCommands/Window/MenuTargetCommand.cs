@@ -1,0 +1,8 @@
+namespace BELRIDOR.AppLibrary {
+	public class MenuTargetCommand: MenuCommand {
+		public MenuTargetCommand ()
+		{
+			Text = "Target";
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace BELRIDOR.AppLibrary {
+	public class PaneOpenStartPagePaneCommand: PaneOpenPaneCommand {
+		public PaneOpenStartPagePaneCommand ()
+		{
+			Text = "Start Page";
+			Argument = PaneNames.StartPagePaneName;
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace BELRIDOR.AppLibrary {
+	public class ProjectCloseCommand: Command {
+		public ProjectCloseCommand ()
+		{
+			Text = "Close Project";
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace BELRIDOR.AppLibrary {
+    using BELRIDOR.FoundationLibrary;
+    using BELRIDOR.PresentationLibrary.Runtime;
+    using System.Windows;
+    ///////////////////////////////////////////////////////////////////////////////////////////
+
+    public class AndroidHelpHelpSystem : XamlHelpHelpSystem {
+        public AndroidHelpHelpSystem(UIElement c) : base(c) {
+        }
+    }
+    
+}

@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using System.Windows.Controls;
+
+namespace	BELRIDOR.AppLibrary {
+	public static class ExtensionMethods_ItemsControl {
+		/// <summary>
+		/// 目に見えるオブジェクトを返却する。
+		/// </summary>
+		public	static	IEnumerable<object>	GetVisibleItems(this ItemsControl self) {
+			foreach (object x in self.Items) {
+				if (x is System.Windows.FrameworkElement && (x as System.Windows.FrameworkElement).IsVisible) {
+					yield	return	x;
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace BELRIDOR.AppLibrary {
+	public class ImageCaptureWindowCommand: Command {
+		public ImageCaptureWindowCommand ()
+		{
+			Text = "Capture Window...";
+		}
+	}
+}

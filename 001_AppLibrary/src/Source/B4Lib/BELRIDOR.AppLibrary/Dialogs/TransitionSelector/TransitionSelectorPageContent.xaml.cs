@@ -1,0 +1,26 @@
+using System.Windows;
+using System.Windows.Controls;
+
+using BELRIDOR.TheTestFactory;
+
+using Microsoft.Win32;
+
+
+using BELRIDOR.ApplicationLibrary;
+using BELRIDOR.LocalCache;
+
+namespace BELRIDOR.AppLibrary
+{
+    public partial class TransitionSelectorPageContent : UserControl
+    {
+        #region Constructor
+
+        public TransitionSelectorPageContent()
+        {
+            this.InitializeComponent();
+        }
+
+        #endregion
+
+    }
+}

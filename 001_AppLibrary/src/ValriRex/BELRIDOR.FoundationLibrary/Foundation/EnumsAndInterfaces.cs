@@ -1,0 +1,217 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using System.Diagnostics.Contracts;
+using System.IO;
+using System.IO.Packaging;
+using System.IO.Compression;
+using System.IO.IsolatedStorage;
+using System.Security;
+using System.Security.Cryptography;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Documents;
+using System.Windows.Ink;
+using System.Windows.Markup;
+using System.Windows.Media.Animation;
+using System.Windows.Shapes;
+using System.Windows.Threading;
+using System.Xml.XPath;
+
+
+namespace BELRIDOR.FoundationLibrary
+{
+  public enum DocSetType : int { Help, Survey, Survey4Mobile, Quiz, Ballot, Help4Mobile, DocSet, DocSet4Mobile, Slideshow, DocSet4MobileEmulator }
+
+  public enum Brand : int
+  {
+    Forms, 
+    HelpBrowser ,
+    XamlHelpStudio ,
+    Xaml4Word ,
+    Droid4Word ,
+    SurveyStudio ,
+    QuizStudio ,
+    BallotStudio ,
+    Twister ,
+    SubmissionServer ,
+    ExceptionServer ,
+    LicenseKeyManager ,
+    Analytics ,
+    Analytics4Edu ,
+    Analytics4Enterprise ,
+    Statistics ,
+    HelpStats ,
+    GAStudio ,
+    TrackingServer ,
+    Installer ,
+    PhoneTeldedor ,
+    PhoneWebStats ,
+    PhoneAppStats ,
+    PhoneHelpStats ,
+    AppAnalysis
+  }
+
+  public enum Manufacturer : int
+  {
+    NorreVel,
+    ValriRex,
+    LorroNor,
+  }
+
+  public enum ReleaseStatus {Alpha, Beta, Final};
+
+  public enum LicenseKeyStatus { Invalid, Valid, InTrial, TrialExpired, Expired};
+
+  public enum HelpLayout { Standard, Phone, PhonePanorama, PhonePivot }
+
+  public enum AndroidHelpLayout { Tabs, ToggleButtons, ImageButtons }
+
+  public enum EnvironmentType { Production, Staging, Development };
+
+  public enum ApplicationType { Windows, Console, OfficeAddIn, Silverlight, Phone, Azure, Web }
+
+  public enum DeleteOldAction { Delete, Skip, BackupAndDelete };
+
+  public enum ReadOnlyAction { MakeWritable, Skip, Throw };
+
+  public enum FolderCopy { SkipEmpty, CopyEmpty };
+
+  public enum PostCopyAction { None, MakeWritable, MakeReadOnly }
+
+  public enum FileCopy
+  {
+    CopyAll,
+    CopyNewAndChanged,
+    CopyNew,
+    CopyChanged
+  }
+
+  public enum Depth { Shallow, Deep }
+
+  public enum FileTreeOperation { Shallow, Deep };
+
+  public enum ListEnd : int { Head, Tail };
+
+  public enum SubmitStatus { Pending, Submitted, NotInvited, Expired };
+
+  public enum InsertTarget { Before, After, AfterHead, BeforeTail };
+
+  public enum HiddenAttributeOperation { Include, Exclude };
+
+  public enum StringParseMethod
+  {
+    Newlines, NewlinesAllowEmpty, None, Space, SemiColon, EscapedSemiColon,
+    EqualSign, EscapedEqualSign, Ampersand, Comma, CSV, Dot, Path, FileSystemPath,
+    UrlPath, EscapedAmpersand, EscapedComma, Pipe, EscapedPipe, EscapedPipeAllowEmpty, Colon,
+    Hyphen, Underline, Tabs, IndexKeywordList, IndexKeyword, WhiteSpace, WhiteSpaceAllowStrings, UrlQuery
+  }
+
+  public enum RegistryMode : int { Writable, ReadOnly }
+
+  public enum Store { MachineStore = 1, UserStore = 2, }
+
+  public enum PageTransition
+  {
+    None,
+    Roll,
+    Turnstile,
+    Rotate90,
+    Rotate180,
+    SlideVertical,
+    SlideHorizontal,
+    Swivel,
+    SwivelFullscreen
+  }
+
+  public enum EndMode
+  {
+    Cancel,
+    Commit
+  }
+
+  public enum Unit
+  {
+    Null,
+    Inherit,
+    Auto,
+    Token,
+    Percent,
+    Number,
+    Star,
+    TWIPS,
+    EMU,
+    PT,
+    PX,
+    MM,
+    CM,
+    IN,
+    PC,
+    DD,
+    CC,
+    EX,
+    EM,
+    DEG,
+    GRAD,
+    RAD,
+    S,
+    MS,
+    HZ,
+    KHZ
+  }
+
+  public enum Reminder { OnLaunch, InOneDay, InOneWeek, InTwoWeeks, InOneMonth, Never };
+
+  public enum FindMode { Find, Replace, FindInFiles }
+
+  public enum FindOption { Text, RegularExpression, Wildcards }
+
+  /// <summary>
+  /// Has access to Dispatcher and control over a progressbar
+  /// </summary>
+  public interface IConsoleProgressBar
+  {
+    Dispatcher Dispatcher { get; }
+
+    void IncOverallProgress(int d);
+
+    void SetOverallProgress(int v, int max);
+
+    void IncProgress(int d);
+
+    void SetProgress(int v, int max);
+
+    void IncSecondaryProgress(int d);
+
+    void SetSecondaryProgress(int v, int max);
+  }
+
+  /// <summary>
+  /// Has access to Dispatcher and control over a statusbar
+  /// </summary>
+  public interface IConsoleStatusBar
+  {
+    Dispatcher Dispatcher { get; }
+
+    void SetOverallStatus(string message);
+    void PushOverallStatus(string message);
+    void PopOverallStatus();
+
+    void SetStatus(string message);
+    void PushStatus(string message);
+    void PopStatus();
+
+    void SetSecondaryStatus(string message);
+    void PushSecondaryStatus(string message);
+    void PopSecondaryStatus();
+  }
+
+  public interface IConsoleText
+  {
+    void AddText(string tab, LogEntry entry);
+
+    void ClearText(string tab);
+
+    void IndentText(string tab, int dc);
+  }
+}

@@ -1,0 +1,7 @@
+namespace BELRIDOR.AppLibrary
+{
+  public interface IsFocusAware
+  {
+    void SelectPrimary();
+  }
+}

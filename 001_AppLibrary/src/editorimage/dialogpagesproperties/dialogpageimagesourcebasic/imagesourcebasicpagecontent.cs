@@ -1,0 +1,14 @@
+using System.Windows;
+using System.Windows.Automation;
+using System.Windows.Controls;
+using System.Windows.Markup;
+
+namespace BELRIDOR.AppLibrary
+{
+    public partial class ImageSourceBasicPageContent : UserControl {
+        public ImageSourceBasicPageContent()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,147 @@
+using System.Windows;
+using System.Windows.Controls;
+using BELRIDOR.AppLibrary;
+using BELRIDOR.FoundationLibrary;
+
+namespace BELRIDOR.WebAnalyticsLibrary
+{
+    public enum DateRange { 
+        Last7Days, 
+        Last30Days,
+        Last60Days,
+        Last90Days,
+        Last180Days, 
+        Last365Days,
+        Last730Days,
+        ThisYearSofar, 
+        FromFirstEventToNow, 
+        BetweenFirstEventAndLastEvent, 
+        FromDateToNow, 
+        BetweenDates,
+        TestPeriod1 = 100,
+        TestPeriod2,
+        TestPeriod3,
+        TestPeriod4,
+        TestPeriod5,
+        TestPeriod6,
+        TestPeriod7,
+        TestPeriod8,
+        TestPeriod9,
+        TestPeriod10,
+        TestPeriod11,
+        TestPeriod12,
+        TestPeriod13,
+        TestPeriod14,
+        TestPeriod15,
+        TestPeriod16,
+        TestPeriod17,
+        TestPeriod18,
+        TestPeriod19,
+        TestPeriod20,
+
+        TestPeriod21,
+        TestPeriod22,
+        TestPeriod23,
+        TestPeriod24,
+        TestPeriod25,
+        TestPeriod26,
+        TestPeriod27,
+        TestPeriod28,
+        TestPeriod29,
+        TestPeriod30,
+
+        TestPeriod31,
+        TestPeriod32,
+        TestPeriod33,
+        TestPeriod34,
+        TestPeriod35,
+        TestPeriod36,
+        TestPeriod37,
+        TestPeriod38,
+        TestPeriod39,
+        TestPeriod40,
+
+        TestPeriod41,
+        TestPeriod42,
+        TestPeriod43,
+        TestPeriod44,
+        TestPeriod45,
+        TestPeriod46,
+        TestPeriod47,
+        TestPeriod48,
+        TestPeriod49,
+        TestPeriod50,
+
+        TestPeriod51,
+        TestPeriod52,
+        TestPeriod53,
+        TestPeriod54,
+        TestPeriod55,
+        TestPeriod56,
+        TestPeriod57,
+        TestPeriod58,
+        TestPeriod59,
+        TestPeriod60
+    };
+
+    public enum CategoryFilter { Safe, Unsafe }
+    public enum PageFilterMode { NA, PagesAndCategories, CategoriesOnly, PagesOnly }
+    public enum RestOfMode { NA, IncludeROWandROP, ExcludeROWandROP, IncludeROW, ExcludeROW, IncludeROP, ExcludeROP }
+
+    public enum GranularityType { Day, Week, Month, Year }
+    public enum SplitMethod { 
+        NoSplit, 
+        SplitOnTime, 
+        SplitOnGeos, 
+        SplitOnPages, 
+        SplitOnSources, 
+        SplitOnBouncers, 
+        SplitOnTenPlusers,
+        SplitOnFeed,
+        SplitOnSite,
+        SplitOnDemoSite }
+
+    public enum OverTime { None, 
+        Period, 
+        PeriodOverTime, 
+        PeriodAndSplit, 
+        PeriodAndSplitOverTime, 
+        Split, 
+        SplitOverTime, 
+        CurrentDates,
+        CurrentDatesOverTime,
+        All }
+
+    public enum Reward
+    {
+        AccountSetup, FirstPurchase, FirstUse, RealPurchase
+    }
+
+    public enum Timers { Standard, WithFirstTimers, WithTwoTimersAndUp }
+    public enum VisitType { Bouncers, OneTimers, TwoTimers, ThreetoNiners, TenPlusers}
+
+    public enum SortOrder { Descending, Ascending }
+    public enum Op { Equals, NotEquals, GreaterThan, LesserThan, GreaterThanOrEqual, LesserThanOrEqual, DoesMatchRegex, DoesNotMatchRegex, DoesContainSubstring, DoesNotContainSubstring }
+    public enum LogOp { And, Or }
+    public enum FilterType { NA, Include, Exclude }
+
+    public enum GenerationType { User, OnDemand, DataArchive }
+    public enum ReportType { Xps, Xaml, Pdf, Word, PowerPoint, Spreadsheet }
+    public enum RequestStatus { None, Uploaded, Downloaded, Done }
+
+    public enum ScheduleTime
+    {
+        Never,
+        EveryDay,
+        EveryWorkDay,
+        EveryMonday,
+        EveryTuesday,
+        EveryWednesday,
+        EveryThursday,
+        EveryFriday,
+        EverySaturday,
+        EverySunday,
+        FirstDayOfMonth
+    }
+
+}

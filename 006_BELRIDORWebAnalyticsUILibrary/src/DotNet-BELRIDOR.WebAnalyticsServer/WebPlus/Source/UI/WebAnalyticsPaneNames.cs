@@ -1,0 +1,7 @@
+namespace BELRIDOR.WebAnalyticsUILibrary
+{
+    public abstract class WebAnalyticsPaneNames
+    {
+        public static string GeneratedReportsPaneName { get { return "GeneratedReports"; } }
+    }
+}

@@ -1,0 +1,12 @@
+using BELRIDOR.AppLibrary;
+
+namespace BELRIDOR.WebAnalyticsUILibrary
+{
+    public class FileNewQueryCommand : FileNewDefaultCommand
+    {
+        public FileNewQueryCommand()
+        {
+            Text = "New Query";
+        }
+    }
+}

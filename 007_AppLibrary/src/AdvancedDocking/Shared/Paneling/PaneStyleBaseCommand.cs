@@ -1,0 +1,10 @@
+namespace BELRIDOR.AppLibrary
+{
+    public abstract class PaneStyleBaseCommand : Command
+    {
+        public PaneStyleBaseCommand(PaneContainerStyle style)
+            : base(style)
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace BELRIDOR.AppLibrary
+{
+	public interface ICommandResponder
+	{
+		bool OnCommand(CommandContext cc);
+		object GetFirstResponder();
+	}
+}

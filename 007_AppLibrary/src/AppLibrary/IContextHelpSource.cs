@@ -1,0 +1,7 @@
+namespace BELRIDOR.AppLibrary
+{
+	public interface IContextHelpSource
+	{
+		string ContextHelpId {get;}
+	}
+}

@@ -1,0 +1,7 @@
+namespace BELRIDOR.AppLibrary
+{
+	public interface IResponderCommandSource
+	{
+		Command CustomCommand{get;}
+	}
+}

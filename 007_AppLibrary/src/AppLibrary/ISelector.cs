@@ -1,0 +1,7 @@
+namespace BELRIDOR.AppLibrary
+{
+	public interface ISelector
+	{
+		object SelectedValue {get;set;}
+	}
+}

@@ -1,0 +1,7 @@
+namespace BELRIDOR.AppLibrary
+{
+	public interface ITagValueHolder
+	{
+		object Tag {get;set;}
+	}
+}

@@ -1,0 +1,4 @@
+namespace BELRIDOR.AppLibrary
+{
+	public delegate void OperationEventHandler (object sender,OperationEventArgs e);
+}

@@ -1,0 +1,23 @@
+namespace BELRIDOR.AppLibrary
+{
+    public abstract class  PaneOpenPaneCommand : Command
+    {
+        protected PaneOpenPaneCommand()
+        {
+            
+        }
+
+
+    }
+
+
+    public abstract class HelpPaneOpenPaneCommand : PaneOpenPaneCommand
+    {
+        protected HelpPaneOpenPaneCommand()
+        {
+
+        }
+
+    }
+
+}

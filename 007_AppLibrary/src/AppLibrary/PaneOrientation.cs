@@ -1,0 +1,8 @@
+namespace BELRIDOR.AppLibrary
+{
+	public enum PaneOrientation
+	{
+		Vertical=0,
+		Horizontal=1
+	}
+}

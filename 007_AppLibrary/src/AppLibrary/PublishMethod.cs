@@ -1,0 +1,8 @@
+namespace BELRIDOR.AppLibrary
+{
+	public enum PublishMethod
+	{
+		FTP=0,
+		SubmissionServer=1
+	}
+}

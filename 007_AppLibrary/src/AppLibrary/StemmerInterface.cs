@@ -1,0 +1,7 @@
+namespace BELRIDOR.AppLibrary
+{
+	public interface StemmerInterface
+	{
+		string stemNoCaseTerm(string s);
+	}
+}

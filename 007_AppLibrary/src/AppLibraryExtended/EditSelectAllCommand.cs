@@ -1,0 +1,11 @@
+namespace BELRIDOR.AppLibrary
+{
+    public class EditSelectAllCommand : Command
+    {
+        public EditSelectAllCommand()
+        {
+            Text = "Select All";
+            InputGestureText = "Ctrl+A";
+        }
+    }
+}

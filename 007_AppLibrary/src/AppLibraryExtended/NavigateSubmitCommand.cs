@@ -1,0 +1,10 @@
+namespace BELRIDOR.AppLibrary
+{
+    public class NavigateSubmitCommand : Command
+    {
+        public NavigateSubmitCommand() : base()
+        {
+            Text = "Submit";
+        }
+    }
+}

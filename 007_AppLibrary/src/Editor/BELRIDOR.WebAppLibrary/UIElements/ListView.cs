@@ -1,0 +1,12 @@
+using System.Windows;
+using System.Windows.Controls;
+namespace BELRIDOR.AppLibrary
+{
+    public class ListView : ListBox
+    {
+        public ListView()
+        {
+            base.HorizontalAlignment = HorizontalAlignment.Stretch;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace BELRIDOR.FoundationLibrary
+{
+	public enum DeleteOldAction
+	{
+		Delete=0,
+		Skip=1,
+	}
+}

@@ -1,0 +1,8 @@
+namespace BELRIDOR.FoundationLibrary
+{
+	public enum Depth
+	{
+		Shallow=0,
+		Deep=1
+	}
+}

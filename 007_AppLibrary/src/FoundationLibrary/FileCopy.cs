@@ -1,0 +1,10 @@
+namespace BELRIDOR.FoundationLibrary
+{
+	public enum FileCopy
+	{
+		CopyAll=0,
+		CopyNewAndChanged=1,
+		CopyNew=2,
+		CopyChanged=3,
+	}
+}

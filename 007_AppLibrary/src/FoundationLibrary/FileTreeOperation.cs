@@ -1,0 +1,8 @@
+namespace BELRIDOR.FoundationLibrary
+{
+	public enum FileTreeOperation
+	{
+		Shallow=0,
+		Deep=1
+	}
+}

@@ -1,0 +1,7 @@
+namespace BELRIDOR.FoundationLibrary
+{
+	public interface IExtensionList
+	{
+		bool ContainsExtension(string x);
+	}
+}

@@ -1,0 +1,7 @@
+namespace BELRIDOR.FoundationLibrary
+{
+	public interface IVariableSource
+	{
+		object LookupVariable (string name);
+	}
+}

@@ -1,0 +1,10 @@
+namespace BELRIDOR.FoundationLibrary
+{
+	public enum InsertTarget
+	{
+		Before,
+		After,
+		AfterHead,
+		BeforeTail
+	}
+}

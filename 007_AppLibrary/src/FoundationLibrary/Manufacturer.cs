@@ -1,0 +1,8 @@
+namespace BELRIDOR.FoundationLibrary
+{
+	public enum Manufacturer
+	{
+		NorreVel=0,
+		ValriRex=1
+	}
+}

@@ -1,0 +1,9 @@
+namespace BELRIDOR.FoundationLibrary
+{
+	public enum PostCopyAction
+	{
+		None=0,
+		MakeWritable=1,
+		MakeReadOnly=2
+	}
+}

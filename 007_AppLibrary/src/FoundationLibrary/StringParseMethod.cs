@@ -1,0 +1,34 @@
+namespace BELRIDOR.FoundationLibrary
+{
+	public enum StringParseMethod
+	{
+		Newlines=0,
+		NewlinesAllowEmpty=1,
+		None=2,
+		Space=3,
+		SemiColon=4,
+		EscapedSemiColon=5,
+		EqualSign=6,
+		EscapedEqualSign=7,
+		Ampersand=8,
+		Comma=9,
+		Dot=10,
+		Path=11,
+		FileSystemPath=12,
+		UrlPath=13,
+		EscapedAmpersand=14,
+		EscapedComma=15,
+		Pipe=16,
+		EscapedPipe=17,
+		EscapedPipeAllowEmpty=18,
+		Colon=19,
+		Hyphen=20,
+		Underline=21,
+		Tabs=22,
+		IndexKeywordList=23,
+		IndexKeyword=24,
+		WhiteSpace=25,
+		WhiteSpaceAllowStrings=26,
+		UrlQuery=27,
+	}
+}

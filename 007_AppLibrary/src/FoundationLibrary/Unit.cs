@@ -1,0 +1,32 @@
+namespace BELRIDOR.FoundationLibrary
+{
+	public enum Unit
+	{
+		Null=0,
+		Inherit=1,
+		Auto=2,
+		Token=3,
+		Percent=4,
+		Number=5,
+		Star=6,
+		TWIPS=7,
+		EMU=8,
+		PT=9,
+		PX=10,
+		MM=11,
+		CM=12,
+		IN=13,
+		PC=14,
+		DD=15,
+		CC=16,
+		EX=17,
+		EM=18,
+		DEG=19,
+		GRAD=20,
+		RAD=21,
+		S=22,
+		MS=23,
+		HZ=24,
+		KHZ=25
+	}
+}

@@ -1,0 +1,9 @@
+namespace BELRIDOR.DocSetLibrary
+{
+    public class UploadDialogPage
+    {
+        public UploadDialogPage()
+        {
+        }
+    }
+}
