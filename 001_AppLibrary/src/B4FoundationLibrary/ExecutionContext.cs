@@ -12,6 +12,7 @@ namespace BELRIDOR.FoundationLibrary
     /// <summary>
     /// Execution context that forwards status, progress and log output
     /// to the owner or to preset targets on their dispatcher.
+    /// (Calls go through Dispatcher.Invoke(Delegate, ...), which Mono's WindowsBase has too.)
     /// </summary>
     public class ExecContext : IConsole, IConsoleLog
     {
@@ -22,7 +23,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleStatusBar.PopOverallStatus()));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleStatusBar.PopOverallStatus()));
                 }
                 catch (Exception) { }
             }
@@ -34,7 +35,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleStatusBar.PopSecondaryStatus()));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleStatusBar.PopSecondaryStatus()));
                 }
                 catch (Exception) { }
             }
@@ -46,7 +47,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleStatusBar.PopStatus()));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleStatusBar.PopStatus()));
                 }
                 catch (Exception) { }
             }
@@ -58,7 +59,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleStatusBar.PushOverallStatus(message)));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleStatusBar.PushOverallStatus(message)));
                 }
                 catch (Exception) { }
             }
@@ -78,7 +79,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleStatusBar.PushSecondaryStatus(message)));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleStatusBar.PushSecondaryStatus(message)));
                 }
                 catch (Exception) { }
             }
@@ -93,7 +94,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleStatusBar.PushSecondaryStatus(message)));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleStatusBar.PushSecondaryStatus(message)));
                 }
                 catch (Exception) { }
             }
@@ -108,7 +109,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleStatusBar.PushStatus(message)));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleStatusBar.PushStatus(message)));
                 }
                 catch (Exception) { }
             }
@@ -120,7 +121,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleStatusBar.PushStatus(message)));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleStatusBar.PushStatus(message)));
                 }
                 catch (Exception) { }
             }
@@ -140,7 +141,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleStatusBar.SetOverallStatus(message)));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleStatusBar.SetOverallStatus(message)));
                 }
                 catch (Exception) { }
             }
@@ -152,7 +153,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleStatusBar.SetSecondaryStatus(message)));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleStatusBar.SetSecondaryStatus(message)));
                 }
                 catch (Exception) { }
             }
@@ -167,7 +168,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleStatusBar.SetSecondaryStatus(message)));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleStatusBar.SetSecondaryStatus(message)));
                 }
                 catch (Exception) { }
             }
@@ -179,7 +180,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleStatusBar.SetStatus(message)));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleStatusBar.SetStatus(message)));
                 }
                 catch (Exception) { }
             }
@@ -194,7 +195,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleStatusBar.SetStatus(message)));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleStatusBar.SetStatus(message)));
                 }
                 catch (Exception) { }
             }
@@ -210,7 +211,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleProgressBar.IncOverallProgress(d)));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleProgressBar.IncOverallProgress(d)));
                 }
                 catch (Exception)
                 {
@@ -224,7 +225,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleProgressBar.IncProgress(d)));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleProgressBar.IncProgress(d)));
                 }
                 catch (Exception)
                 {
@@ -240,7 +241,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleProgressBar.IncSecondaryProgress(d)));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleProgressBar.IncSecondaryProgress(d)));
                 }
                 catch (Exception)
                 {
@@ -254,7 +255,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    ConsoleProgressBar.Dispatcher.Invoke(new System.Action(() => ConsoleProgressBar.SetProgress(v, max)));
+                    ConsoleProgressBar.Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleProgressBar.SetProgress(v, max)));
                 }
                 catch (Exception) { }
             }
@@ -266,7 +267,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleProgressBar.SetSecondaryProgress(v, max)));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleProgressBar.SetSecondaryProgress(v, max)));
                 }
                 catch (Exception)
                 {
@@ -293,7 +294,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleLog.ClearLog(tab)));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleLog.ClearLog(tab)));
                 }
                 catch (Exception) { }
             }
@@ -311,7 +312,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleLog.IndentLog(tab, dx)));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleLog.IndentLog(tab, dx)));
                 }
                 catch (Exception) { }
             }
@@ -337,7 +338,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleLog.Log(tab, le)));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleLog.Log(tab, le)));
                 }
                 catch (Exception) { }
             }
@@ -355,7 +356,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleLog.Log(tab, le)));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleLog.Log(tab, le)));
                 }
                 catch (Exception) { }
             }
@@ -396,7 +397,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 try
                 {
-                    Dispatcher.Invoke(new System.Action(() => ConsoleLog.Log(ExceptionLogName, le)));
+                    Dispatcher.Invoke((Delegate)new System.Action(() => ConsoleLog.Log(ExceptionLogName, le)));
                 }
                 catch (Exception) { }
             }
@@ -647,7 +648,7 @@ namespace BELRIDOR.FoundationLibrary
             bool aborted;
             try
             {
-                aborted = (bool)Dispatcher.Invoke(new Func<bool>(() => { return OwnerConsole.CheckAborted(); }));
+                aborted = (bool)Dispatcher.Invoke((Delegate)new Func<bool>(() => { return OwnerConsole.CheckAborted(); }));
             }
             catch (Exception)
             {
@@ -674,7 +675,7 @@ namespace BELRIDOR.FoundationLibrary
             bool aborted = false;
             try
             {
-                aborted = (bool)Dispatcher.Invoke(new Func<bool>(() => { return OwnerConsole.CheckAborted(); }));
+                aborted = (bool)Dispatcher.Invoke((Delegate)new Func<bool>(() => { return OwnerConsole.CheckAborted(); }));
             }
             catch (Exception e)
             {

@@ -556,7 +556,7 @@ namespace BELRIDOR.FoundationLibrary
       /// <remarks>
       /// Up to the specified occurence, i.e. GetUpTo('\\', 0) will return everything up to the first slash.  Returns whole string if the occurence is not found
       /// </remarks>
-      public static string UpToCharacter(this string self, char c, int cIndex)
+      public static string UpToCharacter(this string self, char c, int cIndex = 0)
       {
          if (self.IsNull()) return self;
 
@@ -869,7 +869,7 @@ namespace BELRIDOR.FoundationLibrary
             string key = v.TryGetAt(0, "[ERROR]");
             string value = v.TryGetAt(1, null);
 
-            if (this.ParseMethod == StringParseMethod.UrlQuery && value != null)
+            if ((this.ParseMethod == StringParseMethod.UrlQuery || this.ParseMethod == StringParseMethod.QueryString) && value != null)
                value = Uri.UnescapeDataString(value);
 
             this[key] = value;
@@ -906,6 +906,7 @@ namespace BELRIDOR.FoundationLibrary
             case StringParseMethod.Ampersand:
             case StringParseMethod.EscapedAmpersand:
             case StringParseMethod.UrlQuery:
+            case StringParseMethod.QueryString:
                delim = "&"; break;
 
             default:

@@ -54,7 +54,7 @@ namespace BELRIDOR.FoundationLibrary
 
             if (pstr.IsNull()) return;
 
-            if (method == StringParseMethod.CSV)
+            if (method == StringParseMethod.CSV || method == StringParseMethod.SplitOnCommaQuoted)
             {
                 ParseCSVLine(pstr);
                 return;
@@ -64,15 +64,15 @@ namespace BELRIDOR.FoundationLibrary
             if (method == StringParseMethod.Underline) CR_NL = "_".ToCharArray();
             else if (method == StringParseMethod.Space) CR_NL = " ".ToCharArray();
             else if (method == StringParseMethod.Hyphen) CR_NL = "-".ToCharArray();
-            else if (method == StringParseMethod.SemiColon) CR_NL = ";".ToCharArray();
+            else if (method == StringParseMethod.SemiColon || method == StringParseMethod.SemicolonStrict) CR_NL = ";".ToCharArray();
             else if (method == StringParseMethod.EqualSign) CR_NL = "=".ToCharArray();
             else if (method == StringParseMethod.Colon) CR_NL = ":".ToCharArray();
-            else if (method == StringParseMethod.Comma) CR_NL = ",".ToCharArray();
+            else if (method == StringParseMethod.Comma || method == StringParseMethod.CommaSeparated) CR_NL = ",".ToCharArray();
             else if (method == StringParseMethod.Dot) CR_NL = ".".ToCharArray();
             else if (method == StringParseMethod.Pipe) CR_NL = "|".ToCharArray();
 
             else if (method == StringParseMethod.Ampersand) CR_NL = "&".ToCharArray();
-            else if (method == StringParseMethod.UrlQuery) CR_NL = "&".ToCharArray();
+            else if (method == StringParseMethod.UrlQuery || method == StringParseMethod.QueryString) CR_NL = "&".ToCharArray();
 
             else if (method == StringParseMethod.Path) CR_NL = "\\/".ToCharArray();
             else if (method == StringParseMethod.FileSystemPath) CR_NL = "\\".ToCharArray();
@@ -513,11 +513,11 @@ namespace BELRIDOR.FoundationLibrary
                 
                 if (ret.Length > 0)
                 {
-                    if (m == StringParseMethod.Newlines || m == StringParseMethod.NewlinesAllowEmpty)
+                    if (m == StringParseMethod.Newlines || m == StringParseMethod.NewlinesAllowEmpty || m == StringParseMethod.SplitOnLines)
                     {
                         ret.AppendLine();
                     }
-                    else if (m == StringParseMethod.Comma || m == StringParseMethod.EscapedComma)
+                    else if (m == StringParseMethod.Comma || m == StringParseMethod.EscapedComma || m == StringParseMethod.CommaSeparated)
                     {
                         ret.Append(",");
                     }
@@ -529,7 +529,7 @@ namespace BELRIDOR.FoundationLibrary
                     {
                         ret.Append("=");
                     }
-                    else if (m == StringParseMethod.SemiColon || m == StringParseMethod.EscapedSemiColon)
+                    else if (m == StringParseMethod.SemiColon || m == StringParseMethod.EscapedSemiColon || m == StringParseMethod.SemicolonStrict)
                     {
                         ret.Append(";");
                     }

@@ -49,7 +49,9 @@ namespace BELRIDOR.FoundationLibrary
     PhoneWebStats ,
     PhoneAppStats ,
     PhoneHelpStats ,
-    AppAnalysis
+    AppAnalysis,
+    NorreVel,
+    TeldedorReporting
   }
 
   public enum Manufacturer : int
@@ -57,9 +59,14 @@ namespace BELRIDOR.FoundationLibrary
     NorreVel,
     ValriRex,
     LorroNor,
+    None,
+    JallatoMedia,
+    WebAnalysis,
+    RallaLio,
+    NorreVelMedia
   }
 
-  public enum ReleaseStatus {Alpha, Beta, Final};
+  public enum ReleaseStatus {Alpha, Beta, Final, Debug, Release, ReleaseBuild};
 
   public enum LicenseKeyStatus { Invalid, Valid, InTrial, TrialExpired, Expired};
 
@@ -69,7 +76,7 @@ namespace BELRIDOR.FoundationLibrary
 
   public enum EnvironmentType { Production, Staging, Development };
 
-  public enum ApplicationType { Windows, Console, OfficeAddIn, Silverlight, Phone, Azure, Web }
+  public enum ApplicationType { Windows, Console, OfficeAddIn, Silverlight, Phone, Azure, Web, Normal }
 
   public enum DeleteOldAction { Delete, Skip, BackupAndDelete };
 
@@ -104,10 +111,11 @@ namespace BELRIDOR.FoundationLibrary
     Newlines, NewlinesAllowEmpty, None, Space, SemiColon, EscapedSemiColon,
     EqualSign, EscapedEqualSign, Ampersand, Comma, CSV, Dot, Path, FileSystemPath,
     UrlPath, EscapedAmpersand, EscapedComma, Pipe, EscapedPipe, EscapedPipeAllowEmpty, Colon,
-    Hyphen, Underline, Tabs, IndexKeywordList, IndexKeyword, WhiteSpace, WhiteSpaceAllowStrings, UrlQuery
+    Hyphen, Underline, Tabs, IndexKeywordList, IndexKeyword, WhiteSpace, WhiteSpaceAllowStrings, UrlQuery,
+    QueryString, CommaSeparated, SplitOnCommaQuoted, SplitOnLines, SemicolonStrict, Legible
   }
 
-  public enum RegistryMode : int { Writable, ReadOnly }
+  public enum RegistryMode : int { Writable, ReadOnly, System }
 
   public enum Store { MachineStore = 1, UserStore = 2, }
 

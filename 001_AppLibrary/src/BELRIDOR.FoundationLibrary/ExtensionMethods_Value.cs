@@ -1,0 +1,50 @@
+using System;
+
+namespace BELRIDOR.FoundationLibrary
+{
+    /// <summary>
+    /// The extension forms of the Value conversions ("12".GetIntValue(0), x.GetStringValue(), ...).
+    /// </summary>
+    public static class ExtensionMethods_Value
+    {
+        public static string GetStringValue(this object self)
+        {
+            return Value.GetStringValue(self);
+        }
+
+        public static string GetStringValue(this object self, string defV)
+        {
+            return Value.GetStringValue(self, defV);
+        }
+
+        public static int GetIntValue(this object self, int defV)
+        {
+            return Value.GetIntValue(self, defV);
+        }
+
+        public static double GetDoubleValue(this object self, double defV)
+        {
+            return Value.GetDoubleValue(self, defV);
+        }
+
+        public static bool GetBoolValue(this object self, bool defV)
+        {
+            return Value.GetBoolValue(self, defV);
+        }
+
+        public static DateTime GetDateTimeValue(this object self, DateTime defV)
+        {
+            return Value.GetDateTimeValue(self, defV);
+        }
+
+        public static bool EqualStringValue(this object self, object val)
+        {
+            return Value.EqualStringValue(self, val);
+        }
+
+        public static T SafeGetValue<T>(this object self)
+        {
+            return Value.SafeGetValue<T>(self);
+        }
+    }
+}

@@ -1,0 +1,292 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace BELRIDOR.FoundationLibrary
+{
+    /// <summary>
+    /// File operations on the URLs that Url knows: local files and folders, files
+    /// within zip archives (infilezip:, inembeddedzip:) and isolated storage.
+    /// Zip archives opened through here are shared and counted (see ZipFile.IsGlobal).
+    /// </summary>
+    public class FileSystem : Controller
+    {
+        static FileSystem _smDefault;
+        readonly Dictionary<IUrl, ZipFile> _mZipFiles = new Dictionary<IUrl, ZipFile>();
+
+        public static FileSystem Default
+        {
+            get
+            {
+                if (_smDefault == null)
+                    _smDefault = new FileSystem();
+                return _smDefault;
+            }
+        }
+
+        #region Streams
+
+        public static MemoryStream CopyStream(Stream src)
+        {
+            var ms = new MemoryStream();
+            CopyToStream(src, ms);
+            ms.Position = 0;
+            return ms;
+        }
+
+        public static void CopyToStream(Stream src, Stream target)
+        {
+            src.CopyTo(target);
+        }
+
+        public Stream OpenFile(IUrl url)
+        {
+            if (url.IsWithinZipFile)
+            {
+                IUrl zipUrl;
+                IUrl inner = url.ExtractZipFile(out zipUrl);
+                var zip = AcquireZipFile(zipUrl);
+                try { return zip.MapFile(inner); }
+                finally { CloseZipFile(zipUrl); }
+            }
+            if (url.HasIsolatedScheme())
+                return url.GetIsolatedStream();
+            return new FileStream(url.ToFileSystemPath(), FileMode.Open, FileAccess.Read, FileShare.Read);
+        }
+
+        public string ReadString(IUrl url)
+        {
+            using (var reader = new StreamReader(OpenFile(url)))
+                return reader.ReadToEnd();
+        }
+
+        public System.Xml.Linq.XDocument ReadDocument(IUrl url)
+        {
+            using (var strm = OpenFile(url))
+                return System.Xml.Linq.XDocument.Load(strm);
+        }
+
+        public Stream OpenFileForWriting(IUrl url)
+        {
+            if (url.HasIsolatedScheme())
+                return url.CreateIsolatedStream();
+            CreateFolder(url.ToFolder());
+            return new FileStream(url.ToFileSystemPath(), FileMode.Create, FileAccess.Write);
+        }
+
+        public void WriteUrl(Stream src, IUrl url)
+        {
+            using (var target = OpenFileForWriting(url))
+                CopyToStream(src, target);
+        }
+
+        public void WriteUrl(string text, IUrl url)
+        {
+            using (var ms = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(text ?? "")))
+                WriteUrl(ms, url);
+        }
+
+        #endregion
+
+        #region Zip archives
+
+        /// <summary>Opens (or shares the open) zip archive at url; each call is matched by CloseZipFile.</summary>
+        public ZipFile AcquireZipFile(IUrl url)
+        {
+            ZipFile zip;
+            if (!_mZipFiles.TryGetValue(url, out zip))
+            {
+                zip = new ZipFile { IsGlobal = true };
+                zip.LoadReadOnly(url);
+                _mZipFiles[url] = zip;
+            }
+            zip.OpenCounter++;
+            return zip;
+        }
+
+        public ZipFile OpenZipFileReadOnly(IUrl url)
+        {
+            return AcquireZipFile(url);
+        }
+
+        public void CloseZipFile(IUrl url)
+        {
+            ZipFile zip;
+            if (url == null || !_mZipFiles.TryGetValue(url, out zip))
+                return;
+            zip.OpenCounter--;
+            if (zip.OpenCounter > 0)
+                return;
+            _mZipFiles.Remove(url);
+            zip.IsGlobal = false;
+            zip.Close();
+        }
+
+        #endregion
+
+        #region Files and folders
+
+        public IUrl MakeAbsoluteLocalPath(IUrl url)
+        {
+            if (url == null || !url.IsRelative)
+                return url;
+            return new Url(Path.GetFullPath(url.ToFileSystemPath()));
+        }
+
+        public bool DoesFileExist(IUrl url)
+        {
+            if (url.IsWithinZipFile)
+            {
+                IUrl zipUrl;
+                IUrl inner = url.ExtractZipFile(out zipUrl);
+                if (inner == null || !DoesFileExist(zipUrl))
+                    return false;
+                try { return AcquireZipFile(zipUrl).DoesFileExist(inner); }
+                finally { CloseZipFile(zipUrl); }
+            }
+            if (url.HasIsolatedScheme())
+                return url.DoesIsolatedStreamExist();
+            return File.Exists(url.ToFileSystemPath());
+        }
+
+        public bool DoesFolderExist(IUrl url)
+        {
+            if (url.IsWithinZipFile || url.HasIsolatedScheme())
+                return false;
+            return Directory.Exists(url.ToFileSystemPath());
+        }
+
+        public void CreateFolder(IUrl url)
+        {
+            var path = url.ToFileSystemPath();
+            if (!path.IsNull())
+                Directory.CreateDirectory(path);
+        }
+
+        public void DeleteFile(IUrl url)
+        {
+            var path = url.ToFileSystemPath();
+            if (File.Exists(path))
+            {
+                File.SetAttributes(path, FileAttributes.Normal);
+                File.Delete(path);
+            }
+        }
+
+        public bool TryDeleteFile(IUrl url)
+        {
+            try
+            {
+                DeleteFile(url);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                ExecContext.LastException = ex;
+                return false;
+            }
+        }
+
+        public void CopyFile(IUrl src, IUrl target)
+        {
+            using (var strm = OpenFile(src))
+                WriteUrl(strm, target);
+        }
+
+        /// <summary>Copies the file to a new ".bak" file beside it.</summary>
+        public void BackupFile(IUrl url)
+        {
+            CopyFile(url, GenerateUniqueUrl(url.AddExtension("bak")));
+        }
+
+        /// <summary>Copies the file into backupFolder, beside earlier backups.</summary>
+        public void BackupFile(IUrl backupFolder, IUrl url)
+        {
+            CopyFile(url, GenerateUniqueUrl(backupFolder.AddFile(url.Name)));
+        }
+
+        /// <summary>A temporary file url in the application's temp folder.</summary>
+        public IUrl GenerateTemporary(string extension)
+        {
+            IUrl folder = Url.ApplicationTempPath ?? new Url(Path.GetTempPath(), true);
+            CreateFolder(folder);
+            return folder.AddFile(Guid.NewGuid().ToString("N"), extension);
+        }
+
+        /// <summary>Returns url itself or, when that exists, the first free "name (n).ext" beside it.</summary>
+        public IUrl GenerateUniqueUrl(IUrl url)
+        {
+            IUrl res = url;
+            for (int i = 2; res.DoesExist(); i++)
+                res = url.ToFolder().AddFile("{0} ({1})".Fmt(url.NameWithoutExtension, i), url.Extension);
+            return res;
+        }
+
+        public bool IsReadOnly(IUrl url)
+        {
+            return (File.GetAttributes(url.ToFileSystemPath()) & FileAttributes.ReadOnly) != 0;
+        }
+
+        public bool IsHidden(IUrl url)
+        {
+            return (File.GetAttributes(url.ToFileSystemPath()) & FileAttributes.Hidden) != 0;
+        }
+
+        public long GetByteSize(IUrl url)
+        {
+            return new FileInfo(url.ToFileSystemPath()).Length;
+        }
+
+        public DateTime GetCreationTime(IUrl url)
+        {
+            return File.GetCreationTime(url.ToFileSystemPath());
+        }
+
+        public DateTime GetLastAccessTime(IUrl url)
+        {
+            return File.GetLastAccessTime(url.ToFileSystemPath());
+        }
+
+        public DateTime GetLastWriteTime(IUrl url)
+        {
+            return File.GetLastWriteTime(url.ToFileSystemPath());
+        }
+
+        public void SetCreationTime(IUrl url, DateTime d)
+        {
+            File.SetCreationTime(url.ToFileSystemPath(), d);
+        }
+
+        public void SetLastAccessTime(IUrl url, DateTime d)
+        {
+            File.SetLastAccessTime(url.ToFileSystemPath(), d);
+        }
+
+        public void SetLastWriteTime(IUrl url, DateTime d)
+        {
+            File.SetLastWriteTime(url.ToFileSystemPath(), d);
+        }
+
+        public long TryGetByteSize(IUrl url)
+        {
+            return DoesFileExist(url) ? GetByteSize(url) : -1;
+        }
+
+        public DateTime TryGetCreationTime(IUrl url)
+        {
+            return DoesFileExist(url) ? GetCreationTime(url) : DateTime.MinValue;
+        }
+
+        public DateTime TryGetLastAccessTime(IUrl url)
+        {
+            return DoesFileExist(url) ? GetLastAccessTime(url) : DateTime.MinValue;
+        }
+
+        public DateTime TryGetLastWriteTime(IUrl url)
+        {
+            return DoesFileExist(url) ? GetLastWriteTime(url) : DateTime.MinValue;
+        }
+
+        #endregion
+    }
+}
