@@ -13,6 +13,7 @@ namespace BELRIDOR.FoundationLibrary
     {
         static FileSystem _smDefault;
         readonly Dictionary<IUrl, ZipFile> _mZipFiles = new Dictionary<IUrl, ZipFile>();
+        readonly IUrlList _mExcludeFolders = new IUrlList();
 
         public static FileSystem Default
         {
@@ -22,6 +23,12 @@ namespace BELRIDOR.FoundationLibrary
                     _smDefault = new FileSystem();
                 return _smDefault;
             }
+        }
+
+        /// <summary>Folders (and what is below them) that the Enumerate methods pass over.</summary>
+        public IUrlList ExcludeFolders
+        {
+            get { return _mExcludeFolders; }
         }
 
         #region Streams
@@ -58,6 +65,32 @@ namespace BELRIDOR.FoundationLibrary
         {
             using (var reader = new StreamReader(OpenFile(url)))
                 return reader.ReadToEnd();
+        }
+
+        public byte[] ReadBytes(IUrl url)
+        {
+            using (var strm = OpenFile(url))
+                return CopyStream(strm).ToArray();
+        }
+
+        public MemoryStream MapFile(IUrl url)
+        {
+            using (var strm = OpenFile(url))
+                return CopyStream(strm);
+        }
+
+        /// <summary>The document at url, or null when it is missing or no XML.</summary>
+        public System.Xml.Linq.XDocument TryReadDocument(IUrl url)
+        {
+            try
+            {
+                return url != null && DoesFileExist(url) ? ReadDocument(url) : null;
+            }
+            catch (Exception ex)
+            {
+                ExecContext.LastException = ex;
+                return null;
+            }
         }
 
         public System.Xml.Linq.XDocument ReadDocument(IUrl url)
@@ -122,6 +155,18 @@ namespace BELRIDOR.FoundationLibrary
             zip.Close();
         }
 
+        /// <summary>Writes a zip archive at url holding the given files by their names.</summary>
+        public void WriteZip(IUrl url, IEnumerable<IUrl> files)
+        {
+            using (var zip = new Ionic.Zip.ZipFile())
+            {
+                foreach (var file in files)
+                    zip.AddEntry(file.Name, ReadBytes(file));
+                using (var target = OpenFileForWriting(url))
+                    zip.Save(target);
+            }
+        }
+
         #endregion
 
         #region Files and folders
@@ -161,6 +206,145 @@ namespace BELRIDOR.FoundationLibrary
             var path = url.ToFileSystemPath();
             if (!path.IsNull())
                 Directory.CreateDirectory(path);
+        }
+
+        public bool TryCreateFolder(IUrl url)
+        {
+            try
+            {
+                CreateFolder(url);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                ExecContext.LastException = ex;
+                return false;
+            }
+        }
+
+        public void DeleteFolder(IUrl url)
+        {
+            var path = url.ToFileSystemPath();
+            if (!Directory.Exists(path))
+                return;
+            foreach (var file in Directory.GetFiles(path, "*", SearchOption.AllDirectories))
+                File.SetAttributes(file, FileAttributes.Normal);
+            Directory.Delete(path, true);
+        }
+
+        public bool TryDeleteFolder(IUrl url)
+        {
+            try
+            {
+                DeleteFolder(url);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                ExecContext.LastException = ex;
+                return false;
+            }
+        }
+
+        static PatternList ToPatternList(string patterns)
+        {
+            return patterns.IsNull() ? null : ExtensionList.ToPatternList(patterns).GetFileNameRegexListFromWildcardList(true);
+        }
+
+        bool IsExcluded(IUrl url)
+        {
+            return ExcludeFolders.FindPrefixerOrEqual(url) != null;
+        }
+
+        /// <summary>The files of folder whose names match patterns ("*.txt;a_*.ico", or extensions "txt;xml"; null: all).</summary>
+        public IEnumerable<IUrl> EnumerateFiles(IUrl folder, string patterns)
+        {
+            return EnumerateFiles(folder, patterns, FileTreeOperation.Shallow);
+        }
+
+        public IEnumerable<IUrl> EnumerateFiles(IUrl folder, string patterns, FileTreeOperation op)
+        {
+            var regs = ToPatternList(patterns);
+            var path = folder.ToFileSystemPath();
+            if (!Directory.Exists(path) || IsExcluded(folder))
+                yield break;
+            foreach (var file in Directory.GetFiles(path))
+            {
+                if (regs == null || regs.Matches(Path.GetFileName(file)))
+                    yield return new Url(file);
+            }
+            if (op != FileTreeOperation.Deep)
+                yield break;
+            foreach (var sub in EnumerateFolders(folder, null, FileTreeOperation.Shallow))
+                foreach (var file in EnumerateFiles(sub, patterns, op))
+                    yield return file;
+        }
+
+        public IEnumerable<IUrl> EnumerateAllFiles(IUrl folder)
+        {
+            return EnumerateFiles(folder, null, FileTreeOperation.Deep);
+        }
+
+        public IEnumerable<IUrl> EnumerateFolders(IUrl folder, string patterns, FileTreeOperation op)
+        {
+            var regs = patterns.IsNull() ? null : patterns.GetFileNameRegexListFromWildcardList(true);
+            var path = folder.ToFileSystemPath();
+            if (!Directory.Exists(path))
+                yield break;
+            foreach (var dir in Directory.GetDirectories(path))
+            {
+                IUrl sub = new Url(dir, true);
+                if (IsExcluded(sub))
+                    continue;
+                if (regs == null || regs.Matches(Path.GetFileName(dir)))
+                    yield return sub;
+                if (op == FileTreeOperation.Deep)
+                    foreach (var deeper in EnumerateFolders(sub, patterns, op))
+                        yield return deeper;
+            }
+        }
+
+        public void MoveFile(IUrl src, IUrl target)
+        {
+            CreateFolder(target.ToFolder());
+            File.Move(src.ToFileSystemPath(), target.ToFileSystemPath());
+        }
+
+        /// <summary>Moves the file or folder to the recycle bin.</summary>
+        public void Recycle(IUrl url)
+        {
+            var path = url.ToFileSystemPath();
+            if (Directory.Exists(path))
+                Microsoft.VisualBasic.FileIO.FileSystem.DeleteDirectory(path, Microsoft.VisualBasic.FileIO.UIOption.OnlyErrorDialogs, Microsoft.VisualBasic.FileIO.RecycleOption.SendToRecycleBin);
+            else
+                Microsoft.VisualBasic.FileIO.FileSystem.DeleteFile(path, Microsoft.VisualBasic.FileIO.UIOption.OnlyErrorDialogs, Microsoft.VisualBasic.FileIO.RecycleOption.SendToRecycleBin);
+        }
+
+        /// <summary>Opens target with the program app (an .exe), or with the program the system gives it when app is null.</summary>
+        public void SendFile(IUrl app, IUrl target)
+        {
+            var file = target.IsLocalFile ? target.ToFileSystemPath() : target.ToString();
+            if (app == null)
+                System.Diagnostics.Process.Start(file);
+            else
+                System.Diagnostics.Process.Start(app.ToFileSystemPath(), "\"" + file + "\"");
+        }
+
+        public void SetReadOnly(IUrl url, bool value)
+        {
+            SetAttribute(url, FileAttributes.ReadOnly, value);
+        }
+
+        public void SetHidden(IUrl url, bool value)
+        {
+            SetAttribute(url, FileAttributes.Hidden, value);
+        }
+
+        void SetAttribute(IUrl url, FileAttributes attribute, bool value)
+        {
+            var path = url.ToFileSystemPath();
+            var attributes = File.GetAttributes(path);
+            File.SetAttributes(path, value ? attributes | attribute : attributes & ~attribute);
         }
 
         public void DeleteFile(IUrl url)
@@ -208,9 +392,15 @@ namespace BELRIDOR.FoundationLibrary
         /// <summary>A temporary file url in the application's temp folder.</summary>
         public IUrl GenerateTemporary(string extension)
         {
+            return GenerateTemporary(Guid.NewGuid().ToString("N"), extension);
+        }
+
+        /// <summary>A new temporary file url whose name starts with name.</summary>
+        public IUrl GenerateTemporary(string name, string extension)
+        {
             IUrl folder = Url.ApplicationTempPath ?? new Url(Path.GetTempPath(), true);
             CreateFolder(folder);
-            return folder.AddFile(Guid.NewGuid().ToString("N"), extension);
+            return GenerateUniqueUrl(folder.AddFile(name, extension));
         }
 
         /// <summary>Returns url itself or, when that exists, the first free "name (n).ext" beside it.</summary>
