@@ -7,7 +7,6 @@ using System.IO;
 using System.Windows.Shapes;
 using Microsoft.Win32;
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.Widgets;
 
 namespace BELRIDOR.AppLibrary {
     public partial class ManageWindowsContent : UserControl {

@@ -302,7 +302,7 @@ namespace BELRIDOR.AppLibrary
                     var tb = n.Parent.AddElement("TextBlock");
                     n.Remove();
                     n.Name = XName.Get("Hyperlink", XamlFile.XamlNamespace);
-                    n.SetAttribute("Margin", null);
+                    n.SetAttribute("Margin", (string)null);
                     tb.Add(n);
                 }
             }

@@ -12,7 +12,7 @@ namespace BELRIDOR.AppLibrary
     public static class ExtensionMethods_InlineCollection
     {
 
-        public static void SetFormat(this InlineCollection coll, string argtext, IUrl baseurl)
+        public static void SetFormat(this InlineCollection coll, string argtext, IUrl baseurl = null)
         {
             coll.Clear();
             AddFormat(coll, argtext, baseurl);

@@ -1,5 +1,4 @@
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.FoundationLibrary.Events;
 using System.CodeDom;
 using System.Windows;
 using System.Windows.Automation;

@@ -40,5 +40,29 @@ namespace BELRIDOR.AppLibrary
 
 			return false;
 		}
+
+		public static CornerRadius Patch(this CornerRadius self)
+		{
+			var rv = self;
+
+			if (self.IsNaN())
+				return rv;
+
+			if (rv.TopLeft.IsNaN())
+				rv.TopLeft = 0;
+			if (rv.TopRight.IsNaN())
+				rv.TopRight = 0;
+			if (rv.BottomRight.IsNaN())
+				rv.BottomRight = 0;
+			if (rv.BottomLeft.IsNaN())
+				rv.BottomLeft = 0;
+
+			return rv;
+		}
+
+		public static bool IsNaN(this CornerRadius self)
+		{
+			return self.TopLeft.IsNaN() && self.TopRight.IsNaN() && self.BottomRight.IsNaN() && self.BottomLeft.IsNaN();
+		}
 	}
 }

@@ -195,7 +195,7 @@ namespace BELRIDOR.AppLibrary
 
 			BasicHttpBinding binding = new BasicHttpBinding();
 			binding.Name = "BasicServices"; 
-			String address = "http://www.submissions.example/basicservice/Asmx.BasicService.asmx";
+			String address = WebServiceAddresses.DocInputServer;
 			EndpointAddress endPoint = new EndpointAddress(address);
 
 			BasicWebServiceSoapClient client = new BasicWebServiceSoapClient(binding, endPoint);

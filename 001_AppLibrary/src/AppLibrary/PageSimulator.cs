@@ -1,5 +1,4 @@
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.FoundationLibrary.Events;
 using System;
 using System.CodeDom;
 using System.Windows;
@@ -35,7 +34,7 @@ namespace BELRIDOR.AppLibrary
 				FlowDocument doc = null;
 				try
 				{
-					doc = flowDocument.Clone();
+					doc = flowDocument.Clone<FlowDocument>();
 				}
 				catch (Exception exc)
 				{
@@ -56,7 +55,7 @@ namespace BELRIDOR.AppLibrary
 					FlowDocument doc = null;
 					try
 					{
-						doc = (page.Content as FlowDocument).Clone();
+						doc = (page.Content as FlowDocument).Clone<FlowDocument>();
 					}
 					catch (Exception exc)
 					{
@@ -75,7 +74,7 @@ namespace BELRIDOR.AppLibrary
 				{
                     try
                     {
-                        this.Content = (page.Content as UIElement).Clone();
+                        this.Content = (page.Content as UIElement).Clone<UIElement>();
                     }
                     catch (Exception exc)
                     {
@@ -95,7 +94,7 @@ namespace BELRIDOR.AppLibrary
 					FlowDocument doc1 = null;
 					try
 					{
-						doc1 = doc.Clone();
+						doc1 = doc.Clone<FlowDocument>();
 					}
 					catch (Exception exc)
 					{
@@ -114,7 +113,7 @@ namespace BELRIDOR.AppLibrary
 				{
                     try
                     {
-                        this.Content = (ps.Content as UIElement).Clone();
+                        this.Content = (ps.Content as UIElement).Clone<UIElement>();
                     }
                     catch (Exception exc)
                     {
@@ -127,7 +126,7 @@ namespace BELRIDOR.AppLibrary
 			{
                 try
                 {
-                    SetContent(uie.Clone());
+                    SetContent(uie.Clone<UIElement>());
                     return;
                 }
                 catch (Exception exc)

@@ -53,7 +53,7 @@ namespace BELRIDOR.AppLibrary
 		protected override void InitializeComponent1()
 		{
 			base.InitializeComponent1 ();
-            Content.sync_TextAlignment.ItemsSource = new TextAlignmentUIValueCollection (includeEmpty:true, includeStretch:false);
+            Content.sync_TextAlignment.ItemsSource = new TextAlignmentUIValueCollection (true, false);
         }
 
 		/// <summary>

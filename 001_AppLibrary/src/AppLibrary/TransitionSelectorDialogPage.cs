@@ -1,7 +1,5 @@
 namespace BELRIDOR.AppLibrary
 {
-    using BELRIDOR.Graphics;
-    using BELRIDOR.GUI;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;

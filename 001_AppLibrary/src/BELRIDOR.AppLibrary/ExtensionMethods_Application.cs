@@ -585,7 +585,7 @@ namespace BELRIDOR.AppLibrary
             return GlobalVariables.LicenseKeyStatus == LicenseKeyStatus.Valid || GlobalVariables.LicenseKeyStatus == LicenseKeyStatus.InTrial;
         }
 
-        public static void OpenInMdiEditor(this Application self, IUrl url, bool select)
+        public static void OpenInMdiEditor(this Application self, IUrl url, bool select = true)
         {
             if (CustomApplication.Current.CustomMainWindow.RootEditor != null)
             {

@@ -8,7 +8,6 @@ using System.Collections;
 using System.Runtime.Serialization;
 using System.Xml;
 using System.Xml.Serialization;
-using BELRIDOR.Tokenizer;
 using Microsoft.Win32;
 using System.Security;
 using Ionic.Zip;

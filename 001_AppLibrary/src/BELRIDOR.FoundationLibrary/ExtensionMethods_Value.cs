@@ -27,6 +27,11 @@ namespace BELRIDOR.FoundationLibrary
             return Value.GetDoubleValue(self, defV);
         }
 
+        public static bool GetBoolValue(this object self)
+        {
+            return Value.GetBoolValue(self);
+        }
+
         public static bool GetBoolValue(this object self, bool defV)
         {
             return Value.GetBoolValue(self, defV);
@@ -45,6 +50,16 @@ namespace BELRIDOR.FoundationLibrary
         public static T SafeGetValue<T>(this object self)
         {
             return Value.SafeGetValue<T>(self);
+        }
+
+        public static bool EqualNoCaseStringValue(this object self, object val)
+        {
+            return Value.EqualNoCaseStringValue(self, val);
+        }
+
+        public static bool? Get3StateValue(this object self)
+        {
+            return Value.Get3StateValue(self);
         }
     }
 }

@@ -25,6 +25,14 @@ namespace BELRIDOR.FoundationLibrary
             }
         }
 
+        /// <summary>Serves embedded: urls (the program's own resources); the application sets it at its start.</summary>
+        public static IResourceManager ResourceManager { get; set; }
+
+        static bool IsResource(IUrl url)
+        {
+            return url.Scheme == Url.EmbeddedScheme && ResourceManager != null;
+        }
+
         /// <summary>Folders (and what is below them) that the Enumerate methods pass over.</summary>
         public IUrlList ExcludeFolders
         {
@@ -58,6 +66,8 @@ namespace BELRIDOR.FoundationLibrary
             }
             if (url.HasIsolatedScheme())
                 return url.GetIsolatedStream();
+            if (IsResource(url))
+                return ResourceManager.GetResourceStream(url);
             return new FileStream(url.ToFileSystemPath(), FileMode.Open, FileAccess.Read, FileShare.Read);
         }
 
@@ -119,6 +129,12 @@ namespace BELRIDOR.FoundationLibrary
                 WriteUrl(ms, url);
         }
 
+        public void WriteUrl(System.Xml.Linq.XDocument doc, IUrl url, System.Xml.Linq.SaveOptions options = System.Xml.Linq.SaveOptions.None)
+        {
+            using (var target = OpenFileForWriting(url))
+                doc.Save(target, options);
+        }
+
         #endregion
 
         #region Zip archives
@@ -140,6 +156,14 @@ namespace BELRIDOR.FoundationLibrary
         public ZipFile OpenZipFileReadOnly(IUrl url)
         {
             return AcquireZipFile(url);
+        }
+
+        /// <summary>Opens the zip archive at url for the caller alone (not shared); the caller closes it.</summary>
+        public ZipFile OpenZipFile(IUrl url, FileAccess access, FileShare share)
+        {
+            var zip = new ZipFile();
+            zip.Load(url, access, share);
+            return zip;
         }
 
         public void CloseZipFile(IUrl url)
@@ -191,6 +215,8 @@ namespace BELRIDOR.FoundationLibrary
             }
             if (url.HasIsolatedScheme())
                 return url.DoesIsolatedStreamExist();
+            if (IsResource(url))
+                return ResourceManager.DoesResourceStreamExist(url);
             return File.Exists(url.ToFileSystemPath());
         }
 
@@ -375,6 +401,28 @@ namespace BELRIDOR.FoundationLibrary
         {
             using (var strm = OpenFile(src))
                 WriteUrl(strm, target);
+        }
+
+        /// <summary>Copies src to target; deleteOld says what happens to an existing target, readOnly to a read-only one.</summary>
+        public void CopyFile(IUrl src, IUrl target, DeleteOldAction deleteOld, ReadOnlyAction readOnly)
+        {
+            if (DoesFileExist(target))
+            {
+                if (deleteOld == DeleteOldAction.Skip)
+                    return;
+                if (IsReadOnly(target))
+                {
+                    if (readOnly == ReadOnlyAction.Skip)
+                        return;
+                    if (readOnly == ReadOnlyAction.Throw)
+                        throw new IOException("The file {0} is read-only.".Fmt(target.ToFileSystemPath()));
+                    SetReadOnly(target, false);
+                }
+                if (deleteOld == DeleteOldAction.BackupAndDelete)
+                    BackupFile(target);
+                DeleteFile(target);
+            }
+            CopyFile(src, target);
         }
 
         /// <summary>Copies the file to a new ".bak" file beside it.</summary>

@@ -200,6 +200,14 @@ namespace BELRIDOR.FoundationLibrary
       }
 
       /// <summary>
+      /// Is the string neither null nor empty ("")
+      /// </summary>
+      public static bool IsNotNull(this string str)
+      {
+         return !string.IsNullOrEmpty(str);
+      }
+
+      /// <summary>
       /// A shorthand for the String.Format
       /// </summary>
       public static string Fmt(this string str, params object[] args)

@@ -99,6 +99,6 @@ namespace BELRIDOR.AppLibrary
 
         public override Boolean HasGlossary { get { return InfoFile.GlossaryFilePath != null; } }
 
-        public override void LoadGlossary(GlossaryHelpPane pane) { pane.WebBrowser.Navigate(InfoFile.GlossaryFilePath); } 
+        public override void LoadGlossary(GlossaryHelpPane pane) { pane.WebBrowser.Visibility = Visibility.Visible; pane.WebBrowser.Navigate(InfoFile.GlossaryFilePath); } 
 	}
 }

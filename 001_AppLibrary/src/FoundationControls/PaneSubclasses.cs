@@ -21,7 +21,6 @@ using System.Windows.Threading;
 using Ionic.Zip;
 using System.Windows.Interop;
 using System.Diagnostics.CodeAnalysis;
-using BELRIDOR.Collections;
 using BELRIDOR.FoundationLibrary;
 using System.Linq.Expressions;
 

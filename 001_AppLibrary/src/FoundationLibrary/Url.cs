@@ -52,7 +52,7 @@ namespace BELRIDOR.FoundationLibrary
 			return new CustomStringDictionary(this.QueryWithoutQuestionMark, StringParseMethod.UrlQuery);
 		 }
 
-		public string GetUnescapedArgument(string argname, string defv) {
+		public string GetUnescapedArgument(string argname, string defv = null) {
 				return
 					this.GetUnescapedDictionary().GetString(argname, defv);
 			}

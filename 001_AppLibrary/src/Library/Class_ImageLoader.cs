@@ -141,7 +141,7 @@ namespace BELRIDOR.AppLibrary
       }
       var shinfo = new SHFILEINFO();
       var file = url.ToFileSystemPath();
-      Win32.SHGetFileInfo(file, 0, ref shinfo, (uint) Marshal.SizeOf(shinfo), (uint) Win32.SHGFI.SHGFI_LARGEICON | (uint) Win32.SHGFI.SHGFI_ICON | (uint) Win32.SHGFI.SHGFI_USEFILEATTRIBUTES);
+      Win32.SHGetFileInfo(file, 0, ref shinfo, (uint) Marshal.SizeOf(shinfo), Win32.SHGFI_LARGEICON | Win32.SHGFI_ICON | Win32.SHGFI_USEFILEATTRIBUTES);
       System.Drawing.Icon icon = System.Drawing.Icon.FromHandle(shinfo.hIcon);
       System.Drawing.Bitmap bmp = icon.ToBitmap();
       bmp.Tag = new Url(url);
@@ -183,7 +183,7 @@ namespace BELRIDOR.AppLibrary
         return new ViewCloseFolderCommand().ImageSource;
       var shinfo = new SHFILEINFO();
       var file = url.ToFileSystemPath();
-      Win32.SHGetFileInfo(file, 0, ref shinfo, (uint) Marshal.SizeOf(shinfo), (uint)(Win32.SHGFI.SHGFI_ICON | Win32.SHGFI.SHGFI_SMALLICON | Win32.SHGFI.SHGFI_USEFILEATTRIBUTES));
+      Win32.SHGetFileInfo(file, 0, ref shinfo, (uint) Marshal.SizeOf(shinfo), (Win32.SHGFI_ICON | Win32.SHGFI_SMALLICON | Win32.SHGFI_USEFILEATTRIBUTES));
       System.Drawing.Icon icon = System.Drawing.Icon.FromHandle(shinfo.hIcon);
       System.Drawing.Bitmap bmp = icon.ToBitmap();
       bmp.Tag = new Url(url);

@@ -222,7 +222,7 @@ public class LicenseKeyFile : XmlFile
         using (var reg = new Registry(RegistryMode.Writable, Microsoft.Win32.Registry.CurrentUser, "Software/Microsoft/NorreVel/" + StorageName))
         {
             // First, determine how many days left in the trial
-            DateTime? startDate = reg.GetDateTime("StartDate");
+            DateTime? startDate = reg.GetDateTime("StartDate", (DateTime?)null);
             if (startDate == null)
             {
                 startDate = DateTime.Now;
@@ -231,7 +231,7 @@ public class LicenseKeyFile : XmlFile
             TimeSpan span = DateTime.Now - startDate.Value;
             TrialDaysLeft = TrialLength - (int)span.TotalDays;
             if (DateTime.Now < GlobalVariables.ReleaseDate) TrialDaysLeft = -1;
-            if (TrialDaysLeft < 0 || reg.GetBool("HasEnded"))
+            if (TrialDaysLeft < 0 || reg.GetBool("HasEnded", false))
             {
                 reg.Set("HasEnded", true);
                 TrialDaysLeft = -1;

@@ -178,7 +178,7 @@ namespace BELRIDOR.AppLibrary
         public IEnumerable<Pane> Subpanes {
             get { foreach (PinnedTabItem item in PinnedTabs) { if (item.PaneContainer.Pane != null) { yield return item.PaneContainer.Pane; } } }
         }
-        public PaneContainer AddPane(IPaneContainer pc, PaneDockStyle? specific) 
+        public PaneContainer AddPane(IPaneContainer pc, PaneDockStyle? specific = null) 
         {
             if (pc.ParentContainer != null) 
                 pc.ParentContainer.RemovePane(pc);

@@ -306,7 +306,7 @@ public class UserMessenger : ResponderController
 	{
 		var doc = BugReportFile.GetExceptionDocument(ex, action, badurl, "");
 		var tmpurl = FileSystem.Default.GenerateTemporary("xml");
-		FileSystem.Default.WriteUrl(doc, tmpurl);
+		FileSystem.Default.WriteUrl(doc.ToString(), tmpurl);
 		var text = BugReportFile.GetErrorReport(ex, action, badurl);
 		var client = new MailClient(this);
 		// Reply message is the error report
@@ -327,7 +327,7 @@ public class UserMessenger : ResponderController
 		{
 			var binding = new BasicHttpBinding();
 			binding.Name = "BasicServices";
-			string url = "http://reports.example/basicservice/Asmx.BasicService.asmx";
+			string url = WebServiceAddresses.ExceptionServer;
 			var endpoint = new EndpointAddress(url);
 			var basic = new BasicWebServiceSoapClient(binding, endpoint);
 			basic.SubmitErrorReport(type.ToString(), GlobalVariables.RegistryRoot, System.Windows.Application.Current.GetBuild(), xml);

@@ -13,8 +13,8 @@ namespace BELRIDOR.AppLibrary
 		{
 			string val = GetExtendedProperty(self, name);
 			if (val != null) return val;
-			if (self is FrameworkContentElement) val = GetExtendedProperty((self as FrameworkContentElement).Style, name);
-			else if (self is FrameworkElement) val = GetExtendedProperty((self as FrameworkElement).Style, name);
+			if (self is FrameworkContentElement) val = (self as FrameworkContentElement).Style.GetExtendedProperty(name);
+			else if (self is FrameworkElement) val = (self as FrameworkElement).Style.GetExtendedProperty(name);
 			else throw new NotImplementedException();
 			return val;
 		}

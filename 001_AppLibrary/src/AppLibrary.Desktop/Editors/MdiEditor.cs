@@ -448,7 +448,7 @@ namespace BELRIDOR.AppLibrary {
 			int closeCount = 0;
 			foreach (Editor subeditor in ContainedEditors.ToArray()) {
 				if (subeditor.CurrentUrl != null && subeditor.CurrentUrl.Equals(url)) {
-                    subeditor.ModifiedStatus = ModifiedStatus.None; // So that it will not ask to save changes. We are deleting the file.
+                    subeditor.ModifiedStatus = (int)EditorModifiedStatus.Clean; // So that it will not ask to save changes. We are deleting the file.
                     subeditor.Close();
 					++closeCount;
 				}

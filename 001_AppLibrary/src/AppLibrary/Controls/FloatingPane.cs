@@ -7,7 +7,6 @@ using System.Collections;
 using System.Collections.Generic;
 using BELRIDOR.FoundationLibrary;
 using BELRIDOR.AppLibrary;
-using BELRIDOR.Win32;
 
 namespace BELRIDOR.AppLibrary
 {

@@ -1,4 +1,3 @@
-using BELRIDOR.FoundationLibrary.Resource;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Media;

@@ -1594,6 +1594,15 @@ if (path != null)
             return false;
         }
 
+        /// <summary>
+        /// As for a FrameworkElement; false for other elements (the caller then applies the value around them)
+        /// </summary>
+        public static bool ApplyPropertyValue(this UIElement self, DependencyProperty d, object val)
+        {
+            var fe = self as FrameworkElement;
+            return fe != null && fe.ApplyPropertyValue(d, val);
+        }
+
         // Sets a resource reference for the element style
         public static void SetStyleReference(this FrameworkElement self, object name)
         {

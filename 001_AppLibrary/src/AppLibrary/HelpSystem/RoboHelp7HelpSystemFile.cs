@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.Win32;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.Data.Common;

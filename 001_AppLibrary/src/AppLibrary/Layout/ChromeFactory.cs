@@ -25,7 +25,7 @@ namespace BELRIDOR.AppLibrary {
 
 		public void Update (FoundationLibrary.PropertyBag bag)
 		{
-			var cf = new ChromeFactory (Target.Clone ());
+			var cf = new ChromeFactory (Target.Clone<UIElement> ());
 			cf.ApplySyncPathGroup (bag, typeof(ChromeProperties));
 			Content = cf.Generate ();
 		}
@@ -122,7 +122,7 @@ namespace BELRIDOR.AppLibrary {
 				}
 				var tb = new TextBlock ();
 				foreach (var inline in psrc.Inlines) {
-					tb.Inlines.Add (inline.Clone ());
+					tb.Inlines.Add (inline.Clone<Inline> ());
 				}
 				ch.Child = tb;
 			} else if (px != null) {

@@ -1673,7 +1673,7 @@ public class Pane : DockPanel, IResponderController, IsFocusAware,
 			}
 			OnPaneClosed();
 			if (!IsCachedPane) {
-				this.UnregisterAllCommands();
+				this.UnregisterCommands();
 				this.ContextMenu = null;
 				Children.Clear();
 				IsClosed = true;
@@ -2994,7 +2994,7 @@ public class Pane : DockPanel, IResponderController, IsFocusAware,
 	public Panel ContentPaneTarget {
 		get {
 			if (PaneDock != null) {
-				return PaneDock.Root;
+				return PaneDock.Root as Panel;
 			}
 			return _mBody;
 		}
@@ -3540,11 +3540,11 @@ public class Pane : DockPanel, IResponderController, IsFocusAware,
 			return;
 		}
 		if (ContentControl is Pane) {
-			((ContentControl as IsFocusAware).SelectPrimary());
+			(ContentControl as IsFocusAware).SelectPrimary();
 			return;
 		}
 		if (ContentControl is PageSelector) {
-			((ContentControl as PageSelector).SelectPrimary());
+			(ContentControl as PageSelector).SelectPrimary();
 			return;
 		}
 		if (CollapsibleControl != null) {
@@ -3588,7 +3588,7 @@ public class Pane : DockPanel, IResponderController, IsFocusAware,
 					c.ExecuteOn(hl);
 					e.Handled = true;
 				} else {
-					var u1 = new Url(hl.NavigateUri);
+					IUrl u1 = new Url(hl.NavigateUri);
 					if (u1.Scheme == Uri.UriSchemeMailto) {
 						UM.TrySendFile (null, u1);
 						e.Handled = true;

@@ -129,7 +129,7 @@ namespace BELRIDOR.AppLibrary
 			}
 		public DataGridViewColumn AddColumn(string name, string ui)
 			{
-			return AddColumn(name, ui, null);
+			return AddColumn(name, ui, (int?)null);
 			}
 		public DataGridViewColumn AddColumn(string name, string ui, string binding)
 			{

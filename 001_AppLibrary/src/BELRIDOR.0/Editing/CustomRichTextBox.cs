@@ -13,7 +13,6 @@ using System.Windows.Media;
 using System.Windows.Xps.Packaging;
 using System.Windows.Threading;
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.AppLibrary.Serialization;
 using System.Windows.Xps.Serialization;
 
 
@@ -251,7 +250,7 @@ namespace BELRIDOR.AppLibrary
                 return;
 
             OperateOn lastAppOperateOn = CustomApplication.OperateOn;
-            Element lastAppElement = CustomApplication.OperateOnElement;
+            DependencyObject lastAppElement = CustomApplication.OperateOnElement;
 
             ComputeOperateOn();
         }
@@ -1237,7 +1236,7 @@ namespace BELRIDOR.AppLibrary
             var rowGroup = target.Parent as TableRowGroup;
             var table = rowGroup.Parent as Table;
 
-            TableRow newRow = target.Clone();
+            TableRow newRow = target.Clone<TableRow>();
             int rowIndex = rowGroup.Rows.IndexOf(target);
             int where = rowIndex + dx;
             foreach (TableCell cell in newRow.Cells) {
@@ -1414,7 +1413,7 @@ namespace BELRIDOR.AppLibrary
                     System.Windows.Documents.TableCell newCell;
                     if (where < row.Cells.Count) {
                         TableCell fromCell = row.Cells[where];
-                        newCell = fromCell.Clone();
+                        newCell = fromCell.Clone<TableCell>();
                         newCell.ColumnSpan = 1;
                         newCell.RowSpan = 1;
                     }

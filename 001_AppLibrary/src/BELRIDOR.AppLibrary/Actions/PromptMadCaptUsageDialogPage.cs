@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Threading;
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.Xaml;
 
 namespace BELRIDOR.AppLibrary
 {

@@ -540,7 +540,7 @@ namespace BELRIDOR.AppLibrary
                                 if ( v is Block )
                                 {
                                     FlowDocument d = new FlowDocument( );
-                                    d.Blocks.Add( ( v as Block ).Clone( ) );
+                                    d.Blocks.Add( ( v as Block ).Clone<Block>( ) );
 
                                     this.Compile( d );
 
@@ -561,7 +561,7 @@ namespace BELRIDOR.AppLibrary
 
                                 if ( v is FlowDocument )
                                 {
-                                    FlowDocument d = ( v as FlowDocument ).Clone( );
+                                    FlowDocument d = ( v as FlowDocument ).Clone<FlowDocument>( );
 
                                     this.Compile( d );
 

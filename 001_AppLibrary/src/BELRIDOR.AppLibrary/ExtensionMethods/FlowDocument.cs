@@ -421,7 +421,7 @@ namespace BELRIDOR.AppLibrary
 
                     foreach (var inline in para.Inlines)
                     {
-                        text.Inlines.Add(inline.Clone());
+                        text.Inlines.Add(inline.Clone<Inline>());
                     }
 
                     foreach (var p in text.GetType().EnumerateLocalDependencyProperties())

@@ -6,7 +6,6 @@ using System.Windows.Documents;
 using System.Windows.Markup;
 using System.Xml.Linq;
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.Xaml;
 
 
 namespace BELRIDOR.AppLibrary

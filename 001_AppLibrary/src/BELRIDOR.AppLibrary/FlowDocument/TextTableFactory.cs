@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Controls;
-using BELRIDOR.Xaml;
 using BELRIDOR.FoundationLibrary;
 
 

@@ -129,6 +129,12 @@ namespace BELRIDOR.AppLibrary
                 return this._mTocFile;
             }
         }
+        protected override void Cache()
+        {
+            base.Cache();
+            this.ContentFolder = this.BaseFolder;
+            this.RootFolder = this.BaseFolder;
+        }
         public IUrl LookupDefaultTopic()
         {
             return this.Root.GetRootUrl("DefaultUrl", this.RootFolder, this.SourceUrl);

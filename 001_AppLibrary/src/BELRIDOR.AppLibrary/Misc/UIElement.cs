@@ -149,6 +149,12 @@ namespace BELRIDOR.AppLibrary
             el.CommandBindings.Add(cb);
         }
 
+        public static void RegisterCommands(this UIElement el)
+        {
+            CommandManager.AddExecutedHandler(el, Command.OnExecute);
+            CommandManager.AddCanExecuteHandler(el, Command.OnCanExecute);
+        }
+
         public static void UnregisterCommands(this UIElement el)
         {
             foreach (CommandBinding cb in el.CommandBindings)

@@ -92,6 +92,7 @@ namespace BELRIDOR.AppLibrary
 		}
 
 		public override void LoadGlossary(GlossaryHelpPane pane) {
+			pane.WebBrowser.Visibility = Visibility.Visible;
 			pane.WebBrowser.Navigate(InfoFile.GlossaryFileLink);
 		}
 

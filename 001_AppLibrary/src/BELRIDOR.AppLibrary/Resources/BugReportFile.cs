@@ -7,7 +7,6 @@ using System.Xml.Linq;
 using System.Diagnostics;
 using System.Windows;
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.Xaml;
 
 namespace BELRIDOR.AppLibrary
 {
@@ -132,7 +131,7 @@ namespace BELRIDOR.AppLibrary
             }
             set
             {
-                Root.SetAttribute("ApplicationArea", value);
+                Root.SetEnum("ApplicationArea", value);
             }
         }
 
@@ -226,7 +225,7 @@ namespace BELRIDOR.AppLibrary
                 var dest = folder.AddFile(source.Name);
                 dest = FileSystem.Default.GenerateUniqueUrl(dest);
 
-                FileSystem.Default.WriteUrl(Convert.FromBase64String(item.Value), dest);
+                FileSystem.Default.WriteUrl(new System.IO.MemoryStream(Convert.FromBase64String(item.Value)), dest);
 
                 result.Add(dest);
             }

@@ -1055,7 +1055,7 @@ namespace BELRIDOR.AppLibrary
                     if (d == Block.BorderBrushProperty || d == Block.BorderThicknessProperty || d == Inline.BackgroundProperty || d == Block.PaddingProperty || d == Border.CornerRadiusProperty)
                     {
                         Border newBorder = new Border();
-                        newBorder.Child = container.Child.Clone();
+                        newBorder.Child = container.Child.Clone<UIElement>();
                         container.Child = newBorder;
                         newBorder.ApplyPropertyValue(d, value);
                     }
@@ -1066,7 +1066,7 @@ namespace BELRIDOR.AppLibrary
                     {
                         if (Value.GetStringValue(value, "").IsNull())
                         {
-                            container.Child = rootBorder.Child.Clone();
+                            container.Child = rootBorder.Child.Clone<UIElement>();
                         }
                         else
                         {

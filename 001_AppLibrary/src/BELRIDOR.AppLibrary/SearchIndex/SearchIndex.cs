@@ -796,6 +796,27 @@ namespace BELRIDOR.AppLibrary
 				}
 			}
 
+		// Pattern search: the words whose stem and whole form match one of the patterns.
+
+		public IEnumerable<SearchMatch> LookupPattern(PatternList pattern) {
+			var stemIds = DC.Stems.AsEnumerable().Where(s => pattern.Matches(s.StemText)).Select(s => s.ID).ToList();
+			foreach (var stemId in stemIds) {
+				var foundwords = DC.Words.Where(w => w.StemID == stemId).AsEnumerable().Where(w => pattern.Matches(w.WordText)).ToList();
+				foreach (var word in foundwords) {
+					var SearchEntries =
+						DC.SearchEntries.Where(
+							e => e.PhraseID == word.ID);
+					foreach (var SearchEntry in SearchEntries) {
+						var ThisMatch = new SearchMatch(this, SearchEntry.FileID);
+						ThisMatch.Ranking = SearchEntry.Ranking;
+						ThisMatch.WordIndex = SearchEntry.WordIndex;
+						ThisMatch.Phrase = word.WordText;
+						yield return ThisMatch;
+						}
+					}
+				}
+			}
+
 	// ¥ LookupTopic
 	// Returns the url of the topic that has a specific Id
 

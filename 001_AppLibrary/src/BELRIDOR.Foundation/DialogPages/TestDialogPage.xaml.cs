@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.Utilities;
 
 namespace BELRIDOR.AppLibrary
 {

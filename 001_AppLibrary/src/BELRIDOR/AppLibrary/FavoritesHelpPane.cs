@@ -54,7 +54,7 @@ namespace BELRIDOR.AppLibrary
             get { 
                 if (SearchesDataGridView.SelectedItem == null)
                     return null;
-                return (SearchesDataGridView.SelectedItem as UIValue).Text;
+                return SearchesDataGridView.SelectedItem.ToString();
             } 
         }
 
@@ -119,7 +119,7 @@ namespace BELRIDOR.AppLibrary
             TopicsDataGridView.AddColumn("Title", "Topic");
             this.AddHandler(MouseUpEvent, new RoutedEventHandler(OnSelectedItemChanged), false);
 
-            SearchesDataGridView.AddColumn("Text", "Search Phrase");
+            SearchesDataGridView.AddColumn("Value", "Search Phrase");
             this.AddHandler(MouseUpEvent, new RoutedEventHandler(OnSelectedItemChanged), false);
 
             CustomContextMenu contextMenu = new CustomContextMenu();

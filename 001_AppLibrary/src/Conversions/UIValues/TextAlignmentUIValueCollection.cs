@@ -4,7 +4,6 @@ namespace BELRIDOR.AppLibrary {
 	using System.Windows.Controls.Primitives;
 	using System.Windows.Media.Media3D;
 	using System.Windows.Media.Effects;
-	using BELRIDOR.UILibrary;
 	using System.Windows.Documents.DocumentStructures;
 
 	public class TextAlignmentUIValueCollection : UIValueCollection {

@@ -10,7 +10,6 @@ namespace BELRIDOR.AppLibrary {
 	using System.Resources;
 
 	using BELRIDOR.FoundationLibrary;
-	using BELRIDOR.UILibrary;
 	using BELRIDOR.AppLibrary;
 
 	/// <summary>

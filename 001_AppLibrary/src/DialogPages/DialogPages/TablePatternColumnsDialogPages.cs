@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
-using BELRIDOR.Utils;
-using BELRIDOR.SearchLibrary;
 using BELRIDOR;
 
 namespace BELRIDOR.AppLibrary

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization.Json;
 using System.Windows;
 using System.Windows.Input;
-using Collections;
 
 namespace BELRIDOR.AppLibrary
 {

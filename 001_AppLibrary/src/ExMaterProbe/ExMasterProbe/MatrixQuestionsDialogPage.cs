@@ -1,7 +1,6 @@
 using System.Runtime.Serialization.Json;
 using System.Windows;
 using System.Windows.Input;
-using Collections;
 
 namespace BELRIDOR.AppLibrary
 {

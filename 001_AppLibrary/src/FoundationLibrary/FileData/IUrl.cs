@@ -147,7 +147,7 @@ namespace BELRIDOR.FoundationLibrary
     /// <summary>
     /// Get unescaped arguments
     /// </summary>
-    string GetUnescapedArgument(string name, string def);
+    string GetUnescapedArgument(string name, string def = null);
     int GetUnescapedArgumentInt(string name, int def);
     bool GetUnescapedArgumentBool(string name, bool def);
     double GetUnescapedArgumentDouble(string name, double def);

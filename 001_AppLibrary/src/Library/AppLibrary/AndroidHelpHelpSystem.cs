@@ -1,6 +1,5 @@
 namespace BELRIDOR.AppLibrary {
     using BELRIDOR.FoundationLibrary;
-    using BELRIDOR.PresentationLibrary.Runtime;
     using System.Windows;
     ///////////////////////////////////////////////////////////////////////////////////////////
 

@@ -13,5 +13,12 @@ namespace	BELRIDOR.AppLibrary {
 				}
 			}
 		}
+
+		/// <summary>
+		/// Adds a separator to the menu, tool bar or other items control.
+		/// </summary>
+		public	static	Separator	AddSeparator(this ItemsControl self) {
+			return	Command.AddSeparator(self);
+		}
 	}
 }

@@ -8,7 +8,7 @@ using System.Windows.Documents;
 using System.Windows.Data;
 
 namespace BELRIDOR.AppLibrary {
-	public	class	RectShape	:	Shape {
+	public	class	RectShape	:	ShapeControl {
 		/// <summary>
 		/// 余白と配置のデフォルト値を指定し、テンプレートを作る。
 		/// </summary>
@@ -41,7 +41,7 @@ namespace BELRIDOR.AppLibrary {
 							TextBlock tbl = new TextBlock();
 							tbl.TextWrapping = TextWrapping.Wrap;
 							foreach (Inline il in pm.Inlines) {
-								tbl.Inlines.Add(il.Clone());
+								tbl.Inlines.Add(il.Clone<Inline>());
 							}
 							Content = tbl;	return;
 		                    	}
@@ -52,12 +52,12 @@ namespace BELRIDOR.AppLibrary {
 							sp.Children.Add(tbl);tbl.TextWrapping = TextWrapping.Wrap;
 							tbl.TextAlignment = pm.TextAlignment;
 							foreach (Inline il in pm.Inlines) {
-								tbl.Inlines.Add(il.Clone());
+								tbl.Inlines.Add(il.Clone<Inline>());
 							}
 						}
 						Content = sp;	return;
 					}
-					Content = fd.Clone();	return;
+					Content = fd.Clone<FlowDocument>();	return;
 				}
 				Content = value;
 			}

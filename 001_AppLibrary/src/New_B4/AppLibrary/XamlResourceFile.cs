@@ -171,6 +171,30 @@ namespace BELRIDOR.AppLibrary
 		}
 
 		/// <summary>
+		/// リソースエディタの項目を追加する。テーブルパターンはパターン集に、それ以外は資源辞書に入れる。
+		/// </summary>
+		public	void	Add(ResourceEditorItem item) {
+			if (item.TablePattern != null) {
+				TablePatternCollection.Patterns.Add(item.TablePattern);
+			}
+			else {
+				ResourceDictionary.Add(item.ResourceName, item.Resource);
+			}
+		}
+
+		/// <summary>
+		/// リソースエディタの項目を取り除く。
+		/// </summary>
+		public	void	Remove(ResourceEditorItem item) {
+			if (item.TablePattern != null) {
+				TablePatternCollection.Remove(item.TablePattern);
+			}
+			else {
+				ResourceDictionary.Remove(item.ResourceName);
+			}
+		}
+
+		/// <summary>
 		/// 見出し・本文のスタイルとテーブルパターンのプレビューを生成する。
 		/// </summary>
 		public object GeneratePreview() {

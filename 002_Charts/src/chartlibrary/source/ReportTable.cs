@@ -328,7 +328,9 @@ namespace BELRIDOR.ChartLibrary
 
     public IUrl Dump()
     {
-      return null;
+      var file = FileSystem.Default.GenerateTemporary(TableName.IsNull() ? "Table" : TableName.ToFileName(), "csv");
+      FileSystem.Default.WriteUrl(ToCSV(), file);
+      return file;
     }
 
     public void DumpXml()

@@ -2,11 +2,8 @@ using System;
 using BELRIDOR.AppLibrary;
 using BELRIDOR.ChartLibrary;
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.FoundationLibrary.FileExtensions;
-using BELRIDOR.OpenOfficeLibrary.Agent;
 using System.Windows.Threading;
 using BELRIDOR.WebAnalyticsLibrary;
-using BELRIDOR.OpenOfficeLibrary.Composers;
 
 namespace BELRIDOR.WebAnalyticsLibrary
 {

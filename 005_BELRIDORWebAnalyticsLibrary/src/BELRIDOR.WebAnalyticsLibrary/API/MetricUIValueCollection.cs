@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Xml.Linq;
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.FoundationLibrary.FileExtensions;
 using System.Text;
 using BELRIDOR.AppLibrary;
 

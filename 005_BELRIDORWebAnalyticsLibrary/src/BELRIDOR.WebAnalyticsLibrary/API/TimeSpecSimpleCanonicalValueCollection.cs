@@ -123,7 +123,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
     public enum SortOrder { Descending, Ascending }
     public enum Op { Equals, NotEquals, GreaterThan, LesserThan, GreaterThanOrEqual, LesserThanOrEqual, DoesMatchRegex, DoesNotMatchRegex, DoesContainSubstring, DoesNotContainSubstring }
     public enum LogOp { And, Or }
-    public enum FilterType { NA, Include, Exclude }
+    public enum FilterType { NA, Include, Exclude, Neutral = NA }
 
     public enum GenerationType { User, OnDemand, DataArchive }
     public enum ReportType { Xps, Xaml, Pdf, Word, PowerPoint, Spreadsheet }

@@ -12,7 +12,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 	{
 		public String Path { get; set; }
 
-		public enum Type {Page, Category, Filter, ROP}
+		public enum Type {Page, Category, Filter, ROP, ExactPath = Page}
 		public Type PathType { get; set; }
 
 		public String Title { get; set; }

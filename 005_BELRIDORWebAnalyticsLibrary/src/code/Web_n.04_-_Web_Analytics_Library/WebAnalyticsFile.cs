@@ -10,7 +10,6 @@ using BELRIDOR.ChartLibrary;
 using System.Printing;
 using System.Windows.Documents;
 using System.Windows.Markup;
-using Microsoft.RightsManagement;
 using ChartType = BELRIDOR.ChartLibrary.CustomChart.ChartType;
 
 namespace BELRIDOR.WebAnalyticsLibrary

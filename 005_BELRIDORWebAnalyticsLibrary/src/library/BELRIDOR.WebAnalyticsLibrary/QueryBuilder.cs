@@ -4,8 +4,6 @@ using System.Windows;
 using System.Xml.Linq;
 using System.Linq;
 
-using BELRIDOR.GoogleAnalytics;
-
 using BELRIDOR.FoundationLibrary;
 using BELRIDOR.AppLibrary;
 

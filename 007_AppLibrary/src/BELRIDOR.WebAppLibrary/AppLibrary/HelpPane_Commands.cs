@@ -17,6 +17,7 @@ namespace BELRIDOR.AppLibrary
             }
         }
 
+#if SILVERLIGHT // built from the BELRIDOR.AppLibrary copy of this class
     public class HelpPaneOpenIndexResultsPaneCommand : HelpPaneOpenPaneCommand
         {
         public HelpPaneOpenIndexResultsPaneCommand()
@@ -28,5 +29,6 @@ namespace BELRIDOR.AppLibrary
             } 
 
         }  // class
+#endif
 
     }  // namespace

@@ -15,6 +15,7 @@ namespace BELRIDOR.AppLibrary
 
 	#region MiscStop
 
+#if SILVERLIGHT // built from the BELRIDOR.AppLibrary copy of this class
 	public class MiscStopCommand : Command
 	{
 		public MiscStopCommand()
@@ -22,11 +23,13 @@ namespace BELRIDOR.AppLibrary
 			Text = "Stop";
 		}
 	}
+#endif
 
 	#endregion
 
 	#region HelpOpenGlossaryPane
 
+#if SILVERLIGHT // built from the BELRIDOR.AppLibrary copy of this class
 	public class HelpPaneOpenGlossaryPaneCommand : HelpPaneOpenPaneCommand
 	{
 		public HelpPaneOpenGlossaryPaneCommand()
@@ -36,11 +39,13 @@ namespace BELRIDOR.AppLibrary
 			Argument = PaneNames.HelpGlossaryPaneName;
 		}
 	}
+#endif
 
 	#endregion
 
 	#region EditUndoSequence
 
+#if SILVERLIGHT // built from the BELRIDOR.AppLibrary copy of this class
 	public class EditUndoSequenceCommand : Command
 	{
 		public EditUndoSequenceCommand()
@@ -48,11 +53,13 @@ namespace BELRIDOR.AppLibrary
 			Text = "Undo";
 		}
 	}
+#endif
 
 	#endregion
 
 	#region EditRename
 
+#if SILVERLIGHT // built from the BELRIDOR.AppLibrary copy of this class
 	public class EditRenameCommand : Command
 	{
 		public EditRenameCommand()
@@ -61,6 +68,7 @@ namespace BELRIDOR.AppLibrary
 			InputGestureText = "F2";
 		}
 	}
+#endif
 
 	#endregion
 

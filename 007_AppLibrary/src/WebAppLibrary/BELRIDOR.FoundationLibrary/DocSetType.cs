@@ -32,6 +32,20 @@ namespace BELRIDOR.FoundationLibrary
                     return "content";
             }
         }
+
+        public static bool IsMobile(this DocSetType self)
+        {
+            switch (self)
+            {
+                case DocSetType.Survey4Mobile:
+                case DocSetType.Help4Mobile:
+                case DocSetType.DocSet4Mobile:
+                case DocSetType.DocSet4MobileEmulator:
+                    return true;
+                default:
+                    return false;
+            }
+        }
     }
     #endregion //Extension Methods
     //-----------------------------------------------------------------------------------------

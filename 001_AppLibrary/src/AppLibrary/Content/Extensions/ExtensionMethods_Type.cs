@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Windows;
-using BELRIDOR.Collections;
 using BELRIDOR.FoundationLibrary;
 
 namespace BELRIDOR.AppLibrary

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using BELRIDOR.Collections;
 using Ionic.Zip;
 using BELRIDOR.FoundationLibrary;
 using System.Runtime.CompilerServices;
@@ -261,6 +260,16 @@ namespace BELRIDOR.FoundationLibrary
             if (self == null) return true;
             if (self.IsEmpty) return true;
             return false;
+        }
+
+        public static string LookupFileType(this IUrl self)
+        {
+            return FileExtensions.LookupFileType(self);
+        }
+
+        public static string ComputeHashString(this IUrl self)
+        {
+            return HashHelpers.ComputeHashString(self);
         }
     }
 }

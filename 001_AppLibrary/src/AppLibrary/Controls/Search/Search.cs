@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using BELRIDOR.Collections;
 using BELRIDOR.FoundationLibrary;
 using System.CodeDom.Compiler;
 using System.Windows.Markup;

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;
 using System.CodeDom.Compiler;
-using BELRIDOR.Collections;
 
 namespace BELRIDOR.AppLibrary
 {

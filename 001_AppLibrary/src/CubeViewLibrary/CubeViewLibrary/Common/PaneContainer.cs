@@ -852,7 +852,7 @@ namespace BELRIDOR.AppLibrary
       }
 
 
-    public PaneContainer AddPane(IPaneContainer pc, PaneDockStyle? specific)
+    public PaneContainer AddPane(IPaneContainer pc, PaneDockStyle? specific = null)
       {
       var p = pc.Pane;
       pc.PaneDock = this.PaneDock;

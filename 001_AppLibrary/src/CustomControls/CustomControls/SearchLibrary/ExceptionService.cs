@@ -1,7 +1,7 @@
 using System;
 using System.ServiceModel;
 
-using BELRIDOR.FoundationLibrary;using BELRIDOR.Utils;
+using BELRIDOR.FoundationLibrary;
 namespace BELRIDOR.AppLibrary
 {
     public class ExceptionServiceClient : Controller

@@ -1,14 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using BELRIDOR.TheTestFactory;
 
 using Microsoft.Win32;
 
 
-using BELRIDOR.CustomEditor;
-using BELRIDOR.ApplicationLibrary;
-using BELRIDOR.LocalCache;
 
 namespace BELRIDOR.AppLibrary
 {

@@ -1066,7 +1066,7 @@ namespace BELRIDOR.AppLibrary
             rel = IconLabelRelationship.Label;
             }
          switch (ControlType) {
-            case CommandControlType.Toolbar:
+            case CommandControlType.Button:
                if (toolBar != null) {
                   ButtonBase b = null;
                   if (isMenuInvoker) {

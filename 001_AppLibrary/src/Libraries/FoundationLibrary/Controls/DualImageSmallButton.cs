@@ -4,7 +4,6 @@ using System.Windows.Media;
 using System.Windows.Controls.Primitives;
 using System.Windows.Resources;
 
-using DALVALIO.Base;
 
 namespace BELRIDOR.AppLibrary
 {

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using TorbeTra.WidgetLibrary;
 using BELRIDOR.FoundationLibrary;
 
 namespace BELRIDOR.AppLibrary

@@ -6,7 +6,6 @@ namespace BELRIDOR.AppLibrary
 	using System.Windows.Automation;
 	using System.Windows.Automation.Peers;
     using System.Windows.Controls;
-    using FoundationLibrary;
     using Ionic.Zip;
 
     public static class ExtensionMethods_TreeView {

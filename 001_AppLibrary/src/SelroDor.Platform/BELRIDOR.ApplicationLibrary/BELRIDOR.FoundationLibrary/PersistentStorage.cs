@@ -193,7 +193,7 @@ namespace BELRIDOR.FoundationLibrary
 			return CryptoHelper.DecryptFromBase64(s);
 		}
 
-		public string GetString(string pstr, string defvalue)
+		public string GetString(string pstr, string defvalue = null)
 		{
 			SyncPath basepath = new SyncPath(BasePath);
 			basepath.Add(new SyncPath(pstr));

@@ -10,7 +10,6 @@ using System.Windows.Media.TextFormatting;
 using System.Windows.Shapes;
 using System.Windows.Documents;
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.Tokenizer;
 using System.Windows.Threading;
 
 namespace BELRIDOR.AppLibrary

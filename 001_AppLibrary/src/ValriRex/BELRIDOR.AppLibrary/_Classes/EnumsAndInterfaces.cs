@@ -15,6 +15,7 @@ namespace BELRIDOR.AppLibrary
   public enum UIType
   {
     Standard,
+    Normal = Standard,
     IndexKeyword,
     Concept,
     Matrix
@@ -78,7 +79,8 @@ namespace BELRIDOR.AppLibrary
     TableRowGroup,
     TableColumn,
     Table,
-    Nothing
+    Nothing,
+    Unknown
   }
 
   public enum TransitionList

@@ -76,7 +76,7 @@ namespace BELRIDOR.FoundationLibrary
 
   public enum EnvironmentType { Production, Staging, Development };
 
-  public enum ApplicationType { Windows, Console, OfficeAddIn, Silverlight, Phone, Azure, Web, Normal }
+  public enum ApplicationType { Windows, Console, OfficeAddIn, Silverlight, Phone, Azure, Web, Normal, None }
 
   public enum DeleteOldAction { Delete, Skip, BackupAndDelete };
 

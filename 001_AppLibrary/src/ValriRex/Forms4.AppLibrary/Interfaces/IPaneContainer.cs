@@ -33,7 +33,7 @@ namespace BELRIDOR.AppLibrary
 
     Rect? GetLastVisibleSize();
 
-    PaneContainer AddPane(IPaneContainer pane, PaneDockStyle? specific);
+    PaneContainer AddPane(IPaneContainer pane, PaneDockStyle? specific = null);
     void RemovePane(IPaneContainer pane);
     void ReplacePane(IPaneContainer oldpane, IPaneContainer newpane);
 

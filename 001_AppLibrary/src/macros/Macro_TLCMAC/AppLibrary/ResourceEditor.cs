@@ -1,6 +1,5 @@
 using System.Linq;
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.TableLibrary;
 
 namespace BELRIDOR.AppLibrary
 {
@@ -58,8 +57,8 @@ namespace BELRIDOR.AppLibrary
 
 		private void Table_MouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
 		{
-			if (BELRIDOR.FoundationLibrary.CustomApplication.OperateOn == OperateOn.Document)
-				BELRIDOR.FoundationLibrary.CustomApplication.OperateOn = OperateOn.Text;
+			if (BELRIDOR.AppLibrary.CustomApplication.OperateOn == OperateOn.Document)
+				BELRIDOR.AppLibrary.CustomApplication.OperateOn = OperateOn.Text;
 		}
 
 		protected override void InitializeToolBar(CustomToolBar menu)
@@ -212,7 +211,7 @@ namespace BELRIDOR.AppLibrary
 		{
 			if (SelectedItem.TablePattern != null)
 			{
-				BELRIDOR.TableLibrary.TablePatternCollection collection = new BELRIDOR.TableLibrary.TablePatternCollection();
+				BELRIDOR.AppLibrary.TablePatternCollection collection = new BELRIDOR.AppLibrary.TablePatternCollection();
 
 				foreach (ResourceEditorItem item in items)
 					collection.Patterns.Add(item.TablePattern.Clone());
@@ -356,11 +355,11 @@ namespace BELRIDOR.AppLibrary
 
 		private System.Collections.Generic.IEnumerable<ResourceEditorItem> ParseItems(string data)
 		{
-			if (data.Contains(typeof(BELRIDOR.TableLibrary.TablePatternCollection).Name))
+			if (data.Contains(typeof(BELRIDOR.AppLibrary.TablePatternCollection).Name))
 			{
 				System.Xml.Linq.XDocument doc = System.Xml.Linq.XDocument.Parse(data);
 
-				foreach (TablePattern item in new BELRIDOR.TableLibrary.TablePatternCollection(doc.Root).Patterns)
+				foreach (TablePattern item in new BELRIDOR.AppLibrary.TablePatternCollection(doc.Root).Patterns)
 				{
 					ResourceEditorItem r = new ResourceEditorItem(this, item.Name, item);
 
@@ -811,12 +810,12 @@ namespace BELRIDOR.AppLibrary
 			}
 		}
 
-		public override void LoadDocumentPropertyPages(BELRIDOR.FoundationLibrary.PropertiesPane pane)
+		public override void LoadDocumentPropertyPages(PropertiesPane pane)
 		{
 			InitialLoadDocumentPropertyPages(pane);
 		}
 
-		public override void LoadSelectionPropertyPages(BELRIDOR.FoundationLibrary.PropertiesPane pane)
+		public override void LoadSelectionPropertyPages(PropertiesPane pane)
 		{
 			ResourceEditorItem item = SelectedItems.FirstOrDefault();
 
@@ -920,11 +919,11 @@ namespace BELRIDOR.AppLibrary
 			}
 		}
 
-		protected virtual void AddPropertyPagesForTablePattern(BELRIDOR.FoundationLibrary.PropertiesPane pane)
+		protected virtual void AddPropertyPagesForTablePattern(PropertiesPane pane)
 		{
 		}
 
-		protected virtual void AddPropertyPagesForStyle(BELRIDOR.FoundationLibrary.PropertiesPane pane)
+		protected virtual void AddPropertyPagesForStyle(PropertiesPane pane)
 		{
 		}
 

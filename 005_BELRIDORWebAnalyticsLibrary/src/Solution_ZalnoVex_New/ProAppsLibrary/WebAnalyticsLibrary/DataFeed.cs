@@ -478,7 +478,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
             foreach (QueryPath qp in file.PagesAndCategories)
             {
                 var qb2 = new QueryBuilder(qb.ToString());
-                qb2.SetPageFilters(CategoryFilter.Safe, FilterType.Include, qp);
+                qb2.SetPageFilters(CategoryFilter.Safe, FilterType.Include, new[] { qp });
 
                 var dt = DownloadDataTable(qb2, "Selection - {0}".Fmt(qp.Path), null);
 
@@ -1199,7 +1199,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 
             DateTime firstTime = DateTime.Now;
             // http://code.google.com/intl/en/apis/analytics/docs/gdata/gdataReferenceDataFeed.html
-			string url = "https://www.google.com/analytics/feeds/data";
+			string url = GoogleAnalyticsAddresses.GoogleServer + "/analytics/feeds/data";
 			string querytext = url + "?" + rawquery;
 
 			HttpWebResponse response = null;
@@ -1398,7 +1398,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
         }
         public void DownloadAccountData()
         {
-            string url = "https://www.google.com/analytics/feeds/accounts/";
+            string url = GoogleAnalyticsAddresses.GoogleServer + "/analytics/feeds/accounts/";
 
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url + "default");
             request.Method = "GET";
@@ -1468,7 +1468,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 
             _mLastPassword = password;
 
-            string url = "https://www.google.com/accounts/ClientLogin";
+            string url = GoogleAnalyticsAddresses.GoogleServer + "/accounts/ClientLogin";
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";

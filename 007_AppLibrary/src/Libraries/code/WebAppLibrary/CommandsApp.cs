@@ -3,6 +3,7 @@ using System.Windows;
 
 namespace BELRIDOR.AppLibrary
 {
+#if SILVERLIGHT // built from the BELRIDOR.AppLibrary copy of this class
     public class PaneOpenPropertiesPaneCommand : PaneOpenPaneCommand
     {
         public PaneOpenPropertiesPaneCommand()
@@ -12,8 +13,10 @@ namespace BELRIDOR.AppLibrary
             InputGestureText = "Ctrl+W, P";
         }
     }
+#endif
     
     #region Help pane
+#if SILVERLIGHT // built from the BELRIDOR.AppLibrary copy of this class
     public class HelpPaneOpenSearchPaneCommand : HelpPaneOpenPaneCommand
     {
         public HelpPaneOpenSearchPaneCommand()
@@ -23,6 +26,7 @@ namespace BELRIDOR.AppLibrary
             Argument = PaneNames.HelpSearchPaneName;
         }
     }
+#endif
     public class HelpPaneOpenBrowseSequencePaneCommand : HelpPaneOpenPaneCommand
     {
         public HelpPaneOpenBrowseSequencePaneCommand()
@@ -35,6 +39,7 @@ namespace BELRIDOR.AppLibrary
     #endregion Help pane
 
     #region Find Replace
+#if SILVERLIGHT // built from the BELRIDOR.AppLibrary copy of this class
     public class EditSearchCommand : Command
     {
         public EditSearchCommand()
@@ -44,6 +49,7 @@ namespace BELRIDOR.AppLibrary
             CheckedText = "Stop";
         }
     }
+#endif
     public class EditFindReplaceNextCommand : Command
     {
         public EditFindReplaceNextCommand()

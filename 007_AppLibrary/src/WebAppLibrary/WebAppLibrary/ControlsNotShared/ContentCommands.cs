@@ -7,6 +7,7 @@ namespace BELRIDOR.AppLibrary
   ///<summary>
   /// A command that refreshes the page in view
   ///</summary>
+#if SILVERLIGHT // built from the BELRIDOR.AppLibrary copy of this class
     public class ViewRefreshCommand : Command
     {
         ///<summary>
@@ -19,10 +20,12 @@ namespace BELRIDOR.AppLibrary
             this.InputGestureText = "F5";
         }
     }
+#endif
 
     ///<summary>
     /// A command that floats/unfloats the active pane into its own windows
     ///</summary>
+#if SILVERLIGHT // built from the BELRIDOR.AppLibrary copy of this class
     public class PaneToggleFloatingGroupCommand:Command
     {
         ///<summary>
@@ -33,9 +36,11 @@ namespace BELRIDOR.AppLibrary
             this.Text = "Float Group";
         }
     }
+#endif
     ///<summary>
     /// A command that styles all the panes in the pane container as tabs at the bottom of the pane container
     ///</summary>
+#if SILVERLIGHT // built from the BELRIDOR.AppLibrary copy of this class
     public class PaneStyleTabBottomCommand: PaneStyleBaseCommand
     {
         ///<summary>
@@ -47,9 +52,11 @@ namespace BELRIDOR.AppLibrary
             this.Text = "Tabs at the Bottom";
         }
     }
+#endif
     ///<summary>
     /// A command that styles all the panes in the pane container as accordions which auto animate closed when open
     ///</summary>
+#if SILVERLIGHT // built from the BELRIDOR.AppLibrary copy of this class
     public class PaneStyleAutoAccordionCommand: PaneStyleBaseCommand
     {
         ///<summary>
@@ -61,6 +68,7 @@ namespace BELRIDOR.AppLibrary
             this.Text = "Auto Accordion";
         }
     }
+#endif
 
     ///<summary>
     /// A command that opens the standard about pane
@@ -80,6 +88,7 @@ namespace BELRIDOR.AppLibrary
     ///<summary>
     /// A teh standard help command
     ///</summary>
+#if SILVERLIGHT // built from the BELRIDOR.AppLibrary copy of this class
     public class MenuHelpCommand:MenuCommand
     {
         ///<summary>
@@ -90,4 +99,5 @@ namespace BELRIDOR.AppLibrary
             this.Text = "Help";
         }
     }
+#endif
 }

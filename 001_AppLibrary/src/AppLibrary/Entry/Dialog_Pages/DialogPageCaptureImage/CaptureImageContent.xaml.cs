@@ -1,4 +1,3 @@
-using BELRIDOR.Collections;
 using BELRIDOR.FoundationLibrary;
 using System.CodeDom.Compiler;
 using System.Windows;

@@ -49,7 +49,7 @@ namespace BELRIDOR.AppLibrary
                 SelectionStart = Text.Length;
             }
             ScrollToEnd();
-            WaitForRender();
+            this.WaitForRender();
         }
         public void LogLine(string x)
         {
@@ -57,7 +57,7 @@ namespace BELRIDOR.AppLibrary
             AppendText(s);
             SelectionStart = Text.Length;
             ScrollToEnd();
-            WaitForRender();
+            this.WaitForRender();
         }
 
         public virtual void ClearLog(string tab)

@@ -1,10 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using BELRIDOR.TemplateObjectModel;
 
-using BELRIDOR.ApplicationLibrary.Properties;
-using BELRIDOR.Matrix;
 
 namespace BELRIDOR.AppLibrary
 {

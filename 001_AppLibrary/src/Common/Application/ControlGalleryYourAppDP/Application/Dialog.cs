@@ -7,7 +7,6 @@ using D = System.Diagnostics;
 using H = System.Windows.Controls.HeaderedContentControl;
 using IO = System.IO;
 using M = System.Windows.Media;
-using R = BELRIDOR.AppLibrary.Properties.Resources;
 
 namespace BELRIDOR.AppLibrary
 {

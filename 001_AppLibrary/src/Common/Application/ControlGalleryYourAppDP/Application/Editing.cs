@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using E = System.Windows.Documents.EditingCommands;
-using R = BELRIDOR.AppLibrary.Properties.Resources;
 
 namespace BELRIDOR.AppLibrary
 {

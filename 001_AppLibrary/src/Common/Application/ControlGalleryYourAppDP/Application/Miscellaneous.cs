@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using R = BELRIDOR.AppLibrary.Properties.Resources;
 
 namespace BELRIDOR.AppLibrary
 {

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using BELRIDOR.FoundationLibrary;
 using D = System.Diagnostics;
-using R = BELRIDOR.AppLibrary.Properties.Resources;
 
 namespace BELRIDOR.AppLibrary
 {

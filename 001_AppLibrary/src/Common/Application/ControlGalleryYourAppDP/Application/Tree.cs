@@ -9,7 +9,6 @@ using BELRIDOR.FoundationLibrary;
 using D = System.Diagnostics;
 using H = System.Windows.Controls.HeaderedContentControl;
 using M = System.Windows.Media;
-using R = BELRIDOR.AppLibrary.Properties.Resources;
 using T = System.Threading;
 using Window = System.Windows.Window;
 using X = System.Xml.Linq;

@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using System.Windows.Input;
-using R = BELRIDOR.AppLibrary.Properties.Resources;
 
 namespace BELRIDOR.AppLibrary
 {

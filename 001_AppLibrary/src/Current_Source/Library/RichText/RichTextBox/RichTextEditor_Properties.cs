@@ -713,7 +713,7 @@ namespace BELRIDOR.AppLibrary
 
         protected void SaveDocument(IUrl url, SaveMethod method)
         {
-            FlowDocument doc = FlowDocument.Clone();
+            FlowDocument doc = FlowDocument.Clone<FlowDocument>();
 
             PatchDocument(doc);
 
@@ -770,7 +770,7 @@ namespace BELRIDOR.AppLibrary
 
         protected void Preview()
         {
-            var doc = FlowDocument.Clone();
+            var doc = FlowDocument.Clone<FlowDocument>();
 
             PatchDocument(doc);
 

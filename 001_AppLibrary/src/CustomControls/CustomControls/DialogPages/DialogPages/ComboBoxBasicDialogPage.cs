@@ -2,9 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using BELRIDOR.Utils;
 using System.Windows.Controls.Primitives;
-using BELRIDOR.SearchLibrary;
 
 namespace BELRIDOR.AppLibrary
 {

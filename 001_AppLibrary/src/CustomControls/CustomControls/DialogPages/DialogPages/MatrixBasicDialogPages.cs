@@ -3,8 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Controls.Primitives;
 
-using BELRIDOR.Utils;
-using BELRIDOR.SearchLibrary;
 using BELRIDOR;
 
 namespace BELRIDOR.AppLibrary

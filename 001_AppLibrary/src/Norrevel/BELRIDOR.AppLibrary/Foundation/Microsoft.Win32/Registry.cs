@@ -878,7 +878,7 @@ namespace BELRIDOR.FoundationLibrary
         {
             return GetString(syncsrc + "\\$defvalue$", defaultValue);
         }
-        public string GetString(string syncsrc, string defaultValue)
+        public string GetString(string syncsrc, string defaultValue = null)
         {
             SyncPath spath = new SyncPath(syncsrc);
             return GetString(spath, defaultValue);

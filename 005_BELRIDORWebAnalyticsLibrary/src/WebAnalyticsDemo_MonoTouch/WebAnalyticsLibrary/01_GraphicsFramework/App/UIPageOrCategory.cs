@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.Globalization;
 using BELRIDOR.AppLibrary;
 
 

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Windows.Controls;
 using System.Windows;
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.Collections;
 
 namespace BELRIDOR.WebAnalyticsLibrary
 {

@@ -2,9 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Data;
-using BELRIDOR.Collections;
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.Globalization;
 using BELRIDOR.AppLibrary;
 
 namespace BELRIDOR.WebAnalyticsLibrary
@@ -64,7 +62,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 						if (file.SelectionRegionVisits.TryGetValue(name, out visits))
 						{
 							Visits = visits;
-							Percent = (Int32) Math.Round((double) visits / file.SelectionVisits.Value * 100.0);
+							Percent = (Int32) Math.Round((double) visits / file.SelectionVisits * 100.0);
 						}
 			}
 		}

@@ -1,10 +1,10 @@
 using System;
 using BELRIDOR.FoundationLibrary;
 using System.Windows;
-using BELRIDOR.GuiLibrary;
 
 namespace BELRIDOR.AppLibrary
 {
+#if SILVERLIGHT // built from the BELRIDOR.AppLibrary copy of this class
     public class ResponderController : FrameworkElement, IResponderController, ICommandResponder
     {   
         #region protected
@@ -88,6 +88,7 @@ namespace BELRIDOR.AppLibrary
 
         #endregion
     }
+#endif
     public abstract class PaneNames
     {
         public static string OutputPaneName { get { return "OutputPane"; } }

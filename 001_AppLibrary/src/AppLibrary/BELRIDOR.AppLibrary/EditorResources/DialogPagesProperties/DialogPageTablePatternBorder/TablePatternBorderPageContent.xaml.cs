@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using BELRIDOR.TemplateObjectModel;
-using BELRIDOR.ApplicationLibrary.Properties;
 using BELRIDOR.AppLibrary;
 
 

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.CodeDom.Compiler;
-using BELRIDOR.Collections;
 
 namespace BELRIDOR.AppLibrary
 {

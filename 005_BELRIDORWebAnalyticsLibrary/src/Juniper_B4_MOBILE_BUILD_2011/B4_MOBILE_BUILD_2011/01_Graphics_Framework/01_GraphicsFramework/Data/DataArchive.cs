@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.IO;
-using BELRIDOR.Collections;
-using BELRIDOR.GraphicsFramework.Foundation;
 using BELRIDOR.FoundationLibrary;
 
 

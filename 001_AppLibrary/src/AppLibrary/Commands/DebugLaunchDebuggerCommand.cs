@@ -1,0 +1,8 @@
+namespace BELRIDOR.AppLibrary
+	{
+	public class DebugLaunchDebuggerCommand : Command
+		{
+		public DebugLaunchDebuggerCommand()
+			{ Text = "Launch Debugger"; }
+		}
+	}

@@ -1,0 +1,8 @@
+namespace BELRIDOR.AppLibrary
+	{
+	public class DebugWalkPaneTreeCommand : Command
+		{
+		public DebugWalkPaneTreeCommand()
+			{ Text = "Walk Pane Tree"; }
+		}
+	}

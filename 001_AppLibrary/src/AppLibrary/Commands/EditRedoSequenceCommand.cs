@@ -1,0 +1,8 @@
+namespace BELRIDOR.AppLibrary
+	{
+	public class EditRedoSequenceCommand : Command
+		{
+		public EditRedoSequenceCommand()
+			{ Text = "Redo"; }
+		}
+	}

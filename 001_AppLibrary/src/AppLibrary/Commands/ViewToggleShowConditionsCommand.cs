@@ -1,0 +1,11 @@
+namespace BELRIDOR.AppLibrary
+	{
+	public class ViewToggleShowConditionsCommand : Command
+		{
+		public ViewToggleShowConditionsCommand()
+			{
+			this.IsCheckable = true;
+			this.Text = "Show Conditions";
+			}
+		}
+	}

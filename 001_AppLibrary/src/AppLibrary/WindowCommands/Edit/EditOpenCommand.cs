@@ -1,0 +1,10 @@
+namespace BELRIDOR.AppLibrary
+{
+    public class EditOpenCommand : Command
+    {
+        public EditOpenCommand()
+        {
+            Text = "Open";
+        }
+    }
+}

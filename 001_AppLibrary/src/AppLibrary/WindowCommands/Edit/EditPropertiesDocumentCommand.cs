@@ -1,0 +1,10 @@
+namespace BELRIDOR.AppLibrary
+{
+    public class EditPropertiesDocumentCommand : Command
+    {
+        public EditPropertiesDocumentCommand()
+        {
+            Text = "Document Properties";
+        }
+    }
+}

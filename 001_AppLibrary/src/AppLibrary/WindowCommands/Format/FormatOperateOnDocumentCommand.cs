@@ -1,0 +1,11 @@
+namespace BELRIDOR.AppLibrary
+{
+    public class FormatOperateOnDocumentCommand : FormatOperateOnCommand
+    {
+        public FormatOperateOnDocumentCommand()
+            : base(OperateOn.Document)
+        {
+            Text = "Operate on Document";
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace BELRIDOR.AppLibrary
+{
+    public class PaneTogglePinnedGroupCommand : Command
+    {
+        public PaneTogglePinnedGroupCommand( )
+        {
+            this.Text = "Pin Group";
+        }
+    }
+}

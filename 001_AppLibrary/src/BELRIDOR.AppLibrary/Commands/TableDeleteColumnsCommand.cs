@@ -1,0 +1,10 @@
+namespace BELRIDOR.AppLibrary
+{
+    public class TableDeleteColumnsCommand : Command
+    {
+        public TableDeleteColumnsCommand()
+        {
+            this.Text = "Delete Column(s)";
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace BELRIDOR.AppLibrary
+{
+    public class TableEditPropertiesCommand : Command
+    {
+        public TableEditPropertiesCommand()
+        {
+            this.Text = "Table Properties";
+        }
+    }
+}

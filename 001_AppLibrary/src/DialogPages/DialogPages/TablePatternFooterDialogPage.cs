@@ -1,0 +1,11 @@
+namespace BELRIDOR.AppLibrary
+{
+    public class TablePatternFooterDialogPage : TablePatternBasicDialogPage
+    {
+        public TablePatternFooterDialogPage()
+            : base()
+        {
+            CurrentViewType = ViewType.Footer;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace BELRIDOR.AppLibrary
+	{
+	/// <summary>
+	/// Marks an element that owns its own chain of command responders (panes, windows, controllers)
+	/// </summary>
+	public interface IResponderController
+		{
+		}
+	}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace BELRIDOR.AppLibrary
+{
+    public partial class TextFontBasicPageContent : UserControl
+    {
+        public TextFontBasicPageContent()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace BELRIDOR.AppLibrary
+{
+    /// <summary>
+    /// The caret a selection layer shows where dragged files would be dropped.
+    /// </summary>
+    public class DropTargetCaret : Border
+    {
+        public DropTargetCaret()
+        {
+            Width = 2;
+            Background = Brushes.Black;
+            IsHitTestVisible = false;
+            Visibility = Visibility.Hidden;
+        }
+
+        /// <summary>
+        /// Shows the caret over the given rectangle (in the coordinates of the layer), or hides it when there is none.
+        /// </summary>
+        public void Set(Rect? rect)
+        {
+            if (rect == null || rect.Value.IsEmpty)
+            {
+                Visibility = Visibility.Hidden;
+                return;
+            }
+            Canvas.SetLeft(this, rect.Value.X);
+            Canvas.SetTop(this, rect.Value.Y);
+            Height = rect.Value.Height;
+            Visibility = Visibility.Visible;
+        }
+    }
+}

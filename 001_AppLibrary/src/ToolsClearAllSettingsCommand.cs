@@ -1,0 +1,10 @@
+namespace BELRIDOR.AppLibrary
+	{
+	public class ToolsClearAllSettingsCommand : Command
+		{
+		public ToolsClearAllSettingsCommand()
+			{
+			Text = "Clear All Settings...";
+			}
+		}
+	}

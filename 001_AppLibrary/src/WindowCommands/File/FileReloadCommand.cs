@@ -1,0 +1,12 @@
+namespace BELRIDOR.AppLibrary
+{
+    public class FileReloadCommand : Command
+    {
+
+        public FileReloadCommand()
+        {
+            Text = "Reload";
+        }
+
+    }
+}

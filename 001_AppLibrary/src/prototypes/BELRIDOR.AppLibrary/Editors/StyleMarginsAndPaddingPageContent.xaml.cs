@@ -1,0 +1,9 @@
+using System.Windows.Controls;
+
+namespace BELRIDOR.AppLibrary {
+	public partial class StyleMarginsAndPaddingPageContent : UserControl {
+		public StyleMarginsAndPaddingPageContent() {
+			InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace BELRIDOR.AppLibrary
+{
+    public class TreeEditorTreeView : CustomTreeView
+    {
+        public TreeEditorTreeView()
+        {
+            this.EnableDragSource = true;
+            this.AllowDrop = true;
+        }
+    }
+}
