@@ -139,7 +139,7 @@ namespace BELRIDOR.AppLibrary
 
 					FileSystem.Default.CopyFile(new Url("app:BELRIDOR.AppLibrary.dll"), parent.AddFile("BELRIDOR.AppLibrary.dll"), DeleteOldAction.Skip, ReadOnlyAction.Skip);
 					FileSystem.Default.CopyFile(new Url("app:WPFToolkit.dll"), parent.AddFile("WPFToolkit.dll"), DeleteOldAction.Skip, ReadOnlyAction.Skip);
-					FileSystem.Default.CopyFile(new Url("app:Ionic.Zip.dll"), parent.AddFile("Ionic.Zip.dll"), DeleteOldAction.Skip, ReadOnlyAction.Skip);
+					FileSystem.Default.CopyFile(new Url("app:DotNetZip.dll"), parent.AddFile("DotNetZip.dll"), DeleteOldAction.Skip, ReadOnlyAction.Skip);
 
 					FileSystem.Default.CopyFile(new Url("app:{0}".Fmt(exeName)), newUpgradeExeFile, DeleteOldAction.Skip, ReadOnlyAction.Skip);
 					var upgrade = new InstallerFile

@@ -54,7 +54,7 @@ namespace App.Installer
             string sourceVersion = InstallerFile.SourceVersion;
             IUrl targetApplication = InstallerFile.TargetApplication;
             string targetVersion = InstallerFile.TargetVersion;
-            Guid targetProductCode = InstallerFile.TargetProductCode;
+            Guid targetProductCode = new Guid(InstallerFile.TargetProductCode);
             IUrl targetFolder = targetApplication.ToFolder();
             bool isRunning = false;
             string applicationType = "application";

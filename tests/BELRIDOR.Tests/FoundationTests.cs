@@ -33,7 +33,8 @@ namespace BELRIDOR.Tests
 
             var args = new CustomStringDictionary(query, StringParseMethod.QueryString);
             Assert.Equal("ga:1234", args["ids"]);
-            Assert.Equal("ga=x", args["filters"]);
+            Assert.Equal("ga%3Dx", args["filters"]);   // kept escaped, as the query builder stores filters
+            Assert.Equal("ga=x", new CustomStringDictionary(query, StringParseMethod.UrlQuery)["filters"]);
             var dims = new StringList(args["dimensions"], StringParseMethod.CommaSeparated);
             Assert.Equal(new[] { "ga:week", "ga:medium" }, dims.ToArray());
             Assert.Equal("ga:week,ga:medium", dims.ToString(StringParseMethod.CommaSeparated));

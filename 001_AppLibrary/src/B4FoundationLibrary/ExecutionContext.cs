@@ -219,6 +219,11 @@ namespace BELRIDOR.FoundationLibrary
             }
         }
 
+        public void IncProgress()
+        {
+            IncProgress(1);
+        }
+
         public void IncProgress(int d)
         {
             if (ConsoleProgressBar != null)

@@ -268,7 +268,7 @@ namespace BELRIDOR.AppLibrary
             ApplicationType type = GlobalVariables.ApplicationType;
             
             ResourceDictionary resources = new ResourceDictionary();
-            string app = typeof(Editor).Assembly.ManifestModule.Name.UpToCharacter('.');
+            string app = typeof(Editor).Assembly.ManifestModule.Name.UpToLastCharacter('.');
             string uri = "pack://application:,,,/{0};component/Themes/Generic.xaml".Fmt(app);
             if (Application.Current == null)
             {

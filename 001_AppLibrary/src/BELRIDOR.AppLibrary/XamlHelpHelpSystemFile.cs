@@ -7,7 +7,7 @@ using System.Xml.Linq;
 namespace BELRIDOR.AppLibrary {
     public class XamlHelpHelpSystemFile : HelpSystemFile {
 
-        static String[] smDefaultLinkAttributes = {"SubmitPage", "OnSubmittedPage", "StylesLink", "DefaultTopicLink", "TocLink", "IndexDatabaseLink", "ConceptsDatabaseLink", "BrowseSequenceLink", "SearchDatabaseLink", "AliasDatabaseLink", "GlossaryLink"};
+        static String[] smDefaultLinkAttributes = {"SubmitPage", "OnSubmittedPage", "StylesLink", "DefaultTopicLink", "TocLink", "IndexDatabaseLink", "ConceptsDatabaseLink", "BrowseSequenceLink", "SearchDatabaseLink", "AliasFileLink", "GlossaryFileLink"};
         override public String[] LinkAttributes { get { return smDefaultLinkAttributes; } }
 
         override public String RootTag { get { return "HelpSystem"; } }

@@ -371,6 +371,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 FileSystem.CopyToStream(strm, ms);
             }
+            ms.Position = 0;
             return ms;
         }
 

@@ -17,6 +17,12 @@ namespace BELRIDOR.FoundationLibrary
             return Value.GetStringValue(self, defV);
         }
 
+        /// <summary>The value's own ToString(), without the conversions of GetStringValue; "" for null and DBNull.</summary>
+        public static string GetRawString(this object self)
+        {
+            return self == null || self is DBNull ? "" : self.ToString();
+        }
+
         public static int GetIntValue(this object self, int defV)
         {
             return Value.GetIntValue(self, defV);
@@ -40,6 +46,11 @@ namespace BELRIDOR.FoundationLibrary
         public static DateTime GetDateTimeValue(this object self, DateTime defV)
         {
             return Value.GetDateTimeValue(self, defV);
+        }
+
+        public static DateTime? GetDateTimeValue(this object self)
+        {
+            return Value.GetDateTimeValue(self);
         }
 
         public static bool EqualStringValue(this object self, object val)

@@ -258,6 +258,28 @@ namespace BELRIDOR.FoundationLibrary
             Directory.Delete(path, true);
         }
 
+        /// <summary>Deletes the folder with all it holds; force: read-only files too (otherwise they throw).</summary>
+        public void DeleteFolder(IUrl url, bool force)
+        {
+            var path = url.ToFileSystemPath();
+            if (force)
+                DeleteFolder(url);
+            else if (Directory.Exists(path))
+                Directory.Delete(path, true);
+        }
+
+        /// <summary>Deletes the files and folders within the folder and keeps the folder; force: read-only files too.</summary>
+        public void EmptyFolder(IUrl url, bool force)
+        {
+            var path = url.ToFileSystemPath();
+            if (!Directory.Exists(path))
+                return;
+            foreach (var file in Directory.GetFiles(path))
+                DeleteFile(new Url(file), force);
+            foreach (var dir in Directory.GetDirectories(path))
+                DeleteFolder(new Url(dir, true), force);
+        }
+
         public bool TryDeleteFolder(IUrl url)
         {
             try
@@ -383,6 +405,15 @@ namespace BELRIDOR.FoundationLibrary
             }
         }
 
+        /// <summary>Deletes the file; force: a read-only file too (otherwise it throws).</summary>
+        public void DeleteFile(IUrl url, bool force)
+        {
+            if (force)
+                DeleteFile(url);
+            else if (File.Exists(url.ToFileSystemPath()))
+                File.Delete(url.ToFileSystemPath());
+        }
+
         public bool TryDeleteFile(IUrl url)
         {
             try
@@ -423,6 +454,49 @@ namespace BELRIDOR.FoundationLibrary
                 DeleteFile(target);
             }
             CopyFile(src, target);
+        }
+
+        /// <summary>
+        /// Copies the files of src into target (the subfolders too when op is Deep/Recurse). copy says which
+        /// files are copied, folders whether empty and hidden ones are, readOnly what happens to a read-only
+        /// file in target, post what is done to each copied file.
+        /// </summary>
+        public void CopyFolderContents(FileCopy copy, IUrl src, IUrl target, FileTreeOperation op, FolderCopy folders, ReadOnlyAction readOnly, PostCopyAction post)
+        {
+            var srcPath = src.ToFileSystemPath();
+            if (folders != FolderCopy.SkipEmpty || Directory.GetFileSystemEntries(srcPath).Length > 0)
+                CreateFolder(target);
+            foreach (var file in Directory.GetFiles(srcPath))
+            {
+                var from = new Url(file);
+                var to = target.AddFile(from.Name);
+                if (folders != FolderCopy.IncludeHidden && IsHidden(from))
+                    continue;
+                bool exists = DoesFileExist(to);
+                bool changed = exists && (GetLastWriteTime(from) != GetLastWriteTime(to) || GetByteSize(from) != GetByteSize(to));
+                if ((copy == FileCopy.CopyNew && exists) || (copy == FileCopy.CopyChanged && !changed) || (copy == FileCopy.CopyNewAndChanged && exists && !changed))
+                    continue;
+                CopyFile(from, to, DeleteOldAction.Delete, readOnly);
+                if (post != PostCopyAction.None)
+                    SetReadOnly(to, post == PostCopyAction.MakeReadOnly);
+            }
+            if (op != FileTreeOperation.Deep)
+                return;
+            foreach (var dir in Directory.GetDirectories(srcPath))
+            {
+                var from = new Url(dir, true);
+                if (folders != FolderCopy.IncludeHidden && (File.GetAttributes(dir) & FileAttributes.Hidden) != 0)
+                    continue;
+                CopyFolderContents(copy, from, target.AddFolder(Path.GetFileName(dir)), op, folders, readOnly, post);
+            }
+        }
+
+        /// <summary>Extracts every entry of the zip archive into folder, replacing files there.</summary>
+        public void ExtractZip(IUrl zip, IUrl folder)
+        {
+            CreateFolder(folder);
+            using (var archive = Ionic.Zip.ZipFile.Read(zip.ToFileSystemPath()))
+                archive.ExtractAll(folder.ToFileSystemPath(), Ionic.Zip.ExtractExistingFileAction.OverwriteSilently);
         }
 
         /// <summary>Copies the file to a new ".bak" file beside it.</summary>

@@ -877,7 +877,7 @@ namespace BELRIDOR.FoundationLibrary
             string key = v.TryGetAt(0, "[ERROR]");
             string value = v.TryGetAt(1, null);
 
-            if ((this.ParseMethod == StringParseMethod.UrlQuery || this.ParseMethod == StringParseMethod.QueryString) && value != null)
+            if (this.ParseMethod == StringParseMethod.UrlQuery && value != null)
                value = Uri.UnescapeDataString(value);
 
             this[key] = value;

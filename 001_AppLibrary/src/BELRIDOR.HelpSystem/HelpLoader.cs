@@ -107,6 +107,9 @@ using BELRIDOR.FoundationLibrary;
             }
         }
 
+		/// <summary>The help system's contents and topic panes, docked by LoadHelp: the whole help UI to place in a page.</summary>
+		public PaneDock PaneDock {get;private set;}
+
 		public bool HandleF1 {get;set;}
 		public UIElement Owner {get;set;}
 		public HelpSystem HelpSystem {get;set;}
@@ -201,6 +204,15 @@ using BELRIDOR.FoundationLibrary;
 
             var url = new Url(RootFile);
 			HelpSystem=HelpSystem.Load(url, el);
+
+            CustomApplication.LoadResources();
+            PaneDock = new PaneDock();
+            foreach (HelpPane pane in new HelpPane[] { new TocHelpPane(), new TopicHelpPane() })
+            {
+                PaneDock.DockPane(pane);
+                pane.HelpSystem = HelpSystem;
+                pane.Refresh();
+            }
 		}
 
 		public void SetExcludeConditions(UIElement el, IEnumerable<string> conds) {

@@ -135,7 +135,40 @@ namespace BELRIDOR.ChartLibrary
       Line,
       Bar,
       Column,
-      Pie
+      Pie,
+      Graph,
+      Spline,
+      Standard,
+      ColumnChart,
+      BarChart,
+      ClusteredBar,
+      PareToBar
+    }
+
+    /// <summary>
+    /// The kind of chart drawn for Type: a graph or spline is a line chart, the standard chart a
+    /// column chart, a clustered or Pareto bar chart a bar chart.
+    /// </summary>
+    private ChartType DrawnType
+    {
+      get
+      {
+        switch (Type)
+        {
+          case ChartType.Graph:
+          case ChartType.Spline:
+            return ChartType.Line;
+          case ChartType.Standard:
+          case ChartType.ColumnChart:
+            return ChartType.Column;
+          case ChartType.BarChart:
+          case ChartType.ClusteredBar:
+          case ChartType.PareToBar:
+            return ChartType.Bar;
+          default:
+            return Type;
+        }
+      }
     }
 
     public CustomChart()
@@ -280,7 +313,7 @@ namespace BELRIDOR.ChartLibrary
       {
         var la = new LinearAxis();
 
-        if (Type == ChartType.Bar)
+        if (DrawnType == ChartType.Bar)
         {
           la.Orientation = AxisOrientation.X;
         }
@@ -315,7 +348,7 @@ namespace BELRIDOR.ChartLibrary
       {
         var la = new LinearAxis();
 
-        if (Type == ChartType.Bar)
+        if (DrawnType == ChartType.Bar)
         {
           la.Orientation = AxisOrientation.X;
         }
@@ -404,7 +437,7 @@ namespace BELRIDOR.ChartLibrary
       if (LabelAxisTitle != null && EnableLabelAxis)
       {
         var la = new CategoryAxis();
-        if (Type == ChartType.Bar)
+        if (DrawnType == ChartType.Bar)
         {
           la.Orientation = AxisOrientation.Y;
         }
@@ -601,7 +634,7 @@ namespace BELRIDOR.ChartLibrary
       {
         DataPointSeries l = null;
 
-        switch (Type)
+        switch (DrawnType)
         {
           case ChartType.Line:
             l = new LineSeries();

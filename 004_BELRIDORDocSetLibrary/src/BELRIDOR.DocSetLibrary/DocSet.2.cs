@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using BELRIDOR.AppLibrary;
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.OpenOfficeLibrary;
 
 namespace BELRIDOR.DocSetLibrary
 {

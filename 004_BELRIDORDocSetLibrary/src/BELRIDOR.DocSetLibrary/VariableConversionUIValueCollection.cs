@@ -1,5 +1,5 @@
 using BELRIDOR.AppLibrary;
-using BELRIDOR.FoundationLibrary.BaseCompiler;
+using static BELRIDOR.FoundationLibrary.BaseCompiler;
 
 namespace BELRIDOR.DocSetLibrary
 {
@@ -22,8 +22,8 @@ namespace BELRIDOR.DocSetLibrary
 			: base(addAsIs, addDefault)
 		{
 			Add(VariableConversion.None, "No Conversion");
-			Add(VariableConversion.CompileTimeToRunTime, "Compile-time to Runtime");
-			Add(VariableConversion.RunTimeToCompileTime, "Runtime to Compile-time");
+			Add(VariableConversion.CompileTimeToRuntime, "Compile-time to Runtime");
+			Add(VariableConversion.RuntimeTimeToCompileTime, "Runtime to Compile-time");
 		}
 		#endregion
 	}

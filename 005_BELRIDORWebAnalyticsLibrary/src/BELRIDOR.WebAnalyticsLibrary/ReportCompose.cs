@@ -4,7 +4,6 @@ using System.Linq;
 using System.Data;
 
 using BELRIDOR.ChartLibrary;
-using BELRIDOR.ChartLibrary.Charts;
 using BELRIDOR.FoundationLibrary;
 using BELRIDOR.AppLibrary;
 
@@ -39,7 +38,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
                     string mediumName = qmedium.UIName;
                     DataRow srcRow = src.Rows.Add();
                     srcRow["Source"] = mediumName;
-                    ReportTable[] gsrcs = DownloadGeographicAreasDataForMedium(qmedium, overtime, cmode);
+                    ReportTable[] gsrcs = DownloadGeographicAreasDataForMedium(qmedium, overtime, cmode).ToArray();
                     foreach (ReportTable gsrc in gsrcs)
                     {
                         DataColumn srcCol = src.AcquireDataColumn<double>(gsrc.ShortTableName);
@@ -83,7 +82,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
                     string timerName = timer.Name;
                     DataRow tmrRow = timers.Rows.Add();
                     tmrRow["Type"] = timerName;
-                    ReportTable[] gtmrs = DownloadGeographicAreasDataForTimer(timer, overtime, cmode);
+                    ReportTable[] gtmrs = DownloadGeographicAreasDataForTimer(timer, overtime, cmode).ToArray();
                     foreach (ReportTable gtmr in gtmrs)
                     {
                         DataColumn tmrCol = timers.AcquireDataColumn<double>(gtmr.ShortTableName);
@@ -248,7 +247,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
                     string mediumName = qmedium.UIName;
                     DataRow srcRow = src.Rows.Add();
                     srcRow["Source"] = mediumName;
-                    ReportTable[] gsrcs = DownloadGeographicAreasDataForMedium(qmedium, overtime, cmode);
+                    ReportTable[] gsrcs = DownloadGeographicAreasDataForMedium(qmedium, overtime, cmode).ToArray();
                     foreach (ReportTable gsrc in gsrcs)
                     {
                         DataColumn srcCol = src.AcquireDataColumn<double>(gsrc.ShortTableName, gsrc.ShortTableName);
@@ -283,7 +282,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
                     string timerName = timer.Name;
                     DataRow tmrRow = timers.Rows.Add();
                     tmrRow["Type"] = timerName;
-                    ReportTable[] gtmrs = DownloadGeographicAreasDataForTimer(timer, overtime, cmode);
+                    ReportTable[] gtmrs = DownloadGeographicAreasDataForTimer(timer, overtime, cmode).ToArray();
                     foreach (ReportTable gtmr in gtmrs)
                     {
                         DataColumn tmrCol = timers.AcquireDataColumn<double>(gtmr.ShortTableName, gtmr.ShortTableName);

@@ -7,8 +7,6 @@ using BELRIDOR.OpenOfficeLibrary;
 using BELRIDOR.AppLibrary;
 using BELRIDOR.FoundationLibrary;
 using System.Windows.Documents;
-using BELRIDOR.OfficeAPI;
-using BELRIDOR.AppLibrary.Web;
 using System.Windows.Controls;
 using System.Windows.Ink;
 
@@ -138,7 +136,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 		// compile document- equate conditions etc.
 		protected FlowDocument CompileDocument(FlowDocument doc)
 		{
-			var doc2 = doc.Clone();
+			var doc2 = doc.Clone<FlowDocument>();
 			var comp = new XamlCompiler(this);
 
 			comp.AutoPrefixConditionBlocks = AutoPrefixConditionBlocks;

@@ -262,7 +262,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 
             // If the subtoc is open, insert a copy of the item there as well.
             if (_mSubtocSectionStack.Count > 0)
-                _mSubtocSectionStack.Peek().Add(paragraph.Clone());
+                _mSubtocSectionStack.Peek().Add(paragraph.Clone<Paragraph>());
         }
 
         public override void AddChart(CustomChart chart)
@@ -323,7 +323,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
                 return;
 
             foreach (var block in blocks)
-                CurrentSection.Add(block.Clone());
+                CurrentSection.Add(block.Clone<Block>());
         }
 
         public override void AddParagraph(string text)

@@ -15,6 +15,7 @@ namespace BELRIDOR.AppLibrary
 
         public virtual bool OnCommand(CommandContext cc)
         {
+            if (cc.Command is ViewReplayAnimationCommand) return OnViewReplayAnimationCommand(cc);
             return false;
         }
 

@@ -228,6 +228,17 @@ namespace BELRIDOR.AppLibrary
 		}
 
 		/// <summary>
+		/// The text of the topic (the report composers put it in place of a report variable), or null.
+		/// </summary>
+		public string LoadSnippet(string id)
+		{
+			FlowDocument doc = LoadTopic(id);
+			if (doc == null)
+				return null;
+			return new TextRange(doc.ContentStart, doc.ContentEnd).Text.Trim();
+		}
+
+		/// <summary>
 		/// Puts the topic of the tooltip in it; false when there is nothing to show.
 		/// (In debug mode a tooltip without topic shows its "Undefined ToolTip ID" note.)
 		/// </summary>

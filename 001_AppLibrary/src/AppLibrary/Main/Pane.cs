@@ -392,6 +392,15 @@ public class Pane : DockPanel, IResponderController, IsFocusAware,
 
 	void AddControlEventHandlers()
 	{
+		AddHandler(System.Windows.Controls.Primitives.Selector.SelectionChangedEvent, new RoutedEventHandler(OnSelectionChangedEvent), false);
+		AddHandler(System.Windows.Controls.Primitives.TextBoxBase.TextChangedEvent, new RoutedEventHandler(OnTextChangedEvent), false);
+		AddHandler(System.Windows.Controls.Primitives.ToggleButton.CheckedEvent, new RoutedEventHandler(OnCheckedEvent), false);
+		AddHandler(System.Windows.Controls.Primitives.ToggleButton.UncheckedEvent, new RoutedEventHandler(OnCheckedEvent), false);
+		AddHandler(System.Windows.Controls.Primitives.ToggleButton.IndeterminateEvent, new RoutedEventHandler(OnCheckedEvent), false);
+		AddHandler(System.Windows.Controls.Primitives.RangeBase.ValueChangedEvent, new RoutedEventHandler(OnValueChangedEvent), false);
+		AddHandler(SyncValueChangedEvent, new RoutedEventHandler(OnValueChangedEvent), false);
+		AddHandler(System.Windows.Controls.Primitives.ButtonBase.ClickEvent, new RoutedEventHandler(OnButtonClickedEvent), false);
+		AddHandler(Keyboard.LostKeyboardFocusEvent, new RoutedEventHandler(OnUIElementLostKeyboardFocusEvent), false);
 	}
 
 	protected virtual bool OnSelectedItemChanged(object c)

@@ -55,6 +55,27 @@ namespace BELRIDOR.ChartLibrary
         ImportRow(row);
     }
 
+    /// <summary>
+    /// Adds copies of the proper data rows of the tables (a table without columns takes those of the rows).
+    /// </summary>
+    public void AddRows(params ReportTable[] tables)
+    {
+      foreach (var t in tables)
+        if (t != null)
+          AddRows(t.ProperDataRows);
+    }
+
+    public void AddRows(IEnumerable<DataRow> rows)
+    {
+      foreach (var row in rows)
+      {
+        if (Columns.Count == 0)
+          foreach (DataColumn c in row.Table.Columns)
+            Columns.Add(c.ColumnName, c.DataType);
+        ImportRow(row);
+      }
+    }
+
     public T GetBottomRightTotal<T>()
     {
       return FooterRow.Field<T>(TotalsColumn);
@@ -832,6 +853,11 @@ namespace BELRIDOR.ChartLibrary
       return AddGrandTotalRow("Total", null);
     }
 
+    public DataRow AddGrandTotalRow(string name)
+    {
+      return AddGrandTotalRow(name, null);
+    }
+
     public DataRow AddGrandTotalRow(int count)
     {
       return AddGrandTotalRow("Total", count);
@@ -839,6 +865,8 @@ namespace BELRIDOR.ChartLibrary
 
     public DataRow AddGrandTotalRow(string name, int? count)
     {
+      if (!AllowedToAddGrandTotalRow)
+        return null;
       var footerRow = AddFooterRow(name);
       SetGrandTotalRow(count);
       return footerRow;
@@ -1363,6 +1391,16 @@ namespace BELRIDOR.ChartLibrary
     public int? MaxOutputCount { get; set; }
 
     public bool IsCombined { get; set; }
+
+    /// <summary>
+    /// The value that stands for this table in a cell of a table of tables (such as its area's name).
+    /// </summary>
+    public object CellValue { get; set; }
+
+    /// <summary>
+    /// False when a grand total row would only repeat the table's single row: AddGrandTotalRow then adds none.
+    /// </summary>
+    public bool AllowedToAddGrandTotalRow { get; set; } = true;
 
     public bool FreezeDataSeries { get; set; }
 

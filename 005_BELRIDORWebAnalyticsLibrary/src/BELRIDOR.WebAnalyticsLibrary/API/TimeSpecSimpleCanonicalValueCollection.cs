@@ -86,7 +86,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 
     public enum CategoryFilter { Safe, Unsafe }
     public enum PageFilterMode { NA, PagesAndCategories, CategoriesOnly, PagesOnly }
-    public enum RestOfMode { NA, IncludeROWandROP, ExcludeROWandROP, IncludeROW, ExcludeROW, IncludeROP, ExcludeROP }
+    public enum RestOfMode { NA, IncludeROWandROP, ExcludeROWandROP, IncludeROW, ExcludeROW, IncludeROP, ExcludeROP, Combined, Single }
 
     public enum GranularityType { Day, Week, Month, Year }
     public enum SplitMethod { 
@@ -123,7 +123,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
     public enum SortOrder { Descending, Ascending }
     public enum Op { Equals, NotEquals, GreaterThan, LesserThan, GreaterThanOrEqual, LesserThanOrEqual, DoesMatchRegex, DoesNotMatchRegex, DoesContainSubstring, DoesNotContainSubstring }
     public enum LogOp { And, Or }
-    public enum FilterType { NA, Include, Exclude, Neutral = NA }
+    public enum FilterType { NA, Include, Exclude, IncludeOnly, Neutral = NA }
 
     public enum GenerationType { User, OnDemand, DataArchive }
     public enum ReportType { Xps, Xaml, Pdf, Word, PowerPoint, Spreadsheet }

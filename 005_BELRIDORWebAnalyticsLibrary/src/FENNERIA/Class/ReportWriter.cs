@@ -60,6 +60,13 @@ namespace BELRIDOR.WebAnalyticsLibrary
 		/// <param name="blocks"></param>
 		public abstract void Add(IEnumerable<Block> blocks);
 		/// <summary>
+		/// Adds a block to the output
+		/// </summary>
+		public void Add(Block block)
+		{
+			Add(new[] { block });
+		}
+		/// <summary>
 		/// Adds a paragraph to the output
 		/// </summary>
 		/// <param name="text"></param>

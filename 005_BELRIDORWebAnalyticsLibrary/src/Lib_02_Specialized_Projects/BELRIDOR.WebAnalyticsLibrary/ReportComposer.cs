@@ -20,7 +20,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
     {
         protected List<ReportTable> _m4_2_ZipTables = new List<ReportTable>();
 
-        public ReportComposer(ExecContext exe, ReportDoc.ReportType t, IUrl target, TeldedorWebAnalyticsFile afile, DataFeed feed) : base(exe, t, target, afile, feed)
+        public ReportComposer(ExecContext exe, ReportType t, IUrl target, TeldedorWebAnalyticsFile afile, DataFeed feed) : base(exe, t, target, afile, feed)
         { }
 
         protected override int GetSectionCount()

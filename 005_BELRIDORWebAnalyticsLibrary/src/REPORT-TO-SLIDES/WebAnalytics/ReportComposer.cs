@@ -36,7 +36,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 
                 DownloadTablesForMediaSections(queryBuilder.ToString(), out table, out splitTable, "Media");
 
-                StringList media = new StringList(from p in table.DataRows select p.Field<string>(dim)).Distinct();
+                StringList media = new StringList((from p in table.DataRows select p.Field<string>(dim)).Distinct());
                 if (splitTable != null)
                 {
                     (from p in splitTable.DataRows select p.Field<string>(dim)).Distinct().ToList().ForEach(dl => media.AddUnique(dl));
@@ -149,7 +149,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
                 ReportTable table = _mSearchEngines;
                 ReportTable splitTable = _mSearchEnginesForSplit;
 
-                StringList sites = new StringList(from p in table.DataRows select p.Field<string>("ga:source")).Distinct();
+                StringList sites = new StringList((from p in table.DataRows select p.Field<string>("ga:source")).Distinct());
                 if (splitTable != null)
                 {
                     (from p in splitTable.DataRows select p.Field<string>("ga:source")).Distinct().ToList().ForEach(dl => sites.AddUnique(dl));

@@ -82,7 +82,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 
 			doc.Resources = ResourceFile.AcquireInternal();
 
-			doc.Blocks.Add(t.Clone());
+			doc.Blocks.Add(t.Clone<Table>());
 
 			FlowDocumentScrollViewer view = new FlowDocumentScrollViewer();
 			view.Width = 1000;
@@ -147,7 +147,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 				return;
 
 			this.HasNotes = true;
-			_mPptWriter.Notes = this.CurrentSection.Last().Clone();
+			_mPptWriter.Notes = this.CurrentSection.Last().Clone<Block>();
 
 			this.CurrentSection.Remove(this.CurrentSection.Last());
 
@@ -161,7 +161,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 			if (_mPptWriter.Notes is Section)
 			{
 				Section dNotes = _mPptWriter.Notes as Section;
-				dNotes.Blocks.Add(this.CurrentSection.Last().Clone());
+				dNotes.Blocks.Add(this.CurrentSection.Last().Clone<Block>());
 
 				this.CurrentSection.Remove(this.CurrentSection.Last());
 			}

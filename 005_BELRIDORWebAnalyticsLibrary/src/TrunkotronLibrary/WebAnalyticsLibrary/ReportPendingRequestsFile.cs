@@ -43,7 +43,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 			}
 			set
 			{
-				Root.SetElement<StringList>("ReportRecipients", value);
+				Root.SetElement("ReportRecipients", value);
 			}
 		}
 
@@ -55,7 +55,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 			}
 			set
 			{
-				Root.SetElement<StringList>("ReportAdmins", value);
+				Root.SetElement("ReportAdmins", value);
 			}
 		}
 

@@ -55,7 +55,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 			LicenseKeyFile cashFile = new LicenseKeyFile();
 			cashFile.Load(new Url("manifest:BELRIDOR.WebAnalyticsServerOnlyLibrary/TeldedorCash/TeldedorCash.bsskey"));
 
-			String key = cashFile.GenerateKey(days, username);
+			String key = cashFile.GenerateKey(days, username, null);
 			return new TeldedorCash(key);
 		}
 

@@ -279,6 +279,40 @@ namespace BELRIDOR.WebAnalyticsLibrary
 			_mDictionary = new CustomStringDictionary(_mSourceQuery, StringParseMethod.QueryString);
 
 		}
+
+		/// <summary>
+		/// A query made of parameters such as "dimensions=ga:country" (none: an empty query).
+		/// </summary>
+		public QueryBuilder(params string[] parameters)
+			: this(string.Join("&", parameters))
+		{
+		}
+
+		/// <summary>
+		/// Adds the parameters of another query: its dimensions and metrics to these, its filters
+		/// (and-ed) to these, and the parameters this query lacks (ids, dates, sort, ...).
+		/// </summary>
+		public void Add(QueryBuilder other)
+		{
+			StringList dims = Dimensions;
+			dims.AddUnique(other.Dimensions);
+			Dimensions = dims;
+
+			StringList mets = Metrics;
+			mets.AddUnique(other.Metrics);
+			Metrics = mets;
+
+			AddFilter(other.FiltersSource);
+
+			foreach (var kvp in other._mDictionary)
+			{
+				if (!_mDictionary.ContainsKey(kvp.Key))
+					_mDictionary[kvp.Key] = kvp.Value;
+			}
+
+			if (Name == null)
+				Name = other.Name;
+		}
 		
 		/// <summary>
 		/// Resets default query element values.

@@ -58,6 +58,24 @@ namespace BELRIDOR.WebAnalyticsLibrary
 			}
 		}
 
+		/// <summary>
+		/// For each country selected in the analytics file, the query of its visits from this medium
+		/// (named after the country).
+		/// </summary>
+		public IEnumerable<QueryBuilder> GetMediumCountries()
+		{
+			if (_mFile == null)
+				yield break;
+
+			foreach (string country in _mFile.Countries)
+			{
+				var query = _mFile.GetCountryQuery(country);
+				query.SetMediumFilter(this);
+				query.Name = country;
+				yield return query;
+			}
+		}
+
 		public override string ToString()
 		{
 			return Name;

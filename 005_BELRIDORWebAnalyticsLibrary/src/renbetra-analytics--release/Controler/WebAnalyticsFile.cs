@@ -7,11 +7,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
     {
         #region ChartType
 
-        public enum ChartSuffix
-        {
-            None,
-            SplitInfo
-        }
+        // ChartSuffix (None, SplitInfo, ...) is defined once, in code/Application/Library/ReportComposerBase.cs.
         #endregion
 
         #region ValueInfo

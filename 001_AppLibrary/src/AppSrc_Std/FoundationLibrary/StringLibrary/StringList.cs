@@ -54,6 +54,39 @@ namespace BELRIDOR.FoundationLibrary
 
             if (pstr.IsNull()) return;
 
+            bool noTrim = (method & StringParseMethod.NoTrim) != 0;
+            bool noQuotes = (method & StringParseMethod.NoQuotes) != 0;
+            method &= ~(StringParseMethod.NoTrim | StringParseMethod.NoQuotes);
+
+            if (method == StringParseMethod.UnescapedCSharp)
+            {
+                // Tab separated tokens, taken as they are (backslashes are not escapes).
+                foreach (string s in pstr.Split('\t'))
+                {
+                    string val = noTrim ? s : s.Trim();
+                    if (noQuotes && val.Length >= 2 && val[0] == '"' && val[val.Length - 1] == '"') val = val.Substring(1, val.Length - 2);
+                    this.Add(val);
+                }
+                return;
+            }
+
+            if (method == StringParseMethod.ExtensionsFilter)
+            {
+                // File extensions such as "pdf, .doc; *.xls": separated by commas, semicolons or white space.
+                foreach (string s in pstr.Split(new[] { ',', ';', ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    string val = s.TrimStart('*').TrimStart('.');
+                    if (val.Length > 0) this.Add(val);
+                }
+                return;
+            }
+
+            if (method == StringParseMethod.UseSubstringsDiscardEmptyEntries)
+            {
+                this.AddRange(pstr.Split(new[] { '.' }, StringSplitOptions.RemoveEmptyEntries));
+                return;
+            }
+
             if (method == StringParseMethod.CSV || method == StringParseMethod.SplitOnCommaQuoted)
             {
                 ParseCSVLine(pstr);
@@ -69,7 +102,8 @@ namespace BELRIDOR.FoundationLibrary
             else if (method == StringParseMethod.Colon) CR_NL = ":".ToCharArray();
             else if (method == StringParseMethod.Comma || method == StringParseMethod.CommaSeparated) CR_NL = ",".ToCharArray();
             else if (method == StringParseMethod.Dot) CR_NL = ".".ToCharArray();
-            else if (method == StringParseMethod.Pipe) CR_NL = "|".ToCharArray();
+            else if (method == StringParseMethod.Pipe || method == StringParseMethod.SimpleSplit) CR_NL = "|".ToCharArray();
+            else if (method == StringParseMethod.TrimTokens) CR_NL = ",".ToCharArray();
 
             else if (method == StringParseMethod.Ampersand) CR_NL = "&".ToCharArray();
             else if (method == StringParseMethod.UrlQuery || method == StringParseMethod.QueryString) CR_NL = "&".ToCharArray();
@@ -126,7 +160,8 @@ namespace BELRIDOR.FoundationLibrary
                 return;
             }
 
-            else if (method == StringParseMethod.Newlines || method == StringParseMethod.NewlinesAllowEmpty)
+            else if (method == StringParseMethod.Newlines || method == StringParseMethod.NewlinesAllowEmpty
+                || method == StringParseMethod.Column || method == StringParseMethod.NewLineSeparated)
             {
                 bool allowEmpty = (method == StringParseMethod.NewlinesAllowEmpty);
                 using (StringReader sr = new StringReader(pstr))
@@ -222,7 +257,7 @@ namespace BELRIDOR.FoundationLibrary
                 
                 foreach (string s in a)
                 {
-                    string val = s.Trim();
+                    string val = noTrim ? s : s.Trim();
                     this.Add(val);
                 }
             }
@@ -506,6 +541,7 @@ namespace BELRIDOR.FoundationLibrary
         public string ToString(StringParseMethod m)
         {
             StringBuilder ret = new StringBuilder(256);
+            m &= ~(StringParseMethod.NoTrim | StringParseMethod.NoQuotes);
             
             foreach (string s in this)
             {
@@ -513,9 +549,14 @@ namespace BELRIDOR.FoundationLibrary
                 
                 if (ret.Length > 0)
                 {
-                    if (m == StringParseMethod.Newlines || m == StringParseMethod.NewlinesAllowEmpty || m == StringParseMethod.SplitOnLines)
+                    if (m == StringParseMethod.Newlines || m == StringParseMethod.NewlinesAllowEmpty || m == StringParseMethod.SplitOnLines
+                        || m == StringParseMethod.Column || m == StringParseMethod.NewLineSeparated)
                     {
                         ret.AppendLine();
+                    }
+                    else if (m == StringParseMethod.TrimTokens)
+                    {
+                        ret.Append(", ");
                     }
                     else if (m == StringParseMethod.Comma || m == StringParseMethod.EscapedComma || m == StringParseMethod.CommaSeparated)
                     {
@@ -583,6 +624,10 @@ namespace BELRIDOR.FoundationLibrary
                 else if (m == StringParseMethod.EscapedEqualSign)
                 {
                     val = val.Replace("=", "\\=");
+                }
+                else if (m == StringParseMethod.TrimTokens)
+                {
+                    val = val.Trim();
                 }
                 ret.Append(val);
             }

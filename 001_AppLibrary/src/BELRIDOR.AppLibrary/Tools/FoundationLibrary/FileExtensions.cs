@@ -231,6 +231,13 @@ namespace BELRIDOR.FoundationLibrary
             public static string Type { get { return "{0} HelpStats Google Query".Fmt(GlobalVariables.Company); } }
         }
 
+        public class RalrarexGAStudioQuery
+        {
+            public static string DefaultExtension { get { return "wa-gs-query"; } }
+            public static string Extensions { get { return "wa-gs-query"; } }
+            public static string Type { get { return "{0} GAStudio Google Query".Fmt(GlobalVariables.Company); } }
+        }
+
         public class Xaml
         {
             public static string DefaultExtension { get { return "xaml"; } }

@@ -8,7 +8,7 @@ namespace BELRIDOR.AppLibrary
 	{
 	/// <summary>
 	/// A search of the help search databases. The query text is parsed into operators:
-	/// a "quoted phrase", a word with wild*cards, or a plain word. Each operator is run
+	/// a "quoted phrase", a word with a wild*card, or a plain word. Each operator is run
 	/// against the databases; a topic is found when every operator found it. The result
 	/// holds one match per topic, ranked by the sum of the rankings of its matches.
 	/// </summary>
@@ -196,9 +196,10 @@ namespace BELRIDOR.AppLibrary
 			return char.IsLetterOrDigit(c);
 			}
 
+		// The wildcard operator's patterns (GetRegexListFromWildcardList) know '*' only
 		static bool IsWildcard(char c)
 			{
-			return c == '*' || c == '?';
+			return c == '*';
 			}
 
 		// One match per topic: the best one, carrying the sum of the rankings of all matches of the topic.

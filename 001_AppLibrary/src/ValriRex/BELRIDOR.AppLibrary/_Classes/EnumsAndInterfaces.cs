@@ -152,7 +152,8 @@ namespace BELRIDOR.AppLibrary
     Tab,
     BottomTab,
     LeftTab,
-    RightTab
+    RightTab,
+    Tabbed = Tab
   }
 
   public enum PaneDockStyle

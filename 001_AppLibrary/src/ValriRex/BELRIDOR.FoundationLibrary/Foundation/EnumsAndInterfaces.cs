@@ -21,7 +21,10 @@ using System.Xml.XPath;
 
 namespace BELRIDOR.FoundationLibrary
 {
-  public enum DocSetType : int { Help, Survey, Survey4Mobile, Quiz, Ballot, Help4Mobile, DocSet, DocSet4Mobile, Slideshow, DocSet4MobileEmulator }
+  public enum DocSetType : int { Help, Survey, Survey4Mobile, Quiz, Ballot, Help4Mobile, DocSet, DocSet4Mobile, Slideshow, DocSet4MobileEmulator,
+    // the names the doc set compiler (BELRIDOR.DocSetLibrary, TargetType.GetDocSetType) uses for the same types
+    XamlHelp = Help, SilverlightSurvey = Survey, SilverlightSurvey4Mobile = Survey4Mobile, SilverlightSurveyQuiz = Quiz, SilverlightSurveyBallot = Ballot,
+    SilverlightHelp4Mobile = Help4Mobile, SilverlightDocSet = DocSet, SilverlightDocSet4Mobile = DocSet4Mobile, SilverlightSlideshow = Slideshow }
 
   public enum Brand : int
   {
@@ -50,8 +53,19 @@ namespace BELRIDOR.FoundationLibrary
     PhoneAppStats ,
     PhoneHelpStats ,
     AppAnalysis,
-    NorreVel,
-    TeldedorReporting
+    TeldedorReporting,
+    Orange,
+    Education,
+    SyncEngine,
+    VisualBallot,
+    BallotMaker,
+    SurveyMaker,
+    VisencalSurvey,
+    Lineverlight,
+    Quiz,
+    Survey,
+    Ballot,
+    NorreVel = HelpBrowser // the Doc Viewer is NorreVel's help browser
   }
 
   public enum Manufacturer : int
@@ -76,13 +90,13 @@ namespace BELRIDOR.FoundationLibrary
 
   public enum EnvironmentType { Production, Staging, Development };
 
-  public enum ApplicationType { Windows, Console, OfficeAddIn, Silverlight, Phone, Azure, Web, Normal, None }
+  public enum ApplicationType { Windows, Console, OfficeAddIn, Silverlight, Phone, Azure, Web, None, Normal = Windows }
 
   public enum DeleteOldAction { Delete, Skip, BackupAndDelete };
 
-  public enum ReadOnlyAction { MakeWritable, Skip, Throw };
+  public enum ReadOnlyAction { MakeWritable, Skip, Throw, Clear = MakeWritable };
 
-  public enum FolderCopy { SkipEmpty, CopyEmpty };
+  public enum FolderCopy { SkipEmpty, CopyEmpty, IncludeHidden };
 
   public enum PostCopyAction { None, MakeWritable, MakeReadOnly }
 
@@ -91,12 +105,13 @@ namespace BELRIDOR.FoundationLibrary
     CopyAll,
     CopyNewAndChanged,
     CopyNew,
-    CopyChanged
+    CopyChanged,
+    Destination = CopyAll
   }
 
   public enum Depth { Shallow, Deep }
 
-  public enum FileTreeOperation { Shallow, Deep };
+  public enum FileTreeOperation { Shallow, Deep, Recurse = Deep };
 
   public enum ListEnd : int { Head, Tail };
 
@@ -112,7 +127,11 @@ namespace BELRIDOR.FoundationLibrary
     EqualSign, EscapedEqualSign, Ampersand, Comma, CSV, Dot, Path, FileSystemPath,
     UrlPath, EscapedAmpersand, EscapedComma, Pipe, EscapedPipe, EscapedPipeAllowEmpty, Colon,
     Hyphen, Underline, Tabs, IndexKeywordList, IndexKeyword, WhiteSpace, WhiteSpaceAllowStrings, UrlQuery,
-    QueryString, CommaSeparated, SplitOnCommaQuoted, SplitOnLines, SemicolonStrict, Legible
+    QueryString, CommaSeparated, SplitOnCommaQuoted, SplitOnLines, SemicolonStrict, Legible,
+    Column, ExtensionsFilter, UnescapedCSharp, NewLineSeparated, SimpleSplit, UseSubstringsDiscardEmptyEntries, TrimTokens,
+
+    // Modifiers, combined with | with one of the methods above.
+    NoQuotes = 0x10000, NoTrim = 0x20000
   }
 
   public enum RegistryMode : int { Writable, ReadOnly, System }

@@ -233,7 +233,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 
 			string dataColumn = "ga:visits";
 
-			var q = GetRawQueryWithPrimaryDates();
+			var q = GetRawQueryWithPrimaryDates("");
 
 			q.SetSingleDimension(dim);
 			q.SetMetrics(dataColumn);

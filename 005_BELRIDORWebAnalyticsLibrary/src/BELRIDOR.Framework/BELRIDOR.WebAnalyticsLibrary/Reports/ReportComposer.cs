@@ -288,9 +288,9 @@ namespace BELRIDOR.WebAnalyticsLibrary
                 {
                     if (AnalyticsFile.ApplyStatistics)
                     {
-                        foreach (ReportTable table in _mZipTables[section])
+                        foreach (ReportTable zipTable in _mZipTables[section])
                         {
-                            AddIntermediateTableWithHeading(table, null);
+                            AddIntermediateTableWithHeading(zipTable, null);
                         }
                     }
                 }

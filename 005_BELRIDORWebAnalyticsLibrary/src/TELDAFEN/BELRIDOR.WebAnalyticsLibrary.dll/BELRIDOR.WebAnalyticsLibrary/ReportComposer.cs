@@ -567,7 +567,7 @@ namespace BELRIDOR.WebAnalyticsLibrary {
 						qb.AddDimension("ga:pagePath");
 					}
 				}
-				qb.AddPages(CategoryFilterMode, LogOp.AND, FilterType.Exclude, AnalyticsFile.PagesAndCategories);
+				qb.AddPages(CategoryFilterMode, LogOp.And, FilterType.Exclude, AnalyticsFile.PagesAndCategories);
 			}
 			if (ropmode == RestOfMode.ExcludeROW || ropmode == RestOfMode.ExcludeROWandROP) {
 				qb.SetGeoFilters(FilterType.Exclude, AnalyticsFile.UIGeoList);

@@ -9,8 +9,6 @@ using System.Windows;
 
 using BELRIDOR.ChartLibrary;
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.FoundationLibrary.Resources;
-using BELRIDOR.WebAnalyticsLibrary.Strings;
 using BELRIDOR.AppLibrary;
 
 namespace BELRIDOR.WebAnalyticsLibrary

@@ -176,7 +176,19 @@ namespace BELRIDOR.WebAnalyticsLibrary
             /// Adds split information using the 
             /// <see cref="AddSplitInfo"/> method.
             /// </summary>
-            SplitInfo
+            SplitInfo,
+            /// <summary>
+            /// The chart shows a split: adds split information as SplitInfo does.
+            /// </summary>
+            Split,
+            /// <summary>
+            /// Adds neither split information nor section timing.
+            /// </summary>
+            NoStats,
+            /// <summary>
+            /// Adds both the split information and the section timing.
+            /// </summary>
+            Both
         }
 
         /// <summary>
@@ -197,7 +209,11 @@ namespace BELRIDOR.WebAnalyticsLibrary
             switch (addSplitInfo)
             {
                 case ChartSuffix.SplitInfo:
+                case ChartSuffix.Split:
+                case ChartSuffix.Both:
                     AddSplitInfo();
+                    break;
+                case ChartSuffix.NoStats:
                     break;
                 case ChartSuffix.None:
                     break;

@@ -1406,6 +1406,11 @@ namespace BELRIDOR.FoundationLibrary
          return elem.Value.GetBoolValue(d);
       }
 
+      public static bool GetElementBool(this XElement root, string name)
+      {
+         return root.GetElementBool(name, false);
+      }
+
 
       public static IUrl GetElementUrl(this XElement src, string name)
       {
@@ -1603,6 +1608,12 @@ namespace BELRIDOR.FoundationLibrary
       }
 
 
+      public static void SetElement(this XElement self, string name, Enum d)
+      {
+         XName xname = self.ParseName(name);
+         self.SetElementValue(xname, d == null ? null : d.ToString());
+      }
+
       public static void SetElementEnum(this XElement self, string name, object d)
       {
          XName xname = self.ParseName(name);
@@ -1683,6 +1694,11 @@ namespace BELRIDOR.FoundationLibrary
             sl.TrimAll();
          }
          return sl;
+      }
+
+      public static StringList GetElementStringList(this XElement src, string name)
+      {
+         return src.GetElementStringList(name, StringParseMethod.Newlines);
       }
 
       public static StringList GetElementStringList(this XElement src, string name, StringParseMethod m)

@@ -1,6 +1,4 @@
-using BELRIDOR.Collections;
 using BELRIDOR.AppLibrary;
-using BELRIDOR.Globalization;
 
 namespace BELRIDOR.WebAnalyticsLibrary
 {

@@ -1,7 +1,5 @@
 using System;
-using BELRIDOR.Collections;
 using BELRIDOR.AppLibrary;
-using BELRIDOR.Globalization;
 
 namespace BELRIDOR.WebAnalyticsLibrary
 {

@@ -1,6 +1,4 @@
-using BELRIDOR.Collections;
 using BELRIDOR.AppLibrary;
-using BELRIDOR.Globalization;
 using BELRIDOR.FoundationLibrary;
 
 namespace BELRIDOR.WebAnalyticsLibrary

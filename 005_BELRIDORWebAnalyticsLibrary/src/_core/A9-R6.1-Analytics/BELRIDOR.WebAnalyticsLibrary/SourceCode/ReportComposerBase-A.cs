@@ -1,7 +1,6 @@
 using BELRIDOR.AppLibrary;
 using BELRIDOR.ChartLibrary;
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.FoundationLibrary.Providers;
 using BELRIDOR.OpenOfficeLibrary;
 using System;
 using System.Collections.Generic;
@@ -482,11 +481,10 @@ namespace BELRIDOR.WebAnalyticsLibrary
             {
                 // override metrics
                 if (metrics != null)
-                    country.Metrics = metrics;
+                    country.SetMetrics(metrics);
 
                 QueryBuilder query = new QueryBuilder("dimensions=ga:country", "sort=ga:country");
-                query.Values.AddRange(country.Values);
-                query.Add(country.QueryBuilder);
+                query.Add(country);
 
                 // Apply overtime
                 this.SetOverTime(query, overtime);
@@ -498,7 +496,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 
                 ReportTable p = null, s = null;
                 ReportTable temp1, temp2;
-                if (this.DownloadTables(query.ToString(), out temp1, out temp2))
+                if (this.DownloadTables(query.ToString(), out temp1, out temp2, tC.TableName))
                 {
                     p = MergeTables(p, temp1);
                     s = MergeTables(s, temp2);
@@ -631,7 +629,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
             if (metrics != null)
             {
                 var m = metrics;
-                country.Metrics = m;
+                country.SetMetrics(m);
             }
 
             QueryBuilder query = new QueryBuilder("dimensions=ga:country", "sort=ga:country");
@@ -646,7 +644,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 
             ReportTable p = null, s = null;
             ReportTable temp1, temp2;
-            if (this.DownloadTables(query.ToString(), out temp1, out temp2))
+            if (this.DownloadTables(query.ToString(), out temp1, out temp2, tC.TableName))
             {
                 p = MergeTables(p, temp1);
                 s = MergeTables(s, temp2);

@@ -51,7 +51,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 
         public void OpenPackage(IUrl url)
         {
-            FilePackage = FileSystem.Default.OpenZipFile(url, FileAccess.Read, FileShare.Read);
+            FilePackage = FileSystem.Default.OpenZipFileReadOnly(url);
             ThingsToDispose.Add(FilePackage);
 
             ArchiveFile = new DataArchiveFile();
