@@ -7,6 +7,8 @@ namespace BELRIDOR.AppLibrary
 		Cancel,
 		Close,
 		Wizard,
-		NonClosable
+		NonClosable,
+		NoHelpButton = StandardOKCancel, // the names the TELDEDOR user interface gives the OK/Cancel dialog
+		ApplyAndCancel = StandardOKCancel
 		}
 	}

@@ -4,11 +4,8 @@ using System.Windows.Controls;
 using System.Windows;
 using BELRIDOR.FoundationLibrary;
 using BELRIDOR.AppLibrary;
-using BELRIDOR.ApplicationLibrary;
 using BELRIDOR.ChartLibrary;
-using BELRIDOR.FormattedTextLib;
 using BELRIDOR.WebAnalyticsLibrary;
-using AW.DrawingLibrary;
 
 
 namespace BELRIDOR.WebAnalyticsUILibrary

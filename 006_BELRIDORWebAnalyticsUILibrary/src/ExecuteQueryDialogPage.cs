@@ -4,9 +4,7 @@ using System.Windows;
 #endif
 using BELRIDOR.FoundationLibrary;
 using BELRIDOR.AppLibrary;
-using BELRIDOR.ApplicationLibrary;
 using BELRIDOR.ChartLibrary;
-using BELRIDOR.FormattedTextLib;
 using BELRIDOR.WebAnalyticsLibrary;
 
 namespace BELRIDOR.WebAnalyticsUILibrary

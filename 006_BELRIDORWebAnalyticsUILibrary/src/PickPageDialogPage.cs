@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using BELRIDOR.AppLibrary;
-using BELRIDOR.Using;
 using BELRIDOR.FoundationLibrary;
 using BELRIDOR.WebAnalyticsLibrary;
 

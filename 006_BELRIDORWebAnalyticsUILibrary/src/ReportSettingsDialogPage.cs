@@ -2,11 +2,9 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
-using BELRIDOR.Using;
 using BELRIDOR.FoundationLibrary;
 using BELRIDOR.AppLibrary;
 using BELRIDOR.WebAnalyticsLibrary;
-using BELRIDOR.LatticeLibrary;
 
 namespace BELRIDOR.WebAnalyticsUILibrary
   {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using BELRIDOR.Using;
 using BELRIDOR.FoundationLibrary;
 using BELRIDOR.AppLibrary;
 using BELRIDOR.WebAnalyticsLibrary;

@@ -9,7 +9,6 @@ using System.Windows.Documents;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
-using BELRIDOR.Using;
 using BELRIDOR.FoundationLibrary;
 using BELRIDOR.AppLibrary;
 using BELRIDOR.WebAnalyticsLibrary;

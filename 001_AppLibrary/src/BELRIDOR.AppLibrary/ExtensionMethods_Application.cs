@@ -880,7 +880,7 @@ namespace BELRIDOR.AppLibrary
                 personalCode = "Staging";
             }
 
-            Url url = CustomApplication.CheckForUpdatesUrl.ToUrl();
+            Url url = new Url(WebServiceAddresses.OnUpdateServer(CustomApplication.CheckForUpdatesUrl.ToString()));
             url.SetArgument("app", GlobalVariables.ProgramTitle);
             url.SetArgument("registryroot", GlobalVariables.RegistryRoot);
             url.SetArgument("version", version);

@@ -13,6 +13,19 @@ namespace BELRIDOR.FoundationLibrary
          return Uri.EscapeDataString(self);
       }
 
+      /// <summary>The url this string (an url or a file system path) names.</summary>
+      public static IUrl ToUrl(this string self)
+      {
+         return new Url(self);
+      }
+
+      /// <summary>Runs action on this object and returns it (to set up an object where it is made).</summary>
+      public static T With<T>(this T self, Action<T> action)
+      {
+         action(self);
+         return self;
+      }
+
       public static bool HasUrlScheme(this string self, string scheme)
       {
          return self.StartsWith(scheme.Colon());

@@ -228,7 +228,7 @@ namespace BELRIDOR.AppLibrary
       {
       ApplicationNewsException = null;
       ApplicationNewsStream = null;
-      string url = CustomApplication.Current.ApplicationNewsDocumentAddress;
+      string url = WebServiceAddresses.OnUpdateServer(CustomApplication.Current.ApplicationNewsDocumentAddress);
 
       try
         {
@@ -398,7 +398,7 @@ namespace BELRIDOR.AppLibrary
       {
       CompanyNewsException = null;
       CompanyNewsStream = null;
-      string url = CustomApplication.Current.CompanyNewsDocument;
+      string url = WebServiceAddresses.OnUpdateServer(CustomApplication.Current.CompanyNewsDocument);
 
       try
         {

@@ -124,6 +124,8 @@ namespace BELRIDOR.WebAnalyticsLibrary {
                         return GranularityType.Year;
                     case "ga:week":
                         return GranularityType.Week;
+                    case "ga:hour":
+                        return GranularityType.Hourly;
                 }
                 throw new NotSupportedException();
             }
@@ -140,6 +142,9 @@ namespace BELRIDOR.WebAnalyticsLibrary {
                         break;
                     case GranularityType.Week:
                         Granularity = "ga:week";
+                        break;
+                    case GranularityType.Hourly:
+                        Granularity = "ga:hour";
                         break;
                     default:
                         throw new NotSupportedException();

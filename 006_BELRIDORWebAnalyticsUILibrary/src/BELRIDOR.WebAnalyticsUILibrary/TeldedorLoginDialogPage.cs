@@ -42,13 +42,13 @@ namespace BELRIDOR.WebAnalyticsUILibrary
             }
         }
 
-        private static string ProtectPassword(string password)
+        internal static string ProtectPassword(string password)
         {
             byte[] data = ProtectedData.Protect(Encoding.UTF8.GetBytes(password), null, DataProtectionScope.CurrentUser);
             return Convert.ToBase64String(data);
         }
 
-        private static string UnprotectPassword(string stored)
+        internal static string UnprotectPassword(string stored)
         {
             try
             {

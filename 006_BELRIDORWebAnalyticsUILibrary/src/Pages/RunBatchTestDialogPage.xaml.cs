@@ -169,20 +169,20 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 								continue;
 							
 							// there must be a page 'set'
-							if (splitMethod == SplitMethod.OnSite)
+							if (splitMethod == SplitMethod.SplitOnSite)
 							{
 								c.LogStandardLine ("Skipping Split On Site...");
 								continue;
 							}
 							
-							if (splitMethod == SplitMethod.OnDemoSite)
+							if (splitMethod == SplitMethod.SplitOnDemoSite)
 							{
 								c.LogStandardLine ("Skipping Split On DemoSite...");
 								continue;
 							}
 							
 							// need splitfeed
-							if (splitMethod == SplitMethod.OnFeed && file.SplitFeed == null)
+							if (splitMethod == SplitMethod.SplitOnFeed && file.SplitFeed == null)
 							{
 								c.LogStandardLine ("Skipping Split On Feed (no split feed is set)...");
 								continue;

@@ -2,18 +2,10 @@ using System.Text;
 using System.Windows.Controls;
 using BELRIDOR.AppLibrary;
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.UILibrary;
 using BELRIDOR.WebAnalyticsLibrary;
 using System;
 using System.Windows;
 using BELRIDOR.ChartLibrary;
-using BELRIDOR.WebAnalyticsLibrary.Types;
-using BELRIDOR.InfoCenterLibrary;
-using BELRIDOR.WebAnalyticsUILibrary.Dialog;
-using BELRIDOR.WebAnalyticsUILibrary.Dialog.Chart;
-using BELRIDOR.WebAnalyticsUILibrary.Dialog.Location;
-using BELRIDOR.WebAnalyticsUILibrary.Dialog.Pages;
-using BELRIDOR.WebAnalyticsUILibrary.Dialog.SharedPages;
 
 namespace BELRIDOR.WebAnalyticsUILibrary
 {

@@ -261,10 +261,10 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 
       z2 = Caller.AnalyticsFile.PrimaryComputedDateSpan;
 
-      Content._mSplitDateBlock.SetVisible(sm == SplitMethod.Date);
-      Content._mSplitFeedBlock.SetVisible(sm == SplitMethod.Feed);
-      Content._mSplitDateBlock.IsEnabled = sm == SplitMethod.Date;
-      Content._mSplitWarning.SetVisible(sm == SplitMethod.Date && Caller.AnalyticsFile.ComputedSplitSpan == null);
+      Content._mSplitDateBlock.SetVisible(sm == SplitMethod.SplitOnTime);
+      Content._mSplitFeedBlock.SetVisible(sm == SplitMethod.SplitOnFeed);
+      Content._mSplitDateBlock.IsEnabled = sm == SplitMethod.SplitOnTime;
+      Content._mSplitWarning.SetVisible(sm == SplitMethod.SplitOnTime && Caller.AnalyticsFile.ComputedSplitSpan == null);
       Content._mSplitWarning2.SetVisible(z2.IsInvalid);
 
       if (c != null && ((FrameworkElement)c).GetSyncPath() != null)

@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
-using BELRIDOR.CollectionsLibrary;
 using BELRIDOR.FoundationLibrary;
 using Microsoft.Win32;
 using BELRIDOR.AppLibrary;

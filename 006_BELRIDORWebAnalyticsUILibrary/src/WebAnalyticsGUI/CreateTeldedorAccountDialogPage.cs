@@ -1,9 +1,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using BELRIDOR.CollectionsLibrary;
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.WpfLibrary;
 using BELRIDOR.AppLibrary;
 using BELRIDOR.WebAnalyticsLibrary;
 using System.Windows;

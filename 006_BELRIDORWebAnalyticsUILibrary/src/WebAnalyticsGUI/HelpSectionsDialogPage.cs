@@ -1,7 +1,6 @@
 using BELRIDOR.WebAnalyticsLibrary;
 using BELRIDOR.ChartLibrary;
 using BELRIDOR.AppLibrary;
-using BELRIDOR.Collections;
 using BELRIDOR.FoundationLibrary;
 
 namespace BELRIDOR.WebAnalyticsUILibrary

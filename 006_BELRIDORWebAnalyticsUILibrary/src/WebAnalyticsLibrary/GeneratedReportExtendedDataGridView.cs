@@ -38,7 +38,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
                 return true;
             }
 
-            var ed = FindMdiEditor();
+            var ed = this.FindMdiEditor();
             ed.UM.Format("Confirm sending selected generated report(s) to the Recycle Bin?");
             if (!ed.UM.ConfirmOKCancel())
             {

@@ -61,13 +61,13 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 			file.IncludeDescriptions=false;
 			file.IncludeCharts=false;
 			
-			bool allSplits=Content._mAllSplits.IsTrue();
-			bool allROP=Content._mROP.IsTrue();
-			bool allROW=Content._mROW.IsTrue();
-			bool allROS=Content._mROS.IsTrue();
-			bool allGran=Content._mAllGran.IsTrue();
-			bool allStats=Content._mStats.IsTrue();
-			bool clean=Content._mClean.IsTrue();
+			bool allSplits=Content._mAllSplits.IsChecked.IsTrue();
+			bool allROP=Content._mROP.IsChecked.IsTrue();
+			bool allROW=Content._mROW.IsChecked.IsTrue();
+			bool allROS=Content._mROS.IsChecked.IsTrue();
+			bool allGran=Content._mAllGran.IsChecked.IsTrue();
+			bool allStats=Content._mStats.IsChecked.IsTrue();
+			bool clean=Content._mClean.IsChecked.IsTrue();
 			
 			List<int> obs=new List<int>();
 			if(!obs.Contains(file.NumberOfObservations))
@@ -155,7 +155,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 						Caller.DataFeed.ChangeCount++;
 						}
 	
-					ReportType rt=ReportType.Html;
+					ReportType rt=ReportType.Xaml;
 					
 					foreach(DateRange date in dates)
 						{
@@ -240,7 +240,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 																		
 																		string prettylong="";
 																		
-																		if(sm!=SplitMethod.None)
+																		if(sm!=SplitMethod.NoSplit)
 																			{
 																			if(prettylong.Length>0) prettylong+=", ";
 																			prettylong+="[b]Split on {0}[/b]".Fmt(new SplitMethodUIValueCollection().ToUI(sm));

@@ -156,11 +156,11 @@ namespace BELRIDOR.WebAnalyticsUILibrary
       Content.sync_XmlFile_SplitEndDate.IsEnabled = (sdr == DateRange.CustomRange);
       var ds = Caller.AnalyticsFile.PrimaryComputedDateSpan;
 
-      Content._mSplitDateBlock.SetVisible(sm == SplitMethod.DateWiseSplit);
-      Content._mSplitFeedBlock.SetVisible(sm == SplitMethod.WebsiteSplit);
-      Content._mSplitDateBlock.IsEnabled = sm == SplitMethod.DateWiseSplit;
+      Content._mSplitDateBlock.SetVisible(sm == SplitMethod.SplitOnTime);
+      Content._mSplitFeedBlock.SetVisible(sm == SplitMethod.SplitOnFeed);
+      Content._mSplitDateBlock.IsEnabled = sm == SplitMethod.SplitOnTime;
       Content._mSplitWarning.SetVisible(
-          (sm == SplitMethod.DateWiseSplit) &&
+          (sm == SplitMethod.SplitOnTime) &&
           (Caller.AnalyticsFile.ComputedSplitSpan == null)
         );
 

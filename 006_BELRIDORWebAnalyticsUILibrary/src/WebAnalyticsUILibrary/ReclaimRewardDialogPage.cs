@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using BELRIDOR.FoundationFramework;
 using BELRIDOR.AppLibrary;
 using BELRIDOR.FoundationLibrary;
 using BELRIDOR.WebAnalyticsLibrary;

@@ -3,15 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-using BELRIDOR.Collections;
-using BELRIDOR.DataArchiveLibrary;
-using BELRIDOR.DataMaintenanceLibrary;
-using BELRIDOR.Descriptions;
 using BELRIDOR.FoundationLibrary;
 using BELRIDOR.AppLibrary;
-using BELRIDOR.TechnologyLibrary;
-using BELRIDOR.ServerArchiveLibrary;
-using BELRIDOR.UILibrary;
 using BELRIDOR.WebAnalyticsLibrary;
 
 namespace BELRIDOR.WebAnalyticsUILibrary
@@ -203,10 +196,10 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 
       SplitMethod splitMethod =  Content.sync_XmlFile_SplitMethod.GetControlEnum<SplitMethod>();
       DateTimeSpan dateSpan = Caller.AnalyticsFile.PrimaryComputedDateSpan;
-      Content._mSplitDateBlock.SetVisible(splitMethod == SplitMethod.Date);
-      Content._mSplitFeedBlock.SetVisible(splitMethod == SplitMethod.Feed);
-      Content._mSplitDateBlock.IsEnabled = splitMethod == SplitMethod.Date;
-      Content._mSplitWarning.SetVisible(splitMethod == SplitMethod.Date && dateSpan == null);
+      Content._mSplitDateBlock.SetVisible(splitMethod == SplitMethod.SplitOnTime);
+      Content._mSplitFeedBlock.SetVisible(splitMethod == SplitMethod.SplitOnFeed);
+      Content._mSplitDateBlock.IsEnabled = splitMethod == SplitMethod.SplitOnTime;
+      Content._mSplitWarning.SetVisible(splitMethod == SplitMethod.SplitOnTime && dateSpan == null);
       Content._mSplitWarning2.SetVisible(Caller.AnalyticsFile.ComputedDateSpan.Start > Caller.AnalyticsFile.ComputedDateSpan.End);
 
       SetArchiveStatus();
@@ -446,7 +439,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
         if (Caller.DataFeed.EdmanSelect)
         {
           op.AddPropertyChange(new PropertyBag(Caller), "XmlFile/CacheTables", false);
-          op.AddPropertyChange(new PropertyBag(Caller), "XmlFile/SplitMethod", SplitMethod.None);
+          op.AddPropertyChange(new PropertyBag(Caller), "XmlFile/SplitMethod", SplitMethod.NoSplit);
           op.AddPropertyChange(new PropertyBag(Caller), "XmlFile/IncludeROS", true);
           op.AddPropertyChange(new PropertyBag(Caller), "XmlFile/IncludeROW", true);
           op.AddPropertyChange(new PropertyBag(Caller), "XmlFile/IncludeROP", true);

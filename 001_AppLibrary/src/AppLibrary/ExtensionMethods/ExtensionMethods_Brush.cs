@@ -16,5 +16,16 @@ namespace BELRIDOR.AppLibrary
             pi.SetValue(self, Value.SafeGetValue(pi.PropertyType, val), null);
             return true;
         }
+
+        /// <summary>
+        /// The colour of a solid brush as an HTML colour (#RRGGBB); null for a brush of no one colour
+        /// </summary>
+        public static string ToHtmlRgbString(this Brush self)
+        {
+            var solid = self as SolidColorBrush;
+            if (solid == null)
+                return null;
+            return "#{0:X2}{1:X2}{2:X2}".Fmt(solid.Color.R, solid.Color.G, solid.Color.B);
+        }
     }
 }

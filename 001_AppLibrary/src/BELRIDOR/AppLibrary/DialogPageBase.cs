@@ -83,6 +83,13 @@ namespace BELRIDOR.AppLibrary
 
         public bool EnableScrollViewer { get; set; }
 
+        /// <summary>Whether what the page shows is applied to its backend (set by the page: SetCommitStatus).</summary>
+        public bool IsCommitted { get; private set; }
+
+        protected void SetCommitStatus(bool committed) {
+            IsCommitted = committed;
+        }
+
         public bool HasLoadedFromBackend { get; set; }
 
         public Action ThreadAction            { get; set; }    // This function is run in background; post on completion

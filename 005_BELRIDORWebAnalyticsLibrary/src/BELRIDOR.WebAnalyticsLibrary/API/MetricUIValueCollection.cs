@@ -82,6 +82,10 @@ namespace BELRIDOR.WebAnalyticsLibrary
 	/// </summary>
     public class UIMetric : FrameworkPropertyHolder
     {
+        /// <summary>Ticked in the selection tables of the TELDEDOR user interface (their IsSelected column).</summary>
+        public bool IsSelected { get { return _mIsSelected; } set { _mIsSelected = value; RaisePropertyChangedEvent("IsSelected"); } }
+        bool _mIsSelected;
+
         public string Name { get; set; }
         public string UIName { get; set; }
         public string CategoryID { get; set; }

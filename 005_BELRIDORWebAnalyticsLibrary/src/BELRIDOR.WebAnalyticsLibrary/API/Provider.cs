@@ -9,7 +9,16 @@ namespace BELRIDOR.WebAnalyticsLibrary
         DemoArchive,
         DemoSheet_Debug,
         DemoSheet_NonProfit,
-        DemoSheet_ECom
+        DemoSheet_ECom,
+
+        // providers the TELDEDOR user interface (BELRIDOR.WebAnalyticsUILibrary) names
+        LocalArchive, // the data of a data archive saved on this computer
+        OmnitureSiteCatalyst,
+        Eyeviewer,
+
+        // the names other versions of the user interface give the providers above
+        GoogleAnalytics = Google,
+        Archive = LocalArchive
     }
 
     public static class Extensions_Provider

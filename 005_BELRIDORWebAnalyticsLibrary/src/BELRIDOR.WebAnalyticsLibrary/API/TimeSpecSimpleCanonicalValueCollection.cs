@@ -81,14 +81,35 @@ namespace BELRIDOR.WebAnalyticsLibrary
         TestPeriod57,
         TestPeriod58,
         TestPeriod59,
-        TestPeriod60
+        TestPeriod60,
+
+        // ranges the TELDEDOR user interface (BELRIDOR.WebAnalyticsUILibrary) names
+        OnDate,
+        PreviousRange,
+        UniqueVisitors,
+        RangeOf2Weeks,
+        Yesterday,
+        Previous7DaysFromYesterday,
+        Previous6Months,
+
+        // the names other versions of the user interface give the ranges above
+        Custom = BetweenDates,
+        CustomRange = BetweenDates,
+        Range = BetweenDates,
+        Range2 = FromDateToNow,
+        Last_7_Days = Last7Days,
+        Last_30_Days = Last30Days,
+        Last_90_Days = Last90Days,
+        Last2Years = Last730Days,
+        Year_To_Date = ThisYearSofar
     };
 
     public enum CategoryFilter { Safe, Unsafe }
     public enum PageFilterMode { NA, PagesAndCategories, CategoriesOnly, PagesOnly }
     public enum RestOfMode { NA, IncludeROWandROP, ExcludeROWandROP, IncludeROW, ExcludeROW, IncludeROP, ExcludeROP, Combined, Single }
 
-    public enum GranularityType { Day, Week, Month, Year }
+    public enum GranularityType { Day, Week, Month, Year,
+        Hourly } // ga:hour (BatchDownloadDialogPage of the TELDEDOR user interface)
     public enum SplitMethod { 
         NoSplit, 
         SplitOnTime, 
@@ -99,7 +120,12 @@ namespace BELRIDOR.WebAnalyticsLibrary
         SplitOnTenPlusers,
         SplitOnFeed,
         SplitOnSite,
-        SplitOnDemoSite }
+        SplitOnDemoSite,
+
+        // split methods the TELDEDOR user interface names (SaveArchiveDialogPage passes them by)
+        StartDate,
+        StartWeek,
+        StartMonth }
 
     public enum OverTime { None, 
         Period, 
@@ -110,7 +136,12 @@ namespace BELRIDOR.WebAnalyticsLibrary
         SplitOverTime, 
         CurrentDates,
         CurrentDatesOverTime,
-        All }
+        All,
+
+        // periods the TELDEDOR user interface downloads its selection data for
+        Month,
+        Yearly,
+        EntireRange = All }
 
     public enum Reward
     {
@@ -118,14 +149,20 @@ namespace BELRIDOR.WebAnalyticsLibrary
     }
 
     public enum Timers { Standard, WithFirstTimers, WithTwoTimersAndUp }
-    public enum VisitType { Bouncers, OneTimers, TwoTimers, ThreetoNiners, TenPlusers}
+    public enum VisitType { Bouncers, OneTimers, TwoTimers, ThreetoNiners, TenPlusers,
+        // visit types BatchDownloadDialogPage downloads
+        Any, NotBounce, KeyEvent, FirstSession, RepeatSession }
 
     public enum SortOrder { Descending, Ascending }
-    public enum Op { Equals, NotEquals, GreaterThan, LesserThan, GreaterThanOrEqual, LesserThanOrEqual, DoesMatchRegex, DoesNotMatchRegex, DoesContainSubstring, DoesNotContainSubstring }
-    public enum LogOp { And, Or }
+    public enum Op { Equals, NotEquals, GreaterThan, LesserThan, GreaterThanOrEqual, LesserThanOrEqual, DoesMatchRegex, DoesNotMatchRegex, DoesContainSubstring, DoesNotContainSubstring,
+        GREATER_THAN = GreaterThan } // the name UIFilterExtendedDataGridView gives it
+    public enum LogOp { And, Or, None }
     public enum FilterType { NA, Include, Exclude, IncludeOnly, Neutral = NA }
 
-    public enum GenerationType { User, OnDemand, DataArchive }
+    public enum GenerationType { User, OnDemand, DataArchive,
+        Batch, // RunBatchTestDialogPage
+        // the names the TELDEDOR user interface gives the types above
+        Interactive = User, Unattended = OnDemand, Continent = DataArchive }
     public enum ReportType { Xps, Xaml, Pdf, Word, PowerPoint, Spreadsheet }
     public enum RequestStatus { None, Uploaded, Downloaded, Done }
 
@@ -141,7 +178,20 @@ namespace BELRIDOR.WebAnalyticsLibrary
         EveryFriday,
         EverySaturday,
         EverySunday,
-        FirstDayOfMonth
+        FirstDayOfMonth,
+
+        // the names the TELDEDOR user interface (AnalyticsEditor's report scheduler) gives the times above
+        Off = Never,
+        Daily = EveryDay,
+        Weekdays = EveryWorkDay,
+        MondayWeekly = EveryMonday,
+        TuesdayWeekly = EveryTuesday,
+        WednesdayWeekly = EveryWednesday,
+        ThursdayWeekly = EveryThursday,
+        FridayWeekly = EveryFriday,
+        SaturdayWeekly = EverySaturday,
+        SundayWeekly = EverySunday,
+        Monthly = FirstDayOfMonth
     }
 
 }

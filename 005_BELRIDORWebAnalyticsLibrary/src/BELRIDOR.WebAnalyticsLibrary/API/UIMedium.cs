@@ -7,6 +7,10 @@ namespace BELRIDOR.WebAnalyticsLibrary
 {
     public class UIMedium : FrameworkPropertyHolder
     {
+        /// <summary>Ticked in the selection tables of the TELDEDOR user interface (their IsSelected column).</summary>
+        public bool IsSelected { get { return _mIsSelected; } set { _mIsSelected = value; RaisePropertyChangedEvent("IsSelected"); } }
+        bool _mIsSelected;
+
         public string Name { get; set; }
         public string UIName { get { return new MediumUIValueCollection().ToUI(Name, Name); } }
         public int Percent { get; set; }

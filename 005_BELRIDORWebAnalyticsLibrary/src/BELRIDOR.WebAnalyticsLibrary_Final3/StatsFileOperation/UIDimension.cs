@@ -10,6 +10,10 @@ namespace BELRIDOR.WebAnalyticsLibrary
 	/// </summary>
 	public class UIDimension : FrameworkPropertyHolder
 	{
+		/// <summary>Ticked in the selection tables of the TELDEDOR user interface (their IsSelected column).</summary>
+		public bool IsSelected { get { return _mIsSelected; } set { _mIsSelected = value; RaisePropertyChangedEvent("IsSelected"); } }
+		bool _mIsSelected;
+
 		/// <summary>
 		/// The system name of this dimension
 		/// </summary>

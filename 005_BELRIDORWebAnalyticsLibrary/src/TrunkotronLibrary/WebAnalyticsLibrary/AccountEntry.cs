@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Collections.ObjectModel;
 using BELRIDOR.FoundationLibrary;
 
 namespace BELRIDOR.WebAnalyticsLibrary
@@ -55,6 +56,20 @@ namespace BELRIDOR.WebAnalyticsLibrary
 				return "Demo Application";
 
 			return "{0} {1}".Fmt(this.Title, WebPropertyId.Paren());
+		}
+	}
+
+	public static class ExtensionMethods_AccountEntry
+	{
+		/// <summary>
+		/// The entries after a first one that names no feed, for a choice that may be left unset
+		/// (the split feed of ServerSettingsDialogPage).
+		/// </summary>
+		public static ObservableCollection<AccountEntry> PrependNotSetEntry(this ObservableCollection<AccountEntry> self)
+		{
+			var entries = new ObservableCollection<AccountEntry>(self);
+			entries.Insert(0, new AccountEntry { Title = BELRIDOR.AppLibrary.SharedStrings.NotSet });
+			return entries;
 		}
 	}
 }

@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Windows.Controls;
 using System.Xml.XPath;
-using BELRIDOR.FoundationFramework;
 using BELRIDOR.AppLibrary;
 using BELRIDOR.FoundationLibrary;
 using BELRIDOR.WebAnalyticsLibrary;

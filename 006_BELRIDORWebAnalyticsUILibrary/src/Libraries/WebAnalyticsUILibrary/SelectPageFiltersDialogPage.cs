@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using System.Xml.XPath;
-using BELRIDOR.FoundationFramework;
 using BELRIDOR.AppLibrary;
 using BELRIDOR.WebAnalyticsLibrary;
 using BELRIDOR.ChartLibrary;

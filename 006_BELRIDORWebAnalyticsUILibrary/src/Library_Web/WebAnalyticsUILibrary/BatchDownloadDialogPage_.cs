@@ -123,7 +123,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
                                     Content._mCurrentSetup.Inlines.SetFormat("Current query = [b]{0}[/b]".Fmt(tname));
                                 });
 
-								var dt = Caller.DataFeed.DownloadDataTable(b, "Batch - " + tname);
+								var dt = Caller.DataFeed.DownloadDataTable(b, "Batch - " + tname, null);
 
 								if (dt.Columns.Count > 0)
 								{

@@ -90,15 +90,15 @@ namespace BELRIDOR.WebAnalyticsUILibrary
                 {
                     a.SplitDateRangeOfInterest = DateRange.Yesterday;
                 }
-                else if (file.GranularityType == GranularityType.Daily)
+                else if (file.GranularityType == GranularityType.Day)
                 {
                     a.SplitDateRangeOfInterest = DateRange.Yesterday;
                 }
-                else if (file.GranularityType == GranularityType.Weekly)
+                else if (file.GranularityType == GranularityType.Week)
                 {
                     a.SplitDateRangeOfInterest = DateRange.Previous7DaysFromYesterday;
                 }
-                else if (file.GranularityType == GranularityType.Monthly)
+                else if (file.GranularityType == GranularityType.Month)
                 {
                     a.SplitDateRangeOfInterest = DateRange.Previous6Months;
                 }

@@ -2,7 +2,6 @@ using BELRIDOR.AppLibrary;
 using BELRIDOR.FoundationLibrary;
 using BELRIDOR.WebAnalyticsLibrary;
 using System;
-using Action=BELRIDOR.FoundationLibrary.Action;
 
 namespace BELRIDOR.WebAnalyticsUILibrary
 {

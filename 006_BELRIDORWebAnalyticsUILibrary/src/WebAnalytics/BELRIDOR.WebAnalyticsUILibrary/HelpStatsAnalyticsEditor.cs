@@ -20,7 +20,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 
         protected override IReportComposer CreateComposer(GenerationType gt, ExecContext exe, ReportType t, IUrl target, WebAnalyticsFile afile, DataFeed feed)
         {
-            HelpStatsReportComposer c = new HelpStatsReportComposer(exe, t, target, (StatisticsWebAnalyticsFile)afile, feed);
+            StatisticsReportComposer c = new StatisticsReportComposer(exe, t, target, (StatisticsWebAnalyticsFile)afile, feed);
             c.GenerationType = gt;
 
             return c;

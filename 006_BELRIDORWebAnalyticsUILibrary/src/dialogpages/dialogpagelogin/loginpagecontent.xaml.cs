@@ -6,7 +6,6 @@ using BELRIDOR.WebAnalyticsLibrary;
 using BELRIDOR.WebAnalyticsUILibrary;
 using BELRIDOR.WebAnalyticsServerLibrary;
 using BELRIDOR.AppLibrary;
-using BELRIDOR.AppLibrary.Threading;
 
 using System.ServiceModel;
 

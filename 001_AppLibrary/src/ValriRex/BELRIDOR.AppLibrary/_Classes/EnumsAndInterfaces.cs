@@ -102,6 +102,8 @@ namespace BELRIDOR.AppLibrary
   {
     None,
     InitializeComponent,
+    Deferred = None, // the names the TELDEDOR user interface gives None (the page is set up before Run)
+    Mode1 = None,
   }
 
   public enum SearchType { Stem, NGram1, NGram2, NGram3 };
@@ -131,7 +133,14 @@ namespace BELRIDOR.AppLibrary
     TopTab,
     BottomTab,
     Wizard,
-    SinglePage
+    SinglePage,
+    // the styles the TELDEDOR user interface names; the page selector draws them as tabs
+    ComboBoxStyle = TopTab,
+    ComboBox = TopTab,
+    TabStyle = TopTab,
+    Tabs = TopTab,
+    Tree = LeftTab,
+    List = LeftTab
   }
 
   public enum SaveMethod

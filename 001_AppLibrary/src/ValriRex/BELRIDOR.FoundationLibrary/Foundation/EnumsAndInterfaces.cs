@@ -65,7 +65,16 @@ namespace BELRIDOR.FoundationLibrary
     Quiz,
     Survey,
     Ballot,
-    NorreVel = HelpBrowser // the Doc Viewer is NorreVel's help browser
+    // the web-analysis brands the TELDEDOR user interface (BELRIDOR.WebAnalyticsUILibrary) names
+    Garsano,
+    Quadetro_Web_Analytics,
+    Quadetro_Melnofen_Web_Analytics,
+    Quadetro_OnDemand_Analytics,
+    WebAnalyticsDemo,
+    NorreVel = HelpBrowser, // the Doc Viewer is NorreVel's help browser
+    RalrarexStatistics = Statistics, // the names the TELDEDOR user interface gives these brands
+    RalrarexGAStudio = GAStudio,
+    RalrarexHelpStats = HelpStats
   }
 
   public enum Manufacturer : int
@@ -80,7 +89,8 @@ namespace BELRIDOR.FoundationLibrary
     NorreVelMedia
   }
 
-  public enum ReleaseStatus {Alpha, Beta, Final, Debug, Release, ReleaseBuild};
+  public enum ReleaseStatus {Alpha, Beta, Final, Debug, Release, ReleaseBuild,
+    Archive = ReleaseBuild, Public = Release}; // the names the TELDEDOR user interface gives the released builds
 
   public enum LicenseKeyStatus { Invalid, Valid, InTrial, TrialExpired, Expired};
 

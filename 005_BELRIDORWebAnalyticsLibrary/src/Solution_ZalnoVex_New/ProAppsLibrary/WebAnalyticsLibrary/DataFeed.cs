@@ -183,6 +183,8 @@ namespace BELRIDOR.WebAnalyticsLibrary
             DownloadLandingPages = false;
         }
 		public bool GalsarixSelect { get; set; }
+		/// <summary>The name ServerSettingsDialogPage (its "EdmanSelect" wizard button) gives GalsarixSelect.</summary>
+		public bool EdmanSelect { get { return GalsarixSelect; } set { GalsarixSelect = value; } }
         public DateRange SplitDateRangeOfInterest { get; set; }
 		public DateRange? DateRangeOfInterest { get; set; }
 		public DateTime? FirstEntryDate { get; set; }

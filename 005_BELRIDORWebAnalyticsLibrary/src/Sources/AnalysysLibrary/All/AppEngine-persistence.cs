@@ -61,6 +61,10 @@ namespace BELRIDOR.WebAnalyticsLibrary
 
     public class UIPage : FrameworkPropertyHolder
     {
+        /// <summary>Ticked in the selection tables of the TELDEDOR user interface (their IsSelected column).</summary>
+        public bool IsSelected { get { return _mIsSelected; } set { _mIsSelected = value; RaisePropertyChangedEvent("IsSelected"); } }
+        bool _mIsSelected;
+
         public string Path { get; set; }
         public string Title { get; set; }
         public int Percent { get; set; }

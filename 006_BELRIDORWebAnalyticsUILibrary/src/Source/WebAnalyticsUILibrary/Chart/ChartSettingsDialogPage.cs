@@ -3,11 +3,7 @@ using System.Windows;
 using BELRIDOR.AppLibrary;
 using BELRIDOR.ChartLibrary;
 using BELRIDOR.FoundationLibrary;
-using BELRIDOR.InfoCenterLibrary;
-using BELRIDOR.UILibrary;
 using BELRIDOR.WebAnalyticsLibrary;
-using BELRIDOR.WebAnalyticsLibrary.Types;
-using Action=BELRIDOR.FoundationLibrary.Action;
 
 namespace BELRIDOR.WebAnalyticsUILibrary
 {
@@ -140,13 +136,13 @@ namespace BELRIDOR.WebAnalyticsUILibrary
             base.CheckRefreshStatus ();
 
             
-            bool flag = ((BagEditor) ed).ChartSettingsAreEqual (Content);
+            bool flag = ((BagEditor) Caller).ChartSettingsAreEqual (Content);
             SetCommitStatus (flag);
             if (flag)
             {
                 return;
             }
-            ((BagEditor) ed).ApplyChartSettings (Content);
+            ((BagEditor) Caller).ApplyChartSettings (Content);
         }
     }
 }

@@ -23,7 +23,7 @@ using System.Text;
 
 namespace BELRIDOR.WebAnalyticsUILibrary
 {
-	public abstract class AnalyticsEditor: Editor
+	public abstract partial class AnalyticsEditor: Editor
 	{
 
 		public static string ServerName = "web-analysis";
@@ -480,7 +480,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 			
 			r.ReportRequestID = Guid.NewGuid().ToString();
 			r.ReportRecipients = new StringList("recipient@reports.example");
-			r.ReportType = ReportType.Html;
+			r.ReportType = ReportType.Xaml;
 			r.TeldedorAccountName = AnalyticsFile.TeldedorAccountName;
 			r.ReportName = AnalyticsFile.SourceUrl.NameWithoutExtension;
 
@@ -780,7 +780,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 			ReportType t = AnalyticsFile.ReportType;
 			if (cc.Command is GenerateReportXamlCommand)
 			{
-				t = ReportType.Flash;
+				t = ReportType.Xaml;
 			}
 			else if (cc.Command is GenerateReportPowerPointCommand)
 			{
@@ -793,7 +793,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 
 			Url url = null;
 		
-			if (t==ReportType.PDF||t==ReportType.Word)
+			if (t==ReportType.Pdf||t==ReportType.Word)
 			{
 				IUrl w = Registry.GetApplicationPath("winword.exe");
 				if (w==null||!w.DoesFileExist())
@@ -931,7 +931,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 				}
 			}
 			url = AnalyticsFile.GenerateOutputUrl(t).ToUrl();
-			if (t==ReportType.Flash)
+			if (t==ReportType.Xaml)
 			{
 				url.OpenAs = FileExtensions.OpenForViewing;
 			}
@@ -1820,7 +1820,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 
 		protected override void InitializeToolBar(CustomToolBar item)
 		{
-         Label l = item.AddLabel("Generate");
+         Label l = Command.AddLabel(item, "Generate");
          l.FontWeight = FontWeights.Bold;
          new GenerateReportCommand().AddTo(item, this);
 

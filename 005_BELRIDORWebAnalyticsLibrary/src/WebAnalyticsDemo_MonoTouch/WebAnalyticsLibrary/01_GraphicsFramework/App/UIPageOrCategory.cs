@@ -9,6 +9,10 @@ namespace BELRIDOR.WebAnalyticsLibrary
 {
 	public class UIPageOrCategory : FrameworkPropertyHolder
 	{
+		/// <summary>Ticked in the selection tables of the TELDEDOR user interface (their IsSelected column).</summary>
+		public bool IsSelected { get { return _mIsSelected; } set { _mIsSelected = value; RaisePropertyChangedEvent("IsSelected"); } }
+		bool _mIsSelected;
+
 		public string PathSource
 		{
 			get

@@ -3,10 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using BELRIDOR.AppLibrary;
 using BELRIDOR.ChartLibrary;
-using BELRIDOR.CoreLibrary;
 using BELRIDOR.FoundationLibrary;
 using BELRIDOR.WebAnalyticsLibrary;
-using BELRIDOR.Nsfw;
 using Microsoft.Win32;
 using System.Windows.Resources;
 

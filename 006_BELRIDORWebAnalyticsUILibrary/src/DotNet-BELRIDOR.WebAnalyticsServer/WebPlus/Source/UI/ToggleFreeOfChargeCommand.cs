@@ -1,6 +1,7 @@
 using System.Windows.Controls;
 using BELRIDOR.AppLibrary;
 using BELRIDOR.FoundationLibrary;
+using BELRIDOR.WebAnalyticsLibrary;
 
 namespace BELRIDOR.WebAnalyticsUILibrary
 {

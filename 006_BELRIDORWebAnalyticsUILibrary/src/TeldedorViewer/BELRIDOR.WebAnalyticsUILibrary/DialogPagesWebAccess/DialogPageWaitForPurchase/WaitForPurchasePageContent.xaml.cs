@@ -2,12 +2,8 @@ using System.Windows;
 using System.Windows.Controls;
 
 using BELRIDOR.AppLibrary;
-using BELRIDOR.Utils;
 
-using BELRIDOR.WebAnalytics;
-using BELRIDOR.WebAnalyticsServerLibrary.AnalyticsServices;
 
-using BELRIDOR.LicenseServices;
 
 namespace BELRIDOR.WebAnalyticsUILibrary
 {

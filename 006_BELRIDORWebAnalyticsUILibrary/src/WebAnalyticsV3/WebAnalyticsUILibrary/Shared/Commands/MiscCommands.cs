@@ -60,6 +60,15 @@ namespace BELRIDOR.WebAnalyticsUILibrary
         }
     }
 
+    public class TeldedorManageAccountCommand : Command
+    {
+        public TeldedorManageAccountCommand()
+        {
+            Text = "Manage Account...";
+            IsCheckable = false;
+        }
+    }
+
     #endregion
 
     // Misc
@@ -89,6 +98,14 @@ namespace BELRIDOR.WebAnalyticsUILibrary
         public BatchTestCommand()
         {
             Text = "Run Batch Test...";
+        }
+    }
+
+    public class BatchDownloadCommand : Command
+    {
+        public BatchDownloadCommand()
+        {
+            Text = "Run Batch Download...";
         }
     }
 

@@ -10,7 +10,6 @@ using BELRIDOR.AppLibrary;
 using BELRIDOR.ChartLibrary;
 using BELRIDOR.WebAnalyticsLibrary;
 
-using BELRIDOR.ChartLibrary.ChartDefWizard;
 
 namespace BELRIDOR.WebAnalyticsUILibrary
 {
