@@ -9,8 +9,6 @@ namespace BELRIDOR.AppLibrary
     using System.Windows.Ink;
     using System.Resources;
     using System.Windows.Media.TextFormatting;
-    using System.Windows.Controls.DataVisualization;
-    using System.Windows.Controls.DataVisualization.Charting;
     using System.ServiceModel;
     using System.Windows.Interop;
     using System.Data.Linq.Mapping;
