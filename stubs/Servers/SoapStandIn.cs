@@ -6,84 +6,27 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using System.Xml.Linq;
 
 namespace BELRIDOR.Stubs.Servers
 {
-	public abstract class SoapStandIn : IDisposable
+	public abstract class SoapStandIn : HttpStandIn
 	{
 		public static readonly XNamespace SoapNs = "http://schemas.xmlsoap.org/soap/envelope/";
-
-		HttpListener _mListener;
-		Thread _mThread;
 
 		/// <summary>The path of the service below the host, as in the address the client names.</summary>
 		public abstract string ServicePath { get; }
 
-		/// <summary>The full address of the service once started (the client's endpoint address).</summary>
-		public string Address { get; private set; }
-
 		/// <summary>How many SOAP calls were answered.</summary>
 		public int CallCount { get; private set; }
 
-		/// <summary>Starts listening on the host and port (port 0: a free port of this machine).</summary>
-		public string Start(string host = "127.0.0.1", int port = 0)
+		protected override string AddressBelow(string root)
 		{
-			if (port == 0) port = FindFreePort();
-			string root = "http://" + host + ":" + port + "/";
-			_mListener = new HttpListener();
-			_mListener.Prefixes.Add(root);
-			_mListener.Start();
-			Address = root + ServicePath.TrimStart('/');
-			_mThread = new Thread(Listen) { IsBackground = true, Name = GetType().Name };
-			_mThread.Start();
-			return Address;
+			return root + ServicePath.TrimStart('/');
 		}
 
-		public void Stop()
-		{
-			if (_mListener == null) return;
-			try { _mListener.Stop(); _mListener.Close(); } catch (ObjectDisposedException) { }
-			_mListener = null;
-		}
-
-		public void Dispose()
-		{
-			Stop();
-		}
-
-		static int FindFreePort()
-		{
-			var l = new TcpListener(IPAddress.Loopback, 0);
-			l.Start();
-			int port = ((IPEndPoint)l.LocalEndpoint).Port;
-			l.Stop();
-			return port;
-		}
-
-		void Listen()
-		{
-			while (true)
-			{
-				HttpListenerContext context;
-				try
-				{
-					var listener = _mListener;
-					if (listener == null) return;
-					context = listener.GetContext();
-				}
-				catch (HttpListenerException) { return; }
-				catch (ObjectDisposedException) { return; }
-				catch (InvalidOperationException) { return; }
-				try { Handle(context); }
-				catch (Exception) { try { context.Response.Abort(); } catch (Exception) { } }
-			}
-		}
-
-		void Handle(HttpListenerContext context)
+		protected override void Handle(HttpListenerContext context)
 		{
 			var request = context.Request;
 			if (request.HttpMethod != "POST")

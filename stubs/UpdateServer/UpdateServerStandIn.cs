@@ -15,15 +15,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Security;
 using System.Text;
-using System.Threading;
 using System.Xml.Linq;
 
 namespace BELRIDOR.Stubs.UpdateServer
 {
-	public class UpdateServerStandIn : IDisposable
+	public class UpdateServerStandIn : BELRIDOR.Stubs.Servers.HttpStandIn
 	{
 		/// <summary>One release file the server holds.</summary>
 		public class Release
@@ -37,14 +35,8 @@ namespace BELRIDOR.Stubs.UpdateServer
 			public bool IsMsi { get { return FullPath.EndsWith(".msi", StringComparison.OrdinalIgnoreCase); } }
 		}
 
-		HttpListener _mListener;
-		Thread _mThread;
-
 		/// <summary>The folder of the releases.</summary>
 		public string Folder { get; private set; }
-
-		/// <summary>The server's address once started ("http://127.0.0.1:PORT").</summary>
-		public string Address { get; private set; }
 
 		public UpdateServerStandIn(string folder)
 		{
@@ -52,30 +44,15 @@ namespace BELRIDOR.Stubs.UpdateServer
 			Directory.CreateDirectory(Folder);
 		}
 
-		/// <summary>Starts listening on the host and port (port 0: a free port of this machine).</summary>
-		public string Start(string host = "127.0.0.1", int port = 0)
+		/// <summary>The server's address once started ("http://127.0.0.1:PORT").</summary>
+		protected override string AddressBelow(string root)
 		{
-			if (port == 0)
-			{
-				var l = new TcpListener(IPAddress.Loopback, 0);
-				l.Start();
-				port = ((IPEndPoint)l.LocalEndpoint).Port;
-				l.Stop();
-			}
-			Address = "http://" + host + ":" + port;
-			_mListener = new HttpListener();
-			_mListener.Prefixes.Add(Address + "/");
-			_mListener.Start();
-			_mThread = new Thread(Listen) { IsBackground = true, Name = "UpdateServerStandIn" };
-			_mThread.Start();
-			return Address;
+			return root.TrimEnd('/');
 		}
 
-		public void Dispose()
+		protected override void OnFailure(HttpListenerContext context, Exception ex)
 		{
-			if (_mListener == null) return;
-			try { _mListener.Stop(); _mListener.Close(); } catch (ObjectDisposedException) { }
-			_mListener = null;
+			Write(context.Response, 500, "text/plain", Encoding.UTF8.GetBytes(ex.Message), null);
 		}
 
 		/// <summary>The releases in the folder: the public ones, or those of a personal code.</summary>
@@ -151,26 +128,7 @@ namespace BELRIDOR.Stubs.UpdateServer
 			return text.ToString();
 		}
 
-		void Listen()
-		{
-			while (true)
-			{
-				HttpListenerContext context;
-				try
-				{
-					var listener = _mListener;
-					if (listener == null) return;
-					context = listener.GetContext();
-				}
-				catch (HttpListenerException) { return; }
-				catch (ObjectDisposedException) { return; }
-				catch (InvalidOperationException) { return; }
-				try { Handle(context); }
-				catch (Exception ex) { try { Write(context.Response, 500, "text/plain", Encoding.UTF8.GetBytes(ex.Message), null); } catch (Exception) { } }
-			}
-		}
-
-		void Handle(HttpListenerContext context)
+		protected override void Handle(HttpListenerContext context)
 		{
 			var request = context.Request;
 			string path = request.Url.AbsolutePath;
