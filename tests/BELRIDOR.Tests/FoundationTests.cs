@@ -19,7 +19,33 @@ namespace BELRIDOR.Tests
             Assert.Equal("a,b\n1,2", FileSystem.Default.ReadString(file));
             Assert.Equal(7, file.GetByteSize());
             Assert.NotEqual(file.ToString(), FileSystem.Default.GenerateUniqueUrl(file).ToString());
+
+            // A stream its caller has just written (BitmapSource.Save, the batch download's CSV) arrives whole.
+            var written = new MemoryStream();
+            var writer = new StreamWriter(written);
+            writer.Write("x,y");
+            writer.Flush();
+            FileSystem.Default.WriteUrl(written, file);
+            Assert.Equal("x,y", FileSystem.Default.ReadString(file));
             Directory.Delete(folder.ToFileSystemPath(), true);
+        }
+
+        [Fact]
+        public void AZippedHelpTopicIsReadThroughTheArchiveThatHoldsIt()
+        {
+            // CustomFrame and XamlFile hand AcquireZipFile the url of a topic inside a .xamlhelpz.
+            IUrl archive = new Url(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xamlhelpz"));
+            using (var package = System.IO.Packaging.Package.Open(archive.ToFileSystemPath(), FileMode.Create))
+            using (var writer = new StreamWriter(package.CreatePart(new System.Uri("/Content/topic.xaml", System.UriKind.Relative), "text/xml").GetStream()))
+                writer.Write("<FlowDocument/>");
+            IUrl topic = Url.CreateWithinZip(archive, new Url("Content/topic.xaml"));
+
+            var zip = FileSystem.Default.AcquireZipFile(topic);
+            Assert.Equal("<FlowDocument/>", new StreamReader(zip.MapFile(topic)).ReadToEnd());
+            Assert.Same(zip, FileSystem.Default.AcquireZipFile(archive));
+            FileSystem.Default.CloseZipFile(archive);
+            FileSystem.Default.CloseZipFile(archive);
+            File.Delete(archive.ToFileSystemPath());
         }
 
         [Fact]

@@ -119,6 +119,8 @@ namespace BELRIDOR.FoundationLibrary
 
         public void WriteUrl(Stream src, IUrl url)
         {
+            if (src.CanSeek)
+                src.Position = 0;
             using (var target = OpenFileForWriting(url))
                 CopyToStream(src, target);
         }
@@ -139,10 +141,12 @@ namespace BELRIDOR.FoundationLibrary
 
         #region Zip archives
 
-        /// <summary>Opens (or shares the open) zip archive at url; each call is matched by CloseZipFile.</summary>
+        /// <summary>Opens (or shares the open) zip archive at url, or the one that holds url; each call is matched by CloseZipFile.</summary>
         public ZipFile AcquireZipFile(IUrl url)
         {
             ZipFile zip;
+            if (url.IsWithinZipFile)
+                url.ExtractZipFile(out url);
             if (!_mZipFiles.TryGetValue(url, out zip))
             {
                 zip = new ZipFile { IsGlobal = true };
