@@ -18,9 +18,6 @@ namespace BELRIDOR.Stubs.Servers
 		/// <summary>The path of the service below the host, as in the address the client names.</summary>
 		public abstract string ServicePath { get; }
 
-		/// <summary>How many SOAP calls were answered.</summary>
-		public int CallCount { get; private set; }
-
 		protected override string AddressBelow(string root)
 		{
 			return root + ServicePath.TrimStart('/');
@@ -63,7 +60,6 @@ namespace BELRIDOR.Stubs.Servers
 				return;
 			}
 
-			lock (this) CallCount++;
 			var reply = new XDocument(new XElement(SoapNs + "Envelope",
 				new XAttribute(XNamespace.Xmlns + "soap", SoapNs.NamespaceName),
 				new XElement(SoapNs + "Body", answer)));

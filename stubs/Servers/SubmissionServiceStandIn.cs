@@ -3,7 +3,7 @@
 // (UserInputFile), publish the doc set's files, set and e-mail its participants
 // (DistributionListFile), report on the answers and tell whether a user has answered.
 // Not the product's server: it keeps what it is sent in memory and answers from it. It sends no
-// e-mail: EmailParticipants puts the messages in Outbox.
+// e-mail: EmailParticipants writes the messages to the standard output.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -24,29 +24,9 @@ namespace BELRIDOR.Stubs.Servers
 			public List<KeyValuePair<string, string>> Participants = new List<KeyValuePair<string, string>>();	// e-mail, full name
 		}
 
-		public class MailMessage
-		{
-			public string To { get; set; }
-			public string Subject { get; set; }
-			public string Body { get; set; }
-		}
-
 		readonly Dictionary<string, DocSet> _mDocSets = new Dictionary<string, DocSet>(StringComparer.OrdinalIgnoreCase);
-		readonly List<MailMessage> _mOutbox = new List<MailMessage>();
 
 		public override string ServicePath { get { return "ExampleSubmissionService/Asmx.SubmissionServer.asmx"; } }
-
-		/// <summary>The doc sets the service has been sent data for.</summary>
-		public DocSet this[string docSetId]
-		{
-			get { lock (_mDocSets) { DocSet d; return _mDocSets.TryGetValue(docSetId, out d) ? d : null; } }
-		}
-
-		/// <summary>The e-mails EmailParticipants would have sent (a copy).</summary>
-		public List<MailMessage> Outbox
-		{
-			get { lock (_mDocSets) return new List<MailMessage>(_mOutbox); }
-		}
 
 		protected override XElement Answer(XElement op)
 		{
@@ -169,18 +149,13 @@ namespace BELRIDOR.Stubs.Servers
 			return d.Participants.Count;
 		}
 
-		/// <summary>Writes the invitation of each participant of a doc set to the outbox; answers how many.</summary>
+		/// <summary>Writes the invitation of each participant of a doc set to the standard output; answers how many.</summary>
 		long EmailParticipants(string docSetId)
 		{
 			DocSet d = Acquire(docSetId);
 			foreach (var p in d.Participants)
 			{
-				_mOutbox.Add(new MailMessage
-				{
-					To = p.Key,
-					Subject = d.FriendlyName ?? d.Id,
-					Body = string.Format("Dear {0},\n\nplease answer {1}: {2}", p.Value ?? p.Key, d.FriendlyName ?? d.Id, d.PublishedLink ?? d.Id),
-				});
+				Console.WriteLine("To: {0}\nSubject: {1}\n\nDear {2},\n\nplease answer {1}: {3}\n", p.Key, d.FriendlyName ?? d.Id, p.Value ?? p.Key, d.PublishedLink ?? d.Id);
 			}
 			return d.Participants.Count;
 		}

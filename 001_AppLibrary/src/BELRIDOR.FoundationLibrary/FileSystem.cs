@@ -150,7 +150,7 @@ namespace BELRIDOR.FoundationLibrary
             if (!_mZipFiles.TryGetValue(url, out zip))
             {
                 zip = new ZipFile { IsGlobal = true };
-                zip.LoadReadOnly(url);
+                zip.Load(url, FileAccess.Read, FileShare.Read);
                 _mZipFiles[url] = zip;
             }
             zip.OpenCounter++;

@@ -83,11 +83,7 @@ namespace BELRIDOR.AppLibrary
 
         public bool EnableScrollViewer { get; set; }
 
-        /// <summary>Whether what the page shows is applied to its backend (set by the page: SetCommitStatus).</summary>
-        public bool IsCommitted { get; private set; }
-
         protected void SetCommitStatus(bool committed) {
-            IsCommitted = committed;
         }
 
         public bool HasLoadedFromBackend { get; set; }

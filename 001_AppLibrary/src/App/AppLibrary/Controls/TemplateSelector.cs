@@ -4,10 +4,6 @@ using BELRIDOR.FoundationLibrary;
 
 namespace BELRIDOR.AppLibrary
 {
-	/// <summary>
-	/// The list of new-file templates the New File dialog offers; the editors fill Templates,
-	/// InitializeTemplates shows them, and SelectedTemplate is the user's choice.
-	/// </summary>
 	public class TemplateSelector : UserControl
 	{
 		#region Properties

@@ -4,9 +4,6 @@ using System.Windows.Media;
 
 namespace BELRIDOR.AppLibrary
 {
-    /// <summary>
-    /// The caret a selection layer shows where dragged files would be dropped.
-    /// </summary>
     public class DropTargetCaret : Border
     {
         public DropTargetCaret()
@@ -17,9 +14,6 @@ namespace BELRIDOR.AppLibrary
             Visibility = Visibility.Hidden;
         }
 
-        /// <summary>
-        /// Shows the caret over the given rectangle (in the coordinates of the layer), or hides it when there is none.
-        /// </summary>
         public void Set(Rect? rect)
         {
             if (rect == null || rect.Value.IsEmpty)

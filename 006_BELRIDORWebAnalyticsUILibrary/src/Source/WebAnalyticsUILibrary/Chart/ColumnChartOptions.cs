@@ -9,12 +9,6 @@ using BELRIDOR.FoundationLibrary;
 
 namespace BELRIDOR.WebAnalyticsUILibrary
 {
-    /// <summary>
-    /// The column chart options of ChartSettingsDialogPage (label padding and spacing, tick size,
-    /// shadow angle, bar and area width, bar spacing, bar threshold width, minimum bar height,
-    /// maximum number of sections); its value is a ColumnChartOptions element holding the options
-    /// that are set.
-    /// </summary>
     public class ColumnChartOptions : Grid, IValueHolder
     {
         public TextBox LabelPad { get; private set; }
@@ -97,7 +91,6 @@ namespace BELRIDOR.WebAnalyticsUILibrary
         }
     }
 
-    /// <summary>An editor whose chart settings ChartSettingsDialogPage compares with its page and applies.</summary>
     public interface BagEditor
     {
         bool ChartSettingsAreEqual(ChartSettingsPageContent content);
@@ -106,7 +99,6 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 
     public abstract partial class AnalyticsEditor : BagEditor
     {
-        /// <summary>The column chart options of the report (its ColumnChartOptions element; null when none are set).</summary>
         public XElement ColumnChartOptions
         {
             get { return AnalyticsFile == null ? null : AnalyticsFile.Root.Element("ColumnChartOptions"); }
@@ -133,7 +125,6 @@ namespace BELRIDOR.WebAnalyticsUILibrary
         }
     }
 
-    /// <summary>Two values (ChartSettingsDialogPage: the name of a setting and its name in the user interface).</summary>
     public class Pair<T1, T2>
     {
         public T1 First { get; set; }
@@ -148,7 +139,6 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 
     public static class ExtensionMethods_ChartSettingsTextBox
     {
-        /// <summary>The number the text box holds (invariant or current culture); null when it holds none.</summary>
         public static double? GetDoubleValueFromControl(this TextBox self)
         {
             double d;
@@ -160,7 +150,6 @@ namespace BELRIDOR.WebAnalyticsUILibrary
             return null;
         }
 
-        /// <summary>Whether the text box holds a number above zero; says which setting (name.Second) does not.</summary>
         public static bool HasPositiveValue(this TextBox self, Pair<string, string> name)
         {
             double? d = self.GetDoubleValueFromControl();
@@ -173,7 +162,6 @@ namespace BELRIDOR.WebAnalyticsUILibrary
         }
     }
 
-    /// <summary>A message box with the program's title.</summary>
     public static class MessageDialog
     {
         public static MessageBoxResult ShowLocalized(string message, MessageBoxImage image)

@@ -51,7 +51,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 
         public void OpenPackage(IUrl url)
         {
-            FilePackage = FileSystem.Default.OpenZipFileReadOnly(url);
+            FilePackage = FileSystem.Default.OpenZipFile(url, FileAccess.Read, FileShare.Read);
             ThingsToDispose.Add(FilePackage);
 
             ArchiveFile = new DataArchiveFile();
