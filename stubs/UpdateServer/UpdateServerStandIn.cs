@@ -115,7 +115,7 @@ namespace BELRIDOR.Stubs.UpdateServer
 		/// <summary>The news: a FlowDocument naming the public releases, newest first.</summary>
 		public string NewsDocument(out DateTime modified)
 		{
-			var releases = GetReleases(null).OrderByDescending(r => r.Version).ToList();
+			var releases = GetReleases(null).GroupBy(r => new { r.Name, r.Version }).Select(g => g.First()).OrderByDescending(r => r.Version).ToList();
 			var text = new StringBuilder();
 			text.Append("<FlowDocument xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\">");
 			if (releases.Count == 0)
