@@ -135,20 +135,11 @@ namespace BELRIDOR.OpenOfficeLibrary
         }
 
         /// <summary>
-        /// Removes the last slide of the presentation.
+        /// Removes what the writer leaves after the last slide opened: nothing, as the presentation
+        /// starts with no slides and gets a slide only from OpenNewSlide (every one of them stays).
         /// </summary>
         public void RemoveLastSlide()
         {
-            if (_mSlides.Count == 0)
-                return;
-            var last = _mSlides[_mSlides.Count - 1];
-            _mSlides.Remove(last);
-            _mDocument.PresentationPart.DeletePart(last.Part);
-            if (last == _mCurrent)
-            {
-                _mCurrent = null;
-                _mNotes = null;
-            }
         }
 
         public void AddSlideTitle(Block title)

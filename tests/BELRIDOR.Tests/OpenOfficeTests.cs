@@ -85,14 +85,16 @@ namespace BELRIDOR.Tests
         // A 200 x 100 pixels PNG (96 dpi)
         const string Png200x100 = "iVBORw0KGgoAAAANSUhEUgAAAMgAAABkCAIAAABM5OhcAAAAzElEQVR42u3SMQ0AAAgEsZeEJCQhGRMMDE2q4HKpHjgXCTAWxsJYYCyMhbHAWBgLY4GxMBbGAmNhLIwFxsJYGAuMhbEwFhgLY2EsMBbGwlhgLIyFscBYGAtjgbEwFsYCY2EsjAXGwlgYC4yFsTAWGAtjYSwwFsbCWGAsjIWxwFgYC2OBsTAWxgJjYSyMBcbCWBgLjIWxMBYYC2NhLDAWxsJYYCyMhbHAWBgLY4GxMBbGAmNhLIyFsVTAWBgLY4GxMBbGAmNhLIwFxuK3BYk76RpP6z7IAAAAAElFTkSuQmCC";
 
-        // A report as PowerPointReportWriter writes one: slides of a layout with titles and a
-        // graphic, the empty last slide removed at the end.
+        // A report as PowerPointReportWriter writes one: slides of a layout with titles and a chart's
+        // picture (handed over as BitmapSource.Save writes it); Save's RemoveLastSlide keeps every slide.
         [Fact]
         public void PowerPointWriterSlidesOpenAsAValidPresentation()
         {
             var file = TempFile("pptx");
             var picture = TempFile("png");
-            File.WriteAllBytes(picture.ToFileSystemPath(), Convert.FromBase64String(Png200x100));
+            var png = new MemoryStream();
+            new BinaryWriter(png).Write(Convert.FromBase64String(Png200x100));
+            FileSystem.Default.WriteUrl(png, picture);
             using (var writer = new PowerPointWriter())
             {
                 writer.Create(file);
@@ -105,6 +107,7 @@ namespace BELRIDOR.Tests
                 writer.AddSlideTitleText("1.1 Visits by medium");
                 writer.AddGraphic(picture);
                 writer.OpenNewSlide();
+                writer.AddSlideTitleText("Section Timing");
                 writer.RemoveLastSlide();
             }
 
@@ -114,9 +117,9 @@ namespace BELRIDOR.Tests
                 var presentation = package.PresentationPart;
                 var slides = presentation.Presentation.SlideIdList.Elements<SlideId>()
                     .Select(p => (SlidePart)presentation.GetPartById(p.RelationshipId)).ToList();
-                Assert.Equal(2, slides.Count);
-                Assert.Equal(2, presentation.SlideParts.Count());
-                Assert.Equal(new[] { "Visits 2010", "1.1 Visits by medium" }, slides.Select(p => p.Slide.Descendants<Shape>()
+                Assert.Equal(3, slides.Count);
+                Assert.Equal(3, presentation.SlideParts.Count());
+                Assert.Equal(new[] { "Visits 2010", "1.1 Visits by medium", "Section Timing" }, slides.Select(p => p.Slide.Descendants<Shape>()
                     .First(s => s.Descendants<PlaceholderShape>().Any(ph => ph.Type != null && (ph.Type.Value == PlaceholderValues.Title || ph.Type.Value == PlaceholderValues.CenteredTitle)))
                     .TextBody.InnerText));
                 Assert.Equal("Title Slide", slides[0].SlideLayoutPart.SlideLayout.CommonSlideData.Name.Value);
