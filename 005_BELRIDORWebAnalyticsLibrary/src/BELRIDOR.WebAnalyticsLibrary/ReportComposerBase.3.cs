@@ -113,7 +113,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
         /// </summary>
         public virtual IEnumerable<string> VisitTypes
         {
-            get { return Enum.GetNames(typeof(VisitType)); }
+            get { return GetTimesOfVisits().Select(p => p.Name); }
         }
 
         protected string GetVisitTypesWidth(string visitType)
