@@ -52,6 +52,15 @@ namespace BELRIDOR.Tests
             Assert.Contains(again.Filters.Filters, f => f.Left == "ga:visits" && f.Right == "10");
         }
 
+        // The batch download's visit types, one query each: each gets its own filter (Any none).
+        [Fact]
+        public void SetVisitTypeGivesEachBatchVisitTypeItsOwnFilter()
+        {
+            var filters = new[] { VisitType.Any, VisitType.NotBounce, VisitType.KeyEvent, VisitType.FirstSession, VisitType.RepeatSession }
+                .Select(vt => { var q = new QueryBuilder("metrics=ga:visits"); q.SetVisitType(vt); return q.Filters.ToString(); });
+            Assert.Equal(new[] { "", ";ga:visitCount!%3D1,ga:pageDepth!%3D1", ";ga:eventCategory%3D~^Custom\\|", ";ga:visitCount%3D%3D1", ";ga:visitCount!%3D1" }, filters);
+        }
+
         // A data archive as the batch download writes one (analytics file, archive info, log, cached tables)
         // and as the editor opens it again.
         [Fact]

@@ -548,6 +548,18 @@ namespace BELRIDOR.WebAnalyticsLibrary
 				case VisitType.TenPlusers:
 					SetTenPlusers(ft);
 					break;
+				case VisitType.NotBounce:
+					SetBouncers(FilterType.Exclude);
+					break;
+				case VisitType.KeyEvent:
+					SetCustomEventFilter(ft, null);
+					break;
+				case VisitType.FirstSession:
+					SetCountOfVisitsFilter(Op.Equals, 1);
+					break;
+				case VisitType.RepeatSession:
+					SetCountOfVisitsFilter(Op.NotEquals, 1);
+					break;
 			}
 		}
 		/// <summary>
