@@ -124,8 +124,6 @@ namespace BELRIDOR.WebAnalyticsLibrary {
                         return GranularityType.Year;
                     case "ga:week":
                         return GranularityType.Week;
-                    case "ga:hour":
-                        return GranularityType.Hourly;
                 }
                 throw new NotSupportedException();
             }
@@ -142,9 +140,6 @@ namespace BELRIDOR.WebAnalyticsLibrary {
                         break;
                     case GranularityType.Week:
                         Granularity = "ga:week";
-                        break;
-                    case GranularityType.Hourly:
-                        Granularity = "ga:hour";
                         break;
                     default:
                         throw new NotSupportedException();

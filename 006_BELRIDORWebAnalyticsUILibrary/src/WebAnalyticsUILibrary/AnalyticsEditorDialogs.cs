@@ -119,7 +119,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 				
 				foreach(SplitMethod sm in Enum.GetValues(typeof(SplitMethod)))
 					{
-					if(sm==SplitMethod.StartDate || sm==SplitMethod.StartWeek || sm==SplitMethod.StartMonth)
+					if(sm==SplitMethod.SplitOnSite || sm==SplitMethod.SplitOnDemoSite)
 						continue;
 						
 					if(allSplits || sm==file.SplitMethod)

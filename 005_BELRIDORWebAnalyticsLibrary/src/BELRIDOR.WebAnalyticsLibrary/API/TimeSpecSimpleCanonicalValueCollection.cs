@@ -108,8 +108,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
     public enum PageFilterMode { NA, PagesAndCategories, CategoriesOnly, PagesOnly }
     public enum RestOfMode { NA, IncludeROWandROP, ExcludeROWandROP, IncludeROW, ExcludeROW, IncludeROP, ExcludeROP, Combined, Single }
 
-    public enum GranularityType { Day, Week, Month, Year,
-        Hourly } // ga:hour (BatchDownloadDialogPage of the TELDEDOR user interface)
+    public enum GranularityType { Day, Week, Month, Year }
     public enum SplitMethod { 
         NoSplit, 
         SplitOnTime, 
@@ -120,12 +119,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
         SplitOnTenPlusers,
         SplitOnFeed,
         SplitOnSite,
-        SplitOnDemoSite,
-
-        // split methods the TELDEDOR user interface names (SaveArchiveDialogPage passes them by)
-        StartDate,
-        StartWeek,
-        StartMonth }
+        SplitOnDemoSite }
 
     public enum OverTime { None, 
         Period, 

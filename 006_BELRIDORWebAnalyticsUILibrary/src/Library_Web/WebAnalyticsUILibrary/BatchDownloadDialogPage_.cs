@@ -54,7 +54,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 
             var file = (WebAnalyticsFile)Caller.AnalyticsFile.Clone();
 
-            file.GranularityType = GranularityType.Hourly;
+            file.GranularityType = GranularityType.Day;
 			file.ApplyStatistics = false;
 			
 			IUrl folder = Url.UserDocumentsCompanyPath.AddFolder("BatchDownloads");

@@ -86,7 +86,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
                 a.TryDownloadFirstEntry( file );
 
                 //Default ranges
-                if (file.GranularityType == GranularityType.Hourly)
+                if (file.GranularityType == GranularityType.Day)
                 {
                     a.SplitDateRangeOfInterest = DateRange.Yesterday;
                 }
