@@ -972,6 +972,9 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 			}
 			if (ok.IsTrue())
 			{
+				new GeneratedReportFile(new System.Xml.Linq.XDocument(AnalyticsFile.Document)) { GeneratedUrl = url, GenerationTime = DateTime.Now }
+					.Save(url.ToExtension(GeneratedReportFile.Extension));
+				GeneratedReportFile.DefaultOutputFolderChangeCount++;
 				ApplicationTracker.Default.TrackCustomEvent("Generate",t.ToString(),comp.ComposeTime);
 				bool doFileOpen = 
 					!dlg.Page.Content.registry_true_AutoOpen.IsChecked.IsTrue();
