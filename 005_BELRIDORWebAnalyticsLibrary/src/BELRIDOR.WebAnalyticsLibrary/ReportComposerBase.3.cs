@@ -7,20 +7,10 @@ namespace BELRIDOR.WebAnalyticsLibrary
     using System.Data;
     using System.Linq;
 
-    /// <summary>
-    /// The members of ReportComposerBase that its other partial files call and none of them holds:
-    /// the composition of a whole report, the downloads shared by the sections, and the helpers
-    /// that match rows to the report's times, media and splits.
-    /// </summary>
     public abstract partial class ReportComposerBase<T> : DisposableController, IVariableSource, IReportComposer where T : WebAnalyticsFile
     {
         #region Report
 
-        /// <summary>
-        /// Composes the whole report: prolog, table of contents and parameters, the sections of
-        /// ComposeReport1, the raw and overflow tables, the epilog and the section timing; then saves
-        /// it to the writer's target.
-        /// </summary>
         public void ComposeReport()
         {
             StartTime = DateTime.Now;
@@ -49,9 +39,6 @@ namespace BELRIDOR.WebAnalyticsLibrary
             Writer.Save();
         }
 
-        /// <summary>
-        /// The title page of the report.
-        /// </summary>
         protected virtual void AddProlog()
         {
             if (!AnalyticsFile.IncludeProlog) return;
@@ -71,20 +58,10 @@ namespace BELRIDOR.WebAnalyticsLibrary
             Writer.SetBody();
         }
 
-        /// <summary>
-        /// The number of the section being composed ("1.1", ...), set by OpenSectionSlide.
-        /// </summary>
         protected string CurrentSection { get; set; }
 
-        /// <summary>
-        /// True once the "Report" sheet of a spreadsheet report has its heading.
-        /// </summary>
         protected bool AddedReportSection { get; set; }
 
-        /// <summary>
-        /// A spreadsheet report that carries its round-trip information (the parameters with the
-        /// Backend and every table, so that it can be read back as a ReportSheet).
-        /// </summary>
         protected bool IncludeSpreadsheetReportSlide
         {
             get { return ReportType == ReportType.Spreadsheet && AnalyticsFile.IncludeSpreadsheetRoundtripInfo; }
@@ -100,17 +77,11 @@ namespace BELRIDOR.WebAnalyticsLibrary
             get { return AnalyticsFile.IncludeAllIntermediateTables; }
         }
 
-        /// <summary>
-        /// Whether a table holding the rows of both periods marks where the split period starts.
-        /// </summary>
         protected bool IncludeSplitterRow
         {
             get { return AnalyticsFile.HasTimeSplit; }
         }
 
-        /// <summary>
-        /// The visit types the sections break visits down into (the names of GetTimesOfVisits).
-        /// </summary>
         public virtual IEnumerable<string> VisitTypes
         {
             get { return GetTimesOfVisits().Select(p => p.Name); }
@@ -130,10 +101,6 @@ namespace BELRIDOR.WebAnalyticsLibrary
             return DownloadTable(query, name, null, null);
         }
 
-        /// <summary>
-        /// Downloads a table through the data feed and keeps it among the report's raw tables;
-        /// tag (a medium, geographic dimension or query name) goes to its SourceTag.
-        /// </summary>
         protected ReportTable DownloadTable(string query, string name, string longname, string tag)
         {
             var table = DataFeed.DownloadDataTable(query, name, longname);
@@ -146,11 +113,6 @@ namespace BELRIDOR.WebAnalyticsLibrary
             return table;
         }
 
-        /// <summary>
-        /// When the split period lies inside the report period, the base period has a second part
-        /// after the split (SecondaryComputedDateSpan): downloads the table's query for it and adds
-        /// its rows to the table.
-        /// </summary>
         protected void DownloadAndAddSecondaryDateRange(ReportTable table)
         {
             if (table == null || !AnalyticsFile.HasTimeSplit)
@@ -169,9 +131,6 @@ namespace BELRIDOR.WebAnalyticsLibrary
                 table.Append(more);
         }
 
-        /// <summary>
-        /// Appends the rows of table to merged (or starts it with table).
-        /// </summary>
         protected ReportTable MergeTables(ReportTable merged, ReportTable table)
         {
             if (merged == null)
@@ -181,9 +140,6 @@ namespace BELRIDOR.WebAnalyticsLibrary
             return merged;
         }
 
-        /// <summary>
-        /// A row summing up the visits and pageviews of the base and split tables of an area.
-        /// </summary>
         protected DataRow CreateRow(string label, ReportTable p, ReportTable s)
         {
             var dt = new DataTable(label);
@@ -205,9 +161,6 @@ namespace BELRIDOR.WebAnalyticsLibrary
             return table.DataRows.Sum(r => r.Get<int>(column));
         }
 
-        /// <summary>
-        /// The title of the page (its most viewed ga:pageTitle); a category's own name.
-        /// </summary>
         protected string DownloadTitle(QueryPath path)
         {
             if (path.PathType != QueryPath.Type.Page)
@@ -227,10 +180,6 @@ namespace BELRIDOR.WebAnalyticsLibrary
             return row.Field<string>("ga:pageTitle");
         }
 
-        /// <summary>
-        /// The pageviews and visits of a page or category over the report's dates, with its title
-        /// in Properties["ga:pageTitle"].
-        /// </summary>
         protected ReportTable DownloadPage(QueryPath path)
         {
             var q = GetRawQueryWithDates("");
@@ -242,10 +191,6 @@ namespace BELRIDOR.WebAnalyticsLibrary
             return table;
         }
 
-        /// <summary>
-        /// The pageviews and visits of a page or category (of all pages when path is null) per
-        /// time of the report (see MatchesTime).
-        /// </summary>
         protected ReportTable DownloadPageOverTime(QueryPath path)
         {
             var q = GetRawQueryWithTotalDates("");
@@ -258,9 +203,6 @@ namespace BELRIDOR.WebAnalyticsLibrary
             return DownloadTable(q.ToString(), name, "Page over time - {0}".Fmt(name), null);
         }
 
-        /// <summary>
-        /// The new, returning and all visits over time (and of the split), by name.
-        /// </summary>
         protected bool DownloadVisitorsOverTimeData()
         {
             if (_mVisitorsOverTime != null)
@@ -294,10 +236,6 @@ namespace BELRIDOR.WebAnalyticsLibrary
 
         #region Rows
 
-        /// <summary>
-        /// The time of the report (as GetTimeRangeTimes names it: "20090105", "2009:02" for a week
-        /// or month, "2009") a row of a table with the report's time dimensions belongs to.
-        /// </summary>
         protected bool MatchesTime(DataRow row, string time)
         {
             var cols = row.Table.Columns;
@@ -317,9 +255,6 @@ namespace BELRIDOR.WebAnalyticsLibrary
             return false;
         }
 
-        /// <summary>
-        /// Whether the day of a row (its ga:date) lies in the time of the report named time.
-        /// </summary>
         protected bool DoesDayMatchLongMonth(DataRow row, string time)
         {
             var date = row.Get<string>("ga:date").GetDateTimeValue();
@@ -337,10 +272,6 @@ namespace BELRIDOR.WebAnalyticsLibrary
             return d != null && d.Value.DayOfWeek == day;
         }
 
-        /// <summary>
-        /// Whether a row (with the ga:medium dimension) belongs to the medium; "ROS" holds the media
-        /// not selected in the analytics file.
-        /// </summary>
         protected bool HasMedium(DataRow row, QueryMedium medium)
         {
             var m = row.Get<string>("ga:medium");
@@ -349,17 +280,11 @@ namespace BELRIDOR.WebAnalyticsLibrary
             return m == medium.Name;
         }
 
-        /// <summary>
-        /// Indents the label of a row that stands under a heading row of the same table.
-        /// </summary>
         protected void IndentLabel(DataRow row, string column)
         {
             row[column] = "\u00A0\u00A0\u00A0\u00A0" + row[column];
         }
 
-        /// <summary>
-        /// Marks where the split period starts: a heading row before the next row added.
-        /// </summary>
         protected void AddSplitterRow(ReportTable table, string text)
         {
             table.RowSectionHeaders[table.Rows.Count] = text;
@@ -369,10 +294,6 @@ namespace BELRIDOR.WebAnalyticsLibrary
 
         #region Tables and charts
 
-        /// <summary>
-        /// Gives the rows whose label is a time of the report (see GetTimeRangeTimes) a readable
-        /// chart label: the date, the week's first day, the month or the year.
-        /// </summary>
         protected void PrepareChartLabels(ReportTable table)
         {
             if (table.LabelsColumn == null || !table.Columns.Contains(table.LabelsColumn) || _mTimeRangeIntervals == null)
@@ -402,9 +323,6 @@ namespace BELRIDOR.WebAnalyticsLibrary
             }
         }
 
-        /// <summary>
-        /// Names the standard Visits and Split columns (and chart series) after the report's base and split.
-        /// </summary>
         protected void SetStandardSplitHeaders(ReportTable table)
         {
             if (!AnalyticsFile.HasSplit)
@@ -429,9 +347,6 @@ namespace BELRIDOR.WebAnalyticsLibrary
                 table.ColumnHeaders["Split"] = ToCount(splitName);
         }
 
-        /// <summary>
-        /// The table of the categories' numbers: "Category 1" is the first category path, and so on.
-        /// </summary>
         protected void AddCategoryLegend(string title)
         {
             var legend = new ReportTable(title);
@@ -456,9 +371,6 @@ namespace BELRIDOR.WebAnalyticsLibrary
             AddSlideTable(legend, false);
         }
 
-        /// <summary>
-        /// The visits per geographic area (the dim column of data and split), as a table and a chart.
-        /// </summary>
         protected void AddGeo(ReportTable data, ReportTable split, string title, string dimUI, string dim, CustomChart.ChartType chartType)
         {
             const string dataColumn = "ga:visits";
