@@ -1,22 +1,20 @@
 // Stand-in for Google Analytics as BELRIDOR's DataFeed calls it: Google's ClientLogin
 // (POST /accounts/ClientLogin) and the GA Data Export API v2 data feed (GET /analytics/feeds/data)
-// and account feed (GET /analytics/feeds/accounts/default), served over HTTP (HttpListener).
+// and account feed (GET /analytics/feeds/accounts/default), served over HTTP (HttpStandIn).
 // It signs in the accounts of its data set and computes every feed from that data set.
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
-using System.Threading;
 using System.Web;
 using System.Xml.Linq;
 
 namespace GoogleAnalyticsStandIn
 {
-    public class GoogleAnalyticsServer : IDisposable
+    public class GoogleAnalyticsServer : BELRIDOR.Stubs.Servers.HttpStandIn
     {
         static readonly XNamespace _smAtom = "http://www.w3.org/2005/Atom";
         static readonly XNamespace _smDxp = "http://schemas.google.com/analytics/2009";
@@ -24,60 +22,19 @@ namespace GoogleAnalyticsStandIn
 
         readonly AnalyticsData _mData;
         readonly Dictionary<string, StandInAccount> _mTokens = new Dictionary<string, StandInAccount>();
-        HttpListener _mListener;
-        Thread _mThread;
 
         public GoogleAnalyticsServer(AnalyticsData data)
         {
             _mData = data;
         }
 
-        /// <summary>The address it listens at, such as http://localhost:8123/ (set by Start).</summary>
-        public string Prefix { get; private set; }
-
-        /// <summary>Starts answering at prefix (an HttpListener prefix ending in "/").</summary>
-        public void Start(string prefix)
+        /// <summary>The address once started ("http://HOST:PORT"), as GoogleAnalyticsAddresses.GoogleServer takes it.</summary>
+        protected override string AddressBelow(string root)
         {
-            Prefix = prefix;
-            _mListener = new HttpListener();
-            _mListener.Prefixes.Add(prefix);
-            _mListener.Start();
-            _mThread = new Thread(Serve) { IsBackground = true, Name = "GoogleAnalyticsStandIn" };
-            _mThread.Start();
+            return root.TrimEnd('/');
         }
 
-        public void Stop()
-        {
-            if (_mListener == null)
-                return;
-            _mListener.Close();
-            _mListener = null;
-        }
-
-        public void Dispose()
-        {
-            Stop();
-        }
-
-        void Serve()
-        {
-            var listener = _mListener;
-            while (listener != null && listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return; // stopped
-                }
-                ThreadPool.QueueUserWorkItem(_ => Answer(context));
-            }
-        }
-
-        void Answer(HttpListenerContext context)
+        protected override void Handle(HttpListenerContext context)
         {
             var response = context.Response;
             try
@@ -90,20 +47,21 @@ namespace GoogleAnalyticsStandIn
                 else if (path == "/analytics/feeds/accounts/default" && context.Request.HttpMethod == "GET")
                     AnswerAccountFeed(context);
                 else
-                    Send(response, 404, "text/plain", "Not found: " + path);
+                    Write(response, 404, "text/plain", "Not found: " + path);
             }
             catch (QueryException ex)
             {
-                Send(response, 400, "text/plain", ex.Message);
+                Write(response, 400, "text/plain", ex.Message);
             }
             catch (ArgumentException ex)
             {
-                Send(response, 400, "text/plain", ex.Message);
+                Write(response, 400, "text/plain", ex.Message);
             }
-            catch (Exception ex)
-            {
-                Send(response, 500, "text/plain", ex.ToString());
-            }
+        }
+
+        protected override void OnFailure(HttpListenerContext context, Exception ex)
+        {
+            Write(context.Response, 500, "text/plain", ex.ToString());
         }
 
         /// <summary>Checks Email and Passwd of the form; answers SID/LSID/Auth lines, or 403 Error=BadAuthentication.</summary>
@@ -117,14 +75,14 @@ namespace GoogleAnalyticsStandIn
             var account = _mData.FindAccount(form["Email"], form["Passwd"]);
             if (account == null)
             {
-                Send(context.Response, 403, "text/plain", "Error=BadAuthentication\n");
+                Write(context.Response, 403, "text/plain", "Error=BadAuthentication\n");
                 return;
             }
 
             string token = Guid.NewGuid().ToString("N");
             lock (_mTokens)
                 _mTokens[token] = account;
-            Send(context.Response, 200, "text/plain",
+            Write(context.Response, 200, "text/plain",
                 "SID=" + Guid.NewGuid().ToString("N") + "\nLSID=" + Guid.NewGuid().ToString("N") + "\nAuth=" + token + "\n");
         }
 
@@ -138,7 +96,7 @@ namespace GoogleAnalyticsStandIn
                 lock (_mTokens)
                     _mTokens.TryGetValue(header.Substring(scheme.Length).Trim(), out account);
             if (account == null)
-                Send(context.Response, 401, "text/plain", "Token invalid");
+                Write(context.Response, 401, "text/plain", "Token invalid");
             return account;
         }
 
@@ -152,7 +110,7 @@ namespace GoogleAnalyticsStandIn
             var profile = account.Profiles.FirstOrDefault(p => p.TableId == query.Ids);
             if (profile == null)
             {
-                Send(context.Response, 403, "text/plain", "User does not have permission to view this profile: " + query.Ids);
+                Write(context.Response, 403, "text/plain", "User does not have permission to view this profile: " + query.Ids);
                 return;
             }
 
@@ -250,24 +208,7 @@ namespace GoogleAnalyticsStandIn
 
         static void SendFeed(HttpListenerResponse response, XElement feed)
         {
-            Send(response, 200, "application/atom+xml; charset=UTF-8", new XDocument(new XDeclaration("1.0", "UTF-8", null), feed).Declaration + feed.ToString(SaveOptions.DisableFormatting));
-        }
-
-        static void Send(HttpListenerResponse response, int status, string contentType, string text)
-        {
-            try
-            {
-                var bytes = Encoding.UTF8.GetBytes(text);
-                response.StatusCode = status;
-                response.ContentType = contentType;
-                response.ContentLength64 = bytes.Length;
-                response.OutputStream.Write(bytes, 0, bytes.Length);
-                response.Close();
-            }
-            catch (Exception)
-            {
-                // the client went away
-            }
+            Write(response, 200, "application/atom+xml; charset=UTF-8", new XDocument(new XDeclaration("1.0", "UTF-8", null), feed).Declaration + feed.ToString(SaveOptions.DisableFormatting));
         }
     }
 }

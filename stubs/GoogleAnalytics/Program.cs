@@ -28,7 +28,8 @@ namespace GoogleAnalyticsStandIn
             }
 
             var server = new GoogleAnalyticsServer(AnalyticsData.Load(data));
-            server.Start(prefix);
+            var address = new Uri(prefix);
+            server.Start(address.Host, address.Port);
             Console.WriteLine("Google Analytics stand-in serving {0} at {1}", data, prefix);
             Thread.Sleep(Timeout.Infinite);
             return 0;

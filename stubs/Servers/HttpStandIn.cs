@@ -3,6 +3,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 
 namespace BELRIDOR.Stubs.Servers
@@ -51,6 +52,23 @@ namespace BELRIDOR.Stubs.Servers
 		public void Dispose()
 		{
 			Stop();
+		}
+
+		/// <summary>Answers with a status, a content type and a body (and the time it was last changed, when given).</summary>
+		protected static void Write(HttpListenerResponse response, int status, string contentType, byte[] data, DateTime? modified = null)
+		{
+			response.StatusCode = status;
+			response.ContentType = contentType;
+			if (modified.HasValue)
+				response.Headers[HttpResponseHeader.LastModified] = modified.Value.ToString("R");
+			response.ContentLength64 = data.Length;
+			response.OutputStream.Write(data, 0, data.Length);
+			response.OutputStream.Close();
+		}
+
+		protected static void Write(HttpListenerResponse response, int status, string contentType, string text)
+		{
+			Write(response, status, contentType, Encoding.UTF8.GetBytes(text));
 		}
 
 		static int FindFreePort()

@@ -83,16 +83,6 @@ namespace BELRIDOR.Stubs.Servers
 			Write(response, 500, "text/xml; charset=utf-8", fault.ToString(SaveOptions.DisableFormatting));
 		}
 
-		static void Write(HttpListenerResponse response, int status, string contentType, string text)
-		{
-			byte[] data = Encoding.UTF8.GetBytes(text);
-			response.StatusCode = status;
-			response.ContentType = contentType;
-			response.ContentLength64 = data.Length;
-			response.OutputStream.Write(data, 0, data.Length);
-			response.OutputStream.Close();
-		}
-
 		/// <summary>
 		/// Answers one operation: gets the operation element of the request body (for example
 		/// &lt;SubmitErrorReport xmlns="..."&gt;) and returns the response element

@@ -52,7 +52,7 @@ namespace BELRIDOR.Stubs.UpdateServer
 
 		protected override void OnFailure(HttpListenerContext context, Exception ex)
 		{
-			Write(context.Response, 500, "text/plain", Encoding.UTF8.GetBytes(ex.Message), null);
+			Write(context.Response, 500, "text/plain", ex.Message);
 		}
 
 		/// <summary>The releases in the folder: the public ones, or those of a personal code.</summary>
@@ -138,7 +138,7 @@ namespace BELRIDOR.Stubs.UpdateServer
 			{
 				var query = request.QueryString;
 				XDocument answer = CheckVersion(query["version"], query["personalcode"], root + "/updates/files/");
-				Write(context.Response, 200, "text/xml; charset=utf-8", Encoding.UTF8.GetBytes(answer.ToString()), null);
+				Write(context.Response, 200, "text/xml; charset=utf-8", answer.ToString());
 				return;
 			}
 
@@ -163,18 +163,7 @@ namespace BELRIDOR.Stubs.UpdateServer
 				return;
 			}
 
-			Write(context.Response, 404, "text/plain", Encoding.UTF8.GetBytes("Not found: " + path), null);
-		}
-
-		static void Write(HttpListenerResponse response, int status, string contentType, byte[] data, DateTime? modified)
-		{
-			response.StatusCode = status;
-			response.ContentType = contentType;
-			if (modified.HasValue)
-				response.Headers[HttpResponseHeader.LastModified] = modified.Value.ToString("R");
-			response.ContentLength64 = data.Length;
-			response.OutputStream.Write(data, 0, data.Length);
-			response.OutputStream.Close();
+			Write(context.Response, 404, "text/plain", "Not found: " + path);
 		}
 	}
 }

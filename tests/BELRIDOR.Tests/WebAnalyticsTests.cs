@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using BELRIDOR.FoundationLibrary;
 using BELRIDOR.WebAnalyticsLibrary;
 using GoogleAnalyticsStandIn;
@@ -115,15 +114,9 @@ namespace BELRIDOR.Tests
 
             public StandIn()
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-
                 var data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SampleData.xml");
                 _mServer = new GoogleAnalyticsServer(AnalyticsData.Load(data));
-                _mServer.Start("http://127.0.0.1:" + port + "/");
-                GoogleAnalyticsAddresses.GoogleServer = "http://127.0.0.1:" + port;
+                GoogleAnalyticsAddresses.GoogleServer = _mServer.Start();
             }
 
             public void Dispose()
