@@ -1,8 +1,12 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Resources;
+using System.Xml.Linq;
 using BELRIDOR.FoundationLibrary;
 using BELRIDOR.WebAnalyticsLibrary;
 using GoogleAnalyticsStandIn;
@@ -96,6 +100,60 @@ namespace BELRIDOR.Tests
                 Assert.Equal("cached table data", FileSystem.Default.ReadString(cached));
                 Assert.Null(reader.GetCacheFile(new Url("missing.tbl")));
             }
+        }
+
+        // The embedded: files as the program reads them (WPF's Application.GetResourceStream, which Mono
+        // lacks): from the g.resources of the assembly the url names.
+        sealed class EmbeddedFiles : IResourceManager
+        {
+            public Stream GetResourceStream(IUrl url)
+            {
+                var assembly = Assembly.Load(url.TopSegment);
+                using (var reader = new ResourceReader(assembly.GetManifestResourceStream(url.TopSegment + ".g.resources")))
+                    foreach (DictionaryEntry e in reader)
+                        if ((string)e.Key == url.ToPopLeft().ToString().ToLowerInvariant())
+                            return FileSystem.CopyStream((Stream)e.Value);
+                throw new IOException("No embedded file " + url);
+            }
+
+            public bool DoesResourceStreamExist(IUrl url)
+            {
+                try { return GetResourceStream(url) != null; }
+                catch (IOException) { return false; }
+            }
+        }
+
+        public WebAnalyticsTests()
+        {
+            FileSystem.ResourceManager = new EmbeddedFiles();
+        }
+
+        // Every date calculation goes through the test periods of Dates.xml; the scheduled and
+        // selected reports name theirs by year.
+        [Fact]
+        public void TestPeriodsLoadFromDatesXml()
+        {
+            DateRange year = TestPeriodCollection.Default.FindSmartString("2009").Value;
+            Assert.Equal(new DateTime(2009, 1, 1), year.GetComputedStartDate(null, null));
+            Assert.Equal(new DateTime(2009, 12, 31), year.GetComputedEndDate(null, null));
+        }
+
+        // A new template's provider is the non-profit demo sheet: the template reads its dates from the
+        // sheet's Backend, and a report finds the sheet's tables by section.
+        [Fact]
+        public void ANewTemplateReadsTheNonProfitDemoSheet()
+        {
+            var template = new TeldedorWebAnalyticsFile();
+            Assert.Same(ReportSheet.Demo_NonProfitOrganization, template.ReportSheet);
+            Assert.Equal(new DateTime(2009, 1, 1), template.ComputedDateSpan.Start);
+            Assert.Equal("Demo", template.Feed);
+
+            XDocument info;
+            var visits = template.ReportSheet.LookupTable("1.1", "Visits over time", out info);
+            Assert.Equal("Time", info.Root.Element("LabelsColumn").Value);
+            Assert.Equal(13, visits.Rows.Count);
+            Assert.Equal(21615, visits.Rows[12]["AllVisitors"]);
+            Assert.Null(template.ReportSheet.LookupTable("1.3", "Visit types over time", out info));
         }
 
         // The stand-in on a free port of this machine, with DataFeed pointed at it.
