@@ -42,7 +42,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 				switch (AnalyticsFile.Provider)
 				{
 					case Provider.GoogleAnalytics:
-						netName = "www.google.com";
+						netName = new Uri(GoogleAnalyticsAddresses.GoogleServer).Host;
 						break;
 					case Provider.OmnitureSiteCatalyst:
 						throw new NotSupportedException();
@@ -50,7 +50,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 			}
 			else
 			{
-				netName = "www.reportservice.example";
+				netName = new Uri(AnalyticsServiceAddresses.WebAnalysisServer).Host;
 			}
 			if (netName==null)
 			{
