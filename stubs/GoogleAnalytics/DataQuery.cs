@@ -214,7 +214,7 @@ namespace GoogleAnalyticsStandIn
             return i;
         }
 
-        /// <summary>Splits at sep where it is not escaped by a backslash (the escapes stay in the parts).</summary>
+        /// <summary>Splits at sep where it is not escaped by a backslash (the escapes stay in the parts); an empty part is nothing.</summary>
         static List<string> SplitUnescaped(string s, char sep)
         {
             var parts = new List<string>();
@@ -235,7 +235,7 @@ namespace GoogleAnalyticsStandIn
                     sb.Append(s[i]);
             }
             parts.Add(sb.ToString());
-            return parts;
+            return parts.Where(p => p.Length > 0).ToList();
         }
 
         /// <summary>One filter condition, such as ga:country==Germany, ga:pagePath=~^/en/ or ga:visits&gt;10.</summary>
