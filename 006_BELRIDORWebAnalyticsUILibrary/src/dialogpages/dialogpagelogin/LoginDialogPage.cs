@@ -63,6 +63,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
                 CustomWindow w = CustomWindow;
                 string username = DataFeed.UserName;
                 string password = Content._mPassword.Password;
+                DataFeed.ExecContext.PresetDispatcher = Dispatcher;
                 StartBackgroundThread(() => Login(w, username, password));
                 return false;
             }

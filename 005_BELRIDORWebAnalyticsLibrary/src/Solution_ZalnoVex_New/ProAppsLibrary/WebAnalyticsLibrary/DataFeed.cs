@@ -1417,7 +1417,10 @@ namespace BELRIDOR.WebAnalyticsLibrary
                     this.Account.UserData = XDocument.Load(XmlReader.Create(new StreamReader
                     (response.GetResponseStream()
                     ), settings));
-                    ParseAccountData();
+                    if (ExecContext.Dispatcher.CheckAccess())
+                        ParseAccountData();
+                    else
+                        ExecContext.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, new Action(ParseAccountData));
                 }
             }
         }
