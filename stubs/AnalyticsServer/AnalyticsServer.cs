@@ -5,7 +5,8 @@
 // the AnalyticsService web service (AnalyticsServiceStandIn) answers from. InstallDatabase sets up
 // that database (the TELDEDOR debug menu's "Install Local Database").
 // Not the product's server: its database is one XML file (or memory only), it sends no e-mail (the
-// mails it would send go to its outbox) and it is the billing side only as far as this: a website
+// mails it would send go to its outbox, the database's Outbox; the sign-up mail's link to the service
+// confirms the account when opened) and it is the billing side only as far as this: a website
 // has no days left until time is paid for it with a note the shop issued (IssueNote, a caller's
 // own purchase), deposited to that website.
 using System;
@@ -145,11 +146,14 @@ namespace BELRIDOR.WebAnalyticsServerLibrary
 					new XAttribute("UserName", userName), new XAttribute("Password", password),
 					new XAttribute("Referrer", referrer ?? ""), new XAttribute("Cookie", cookie), new XAttribute("Confirmed", false),
 					new XElement("Feeds"), new XElement("Rewards")));
-				Mail(userName, "Confirm your TELDEDOR account", "Confirmation code: " + cookie);
+				Mail(userName, "Confirm your TELDEDOR account", "Open this link to confirm your account: " + ConfirmAddress + "?cookie=" + cookie);
 				Save();
 				return cookie;
 			}
 		}
+
+		/// <summary>The address of the confirmation link in the e-mail BeginCreateAccount sends (the service's, once started).</summary>
+		public string ConfirmAddress { get; set; }
 
 		/// <summary>The confirmation link of the e-mail BeginCreateAccount sends.</summary>
 		public bool ConfirmAccount(string cookie)

@@ -5,6 +5,7 @@
 // an AnalyticsServer (see AnalyticsServer.cs for what that stand-in keeps and what it does not do).
 using System;
 using System.Globalization;
+using System.Net;
 using System.Xml.Linq;
 using BELRIDOR.Stubs.Servers;
 
@@ -25,6 +26,24 @@ namespace BELRIDOR.WebAnalyticsServerLibrary
 		public AnalyticsServer Server { get; private set; }
 
 		public override string ServicePath { get { return "analyticsservice/AnalyticsService.asmx"; } }
+
+		/// <summary>The service's address; the confirmation link of the server's mail is below it.</summary>
+		protected override string AddressBelow(string root)
+		{
+			string address = base.AddressBelow(root);
+			Server.ConfirmAddress = address + "/ConfirmAccount";
+			return address;
+		}
+
+		/// <summary>Opening the mail's link (an HTTP GET of ConfirmAccount?cookie=...) confirms the account; the rest is SOAP.</summary>
+		protected override void Handle(HttpListenerContext context)
+		{
+			if (context.Request.HttpMethod == "GET" && context.Request.Url.AbsolutePath.EndsWith("/ConfirmAccount"))
+				Write(context.Response, 200, "text/plain", Server.ConfirmAccount(context.Request.QueryString["cookie"])
+					? "Your TELDEDOR account is confirmed." : "No account waits for this confirmation.");
+			else
+				base.Handle(context);
+		}
 
 		protected override XElement Answer(XElement op)
 		{

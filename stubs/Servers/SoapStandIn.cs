@@ -87,7 +87,7 @@ namespace BELRIDOR.Stubs.Servers
 			Write(response, 500, "text/xml; charset=utf-8", fault.ToString(SaveOptions.DisableFormatting));
 		}
 
-		static void Write(HttpListenerResponse response, int status, string contentType, string text)
+		protected static void Write(HttpListenerResponse response, int status, string contentType, string text)
 		{
 			byte[] data = Encoding.UTF8.GetBytes(text);
 			response.StatusCode = status;
