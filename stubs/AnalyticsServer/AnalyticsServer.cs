@@ -7,8 +7,8 @@
 // Not the product's server: its database is one XML file (or memory only), it sends no e-mail (the
 // mails it would send go to its outbox, the database's Outbox; the sign-up mail's link to the service
 // confirms the account when opened) and it is the billing side only as far as this: a website
-// has no days left until time is paid for it with a note the shop issued (IssueNote, a caller's
-// own purchase), deposited to that website.
+// has no days left until time is paid for it with a note the shop issued, deposited to that
+// website; the stand-in's shop issues none, so no time is ever paid for.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -248,27 +248,6 @@ namespace BELRIDOR.WebAnalyticsServerLibrary
 
 		// ---------------- billing
 
-		/// <summary>
-		/// The shop's side of a purchase of days of analysis time by userName: issues a note worth
-		/// the days, which the account finds among its rewards and can deposit to a website.
-		/// </summary>
-		public string IssueNote(string userName, int days)
-		{
-			lock (_mDatabase)
-			{
-				XElement account = FindAccount(userName);
-				if (account == null)
-					throw new ArgumentException("No account " + userName + ".");
-				string note = Guid.NewGuid().ToString("N").ToUpperInvariant();
-				Table("Notes").Add(new XElement("Note", new XAttribute("Key", note), new XAttribute("Days", days), new XAttribute("Used", false)));
-				account.Element("Rewards").Add(new XElement("Reward",
-					new XElement("Amount", days), new XElement("RewardDate", DateTime.Now),
-					new XElement("RewardType", "RealPurchase"), new XElement("RewardNote", note)));
-				Save();
-				return note;
-			}
-		}
-
 		XElement UnusedNote(string note)
 		{
 			return Table("Notes").Elements("Note").FirstOrDefault(p => Text(p, "Key") == (note ?? "").Trim() && Text(p, "Used") == "false");
@@ -423,12 +402,6 @@ namespace BELRIDOR.WebAnalyticsServerLibrary
 		void Mail(string to, string subject, string body)
 		{
 			Table("Outbox").Add(new XElement("Mail", new XAttribute("To", to), new XAttribute("Subject", subject), body));
-		}
-
-		/// <summary>The e-mails the server would have sent (To, Subject, Body).</summary>
-		public List<string[]> Outbox
-		{
-			get { lock (_mDatabase) return Table("Outbox").Elements("Mail").Select(p => new[] { Text(p, "To"), Text(p, "Subject"), p.Value }).ToList(); }
 		}
 	}
 }

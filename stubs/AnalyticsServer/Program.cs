@@ -3,8 +3,7 @@
 //   AnalyticsServer.StandIn [port] [folder]
 // serves on 127.0.0.1 (port 0 or none: a free port), keeping its database in folder/AnalyticsServer.xml
 // when a folder is given (in memory otherwise), and prints the service address on its first line.
-// No time is paid for any website here: the shop's side of a purchase (AnalyticsServer.IssueNote)
-// is a call a test makes on the server it starts itself.
+// No time is paid for any website here: the stand-in's shop issues no notes.
 using System;
 using System.Globalization;
 using System.Threading;
