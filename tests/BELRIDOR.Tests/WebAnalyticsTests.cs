@@ -164,6 +164,24 @@ namespace BELRIDOR.Tests
             Assert.Null(template.ReportSheet.LookupTable("1.3", "Visit types over time", out info));
         }
 
+        // A signed-in template with several areas (GreatSelectDialogPage sets them): saved and opened again,
+        // a city with a comma in its name stays one city.
+        [Fact]
+        public void ATemplateKeepsSeveralAreasThroughSaveAndLoad()
+        {
+            var template = new TeldedorWebAnalyticsFile();
+            template.Provider = Provider.Google;
+            template.Countries = new[] { "Japan", "United States" };
+            template.Cities = new[] { "Tokyo", "Washington, D.C." };
+            var url = TempFile("teldedor");
+            template.Save(url);
+
+            var again = new TeldedorWebAnalyticsFile();
+            again.Load(url);
+            Assert.Equal(new[] { "Japan", "United States" }, again.Countries.ToArray());
+            Assert.Equal(new[] { "Tokyo", "Washington, D.C." }, again.Cities.ToArray());
+        }
+
         // The stand-in on a free port of this machine, with DataFeed pointed at it.
         sealed class StandIn : IDisposable
         {

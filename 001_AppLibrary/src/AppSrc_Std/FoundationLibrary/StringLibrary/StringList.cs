@@ -558,7 +558,8 @@ namespace BELRIDOR.FoundationLibrary
                     {
                         ret.Append(", ");
                     }
-                    else if (m == StringParseMethod.Comma || m == StringParseMethod.EscapedComma || m == StringParseMethod.CommaSeparated)
+                    else if (m == StringParseMethod.Comma || m == StringParseMethod.EscapedComma || m == StringParseMethod.CommaSeparated
+                        || m == StringParseMethod.SplitOnCommaQuoted)
                     {
                         ret.Append(",");
                     }
@@ -628,6 +629,10 @@ namespace BELRIDOR.FoundationLibrary
                 else if (m == StringParseMethod.TrimTokens)
                 {
                     val = val.Trim();
+                }
+                else if (m == StringParseMethod.SplitOnCommaQuoted && (val.Contains(",") || val.Contains("\"")))
+                {
+                    val = "\"" + val.Replace("\"", "\"\"") + "\"";
                 }
                 ret.Append(val);
             }

@@ -973,7 +973,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 			if (ok.IsTrue())
 			{
 				new GeneratedReportFile(new System.Xml.Linq.XDocument(AnalyticsFile.Document)) { GeneratedUrl = url, GenerationTime = DateTime.Now }
-					.Save(url.ToExtension(GeneratedReportFile.Extension));
+					.Save(url.AddExtension(GeneratedReportFile.Extension));
 				GeneratedReportFile.DefaultOutputFolderChangeCount++;
 				ApplicationTracker.Default.TrackCustomEvent("Generate",t.ToString(),comp.ComposeTime);
 				bool doFileOpen = 
