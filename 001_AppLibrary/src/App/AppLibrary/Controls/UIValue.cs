@@ -58,7 +58,7 @@ namespace BELRIDOR.AppLibrary
 		#endregion
 		#region Methods
 
-		public bool Equals(object data)
+		public override bool Equals(object data)
 		{
 			if(EqualsValue(data))
 				return true;
