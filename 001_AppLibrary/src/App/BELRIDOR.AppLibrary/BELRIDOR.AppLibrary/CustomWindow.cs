@@ -625,6 +625,7 @@ namespace BELRIDOR.AppLibrary
         public static UserMessenger FindUM( DependencyObject c )
         {
             DependencyObject p = c;
+            bool triedOwner = false;
 
             while ( p != null )
             {
@@ -637,8 +638,13 @@ namespace BELRIDOR.AppLibrary
                 {
                     // a pane might not have parents
 
-                    if ( c is Pane )
+                    if ( c is Pane && !triedOwner )
+                    {
                         p = ( c as Pane ).Owner;
+                        triedOwner = true;
+                    }
+                    else
+                        p = null;
                 }
                 else
                     p = parent;
@@ -808,8 +814,8 @@ namespace BELRIDOR.AppLibrary
 
                     if ( IsDragging )
                     {
-                        short xPos = ( short )( lParam.ToInt32() & 0xFFFF );
-                        short yPos = ( short )( lParam.ToInt32() >> 16 );
+                        short xPos = ( short )( lParam.ToInt64() & 0xFFFF );
+                        short yPos = ( short )( lParam.ToInt64() >> 16 );
 
                         // Note initial mouse-click locaation local to window,
                         // while new move location is global.
@@ -839,8 +845,8 @@ namespace BELRIDOR.AppLibrary
                 // WM_NCLBUTTONDOWN
                 case 0xA1:
 
-                    short x = ( short )( lParam.ToInt32() & 0xFFFF );
-                    short y = ( short )( lParam.ToInt32() >> 16 );
+                    short x = ( short )( lParam.ToInt64() & 0xFFFF );
+                    short y = ( short )( lParam.ToInt64() >> 16 );
 
                     Point localForMouseCursor = new Point( x, y );
 
@@ -859,8 +865,8 @@ namespace BELRIDOR.AppLibrary
 
                     if ( wParam.ToInt32() == 0x2 && ContextMenu != null )
                     {
-                        short xPos2 = ( short )( lParam.ToInt32() & 0xFFFF );
-                        short yPos2 = ( short )( lParam.ToInt32() >> 16 );
+                        short xPos2 = ( short )( lParam.ToInt64() & 0xFFFF );
+                        short yPos2 = ( short )( lParam.ToInt64() >> 16 );
 
                         OnConfigureContextMenu();
                         ContextMenu.IsOpen = true;
@@ -1063,6 +1069,7 @@ namespace BELRIDOR.AppLibrary
         public static StatusBar FindStatusBar( DependencyObject c )
         {
             DependencyObject p = c;
+            bool triedOwner = false;
 
             while ( p != null )
             {
@@ -1075,8 +1082,13 @@ namespace BELRIDOR.AppLibrary
                 {
                     // a pane might not have parents
 
-                    if ( c is Pane )
+                    if ( c is Pane && !triedOwner )
+                    {
                         p = ( c as Pane ).Owner;
+                        triedOwner = true;
+                    }
+                    else
+                        p = null;
                 }
                 else
                     p = parent;
