@@ -96,6 +96,9 @@ namespace BELRIDOR.AppLibrary {
 					System.IO.Stream dummy = new System.IO.FileStream(url.ToFileSystemPath(), System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite, System.IO.FileShare.None);
 					dummy.Dispose();
 				}
+				catch (UnauthorizedAccessException) {
+					// Not writable for this user; the editor can still open it.
+				}
 				catch (Exception) {
 					UM.Format("Cannot open {0} since it is used by another application".Fmt(url.ToFileSystemPath().Quote()));
 					UM.ReportWarning();
