@@ -214,8 +214,9 @@ using Ionic.Zip;
             }
 
             // move currentOperation to null preventively in case excepts
+            CurrentOperation=null;
             try {
-                CurrentOperation.Originator.OnAfterDoOperation(op);
+                op.Originator.OnAfterDoOperation(op);
 
                 // ignore result value
                 if(AfterDo!=null)   // Event-Sink-Timing-Bug

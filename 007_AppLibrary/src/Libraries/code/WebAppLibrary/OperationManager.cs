@@ -241,9 +241,10 @@ namespace BELRIDOR.AppLibrary
                     Owner.ModifiedStatus += 1;
                 }
             }
+            CurrentOperation = null;
             try
             {
-                CurrentOperation.Originator.OnAfterDoOperation(op);
+                op.Originator.OnAfterDoOperation(op);
                 if (_afterDo != null)
                 {
                     _afterDo(this, new OperationEventArgs(op));
