@@ -183,7 +183,7 @@ namespace BELRIDOR.FoundationLibrary
                 Dictionary<string, string> d = value as Dictionary<string, string>;
                 foreach (var k in d)
                 {
-                    XElement item = l.AddElement("Item");
+                    XElement item = l.AddElement("Value");
                     item.SetAttribute("Name", k.Key);
                     item.Value = k.Value;
                 }
