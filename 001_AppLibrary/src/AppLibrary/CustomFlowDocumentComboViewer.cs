@@ -176,7 +176,7 @@ namespace BELRIDOR.AppLibrary
         {
             if (cc.InUpdate)
             {
-                cc.IsEnabled = true;
+                cc.IsEnabled = Document != null;
                 return true;
             }
             Selection.Select(Document.ContentStart, Document.ContentEnd);

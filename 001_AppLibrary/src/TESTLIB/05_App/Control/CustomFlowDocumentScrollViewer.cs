@@ -71,7 +71,7 @@ namespace BELRIDOR.AppLibrary
             {
             if (cc.InUpdate)
                 {
-                cc.IsEnabled = true;
+                cc.IsEnabled = this.Document != null;
                 return true;
                 }
             this.Selection.Select(this.Document.ContentStart, this.Document.ContentEnd);
