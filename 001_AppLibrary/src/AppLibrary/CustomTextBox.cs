@@ -134,7 +134,7 @@ namespace BELRIDOR.AppLibrary
 				Focus();
 				return true;
 			}
-			if (this.SelectionStart > 0)
+			if (this.SelectionStart >= 0)
 			{
 				found = options.Find(this.Text, this.SelectionStart+this.SelectionLength, out l);
 				if (found == -1)
