@@ -79,7 +79,8 @@ namespace BELRIDOR.AppLibrary
                                 string v2 = cb2.GetExtendedProperty("Value");
                                 if (v2.IsNull())
                                     v2 = cb2.Content.GetStringValue("novalue");
-                                sl.AddUnique(v2);
+                                if (cb2.IsChecked.IsTrue())
+                                    sl.AddUnique(v2);
                                 file.Set(qi, q, name, sl);
                             }
                         }
@@ -665,6 +666,9 @@ if (path != null)
                 System.ComponentModel.TypeConverter tc = System.ComponentModel.TypeDescriptor.GetConverter(typeof(T));
                 if (tc.CanConvertFrom(o.GetType()))
                     return (T)tc.ConvertFrom(o);
+                System.ComponentModel.TypeConverter tc2 = System.ComponentModel.TypeDescriptor.GetConverter(o.GetType());
+                if (tc2.CanConvertTo(typeof(T)))
+                    return (T)tc2.ConvertTo(o, typeof(T));
             }
             return (T)o;
         }
@@ -1621,7 +1625,7 @@ if (path != null)
                 self.SetValue(FrameworkElement.StyleProperty, DependencyProperty.UnsetValue);
                 return;
             }
-            self.SetResourceReference(FrameworkElement.StyleProperty, name);
+            self.SetResourceReference(FrameworkElement.StyleProperty, o);
 
         }
 
