@@ -128,6 +128,8 @@ namespace BELRIDOR.AppLibrary
         static void SerializeCustomProperty(DependencyObject self, DependencyProperty d)
         {
             object v = self.ReadLocalValue(d);
+            if (v is Expression && d.PropertyType != typeof(Style))
+                v = self.GetValue(d);
             string s = null;
             if (v is Expression)
             {
