@@ -49,7 +49,7 @@ public class GoogleAnalyticsCookies
         uint domainHash = (uint)Site.GetHashCode();
 
         if (GetCookie("VisitorID") == null) SetCookie("VisitorID", ((uint)Guid.NewGuid().GetHashCode()).ToString());
-        VisitorID = (uint)Value.GetIntValue(GetCookie("VisitorID"), 1);
+        VisitorID = uint.TryParse(GetCookie("VisitorID"), out uint storedVisitorID) ? storedVisitorID : 1;
 
         FirstVisitTime = GetFirstVisit(time);
         long slvFirstVisit = GetJavaScriptTime(FirstVisitTime);
