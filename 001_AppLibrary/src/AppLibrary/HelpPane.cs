@@ -164,7 +164,7 @@ namespace BELRIDOR.AppLibrary
 			HelpSystem rhs = RootHelpSystem;
 			if(cc.InUpdate) { cc.IsEnabled = rhs != null && rhs.SubmitStatus == SubmitStatus.Pending; return true; }
 			TopicHelpPane pane = this.FindPane<TopicHelpPane>();
-			if(!pane.ValidateInput()) { cc.IsAborted = true; return true; }
+			if(pane != null && !pane.ValidateInput()) { cc.IsAborted = true; return true; }
 	
 			SubmitInput();
 			return true;
