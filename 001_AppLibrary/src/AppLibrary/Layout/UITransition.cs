@@ -26,31 +26,31 @@ namespace BELRIDOR.AppLibrary {
 				Transition = new AnimationFactory ();
 				Transition.Name = name;
 				Transition.Transition = BELRIDOR.AppLibrary.Transition.Fade;
-				Transition.Duration = new Duration (new TimeSpan (0, 0, 0, 500));
+				Transition.Duration = new Duration (new TimeSpan (0, 0, 0, 0, 500));
 			} else if (name.EqualsIgnoreCase ("push left")) {
 				Transition = new AnimationFactory ();
 				Transition.Name = name;
 				Transition.Transition = BELRIDOR.AppLibrary.Transition.Push;
 				Transition.Direction = Direction.RightToLeft;
-				Transition.Duration = new Duration (new TimeSpan (0, 0, 0, 500));
+				Transition.Duration = new Duration (new TimeSpan (0, 0, 0, 0, 500));
 			} else if (name.EqualsIgnoreCase ("push right")) {
 				Transition = new AnimationFactory ();
 				Transition.Name = name;
 				Transition.Transition = BELRIDOR.AppLibrary.Transition.Push;
 				Transition.Direction = Direction.LeftToRight;
-				Transition.Duration = new Duration (new TimeSpan (0, 0, 0, 500));
+				Transition.Duration = new Duration (new TimeSpan (0, 0, 0, 0, 500));
 			} else if (name.EqualsIgnoreCase ("push up")) {
 				Transition = new AnimationFactory ();
 				Transition.Name = name;
 				Transition.Transition = BELRIDOR.AppLibrary.Transition.Push;
 				Transition.Direction = Direction.BottomToTop;
-				Transition.Duration = new Duration (new TimeSpan (0, 0, 0, 500));
+				Transition.Duration = new Duration (new TimeSpan (0, 0, 0, 0, 500));
 			} else if (name.EqualsIgnoreCase ("push down")) {
 				Transition = new AnimationFactory ();
 				Transition.Name = name;
 				Transition.Transition = BELRIDOR.AppLibrary.Transition.Push;
 				Transition.Direction = Direction.TopToBottom;
-				Transition.Duration = new Duration (new TimeSpan (0, 0, 0, 500));
+				Transition.Duration = new Duration (new TimeSpan (0, 0, 0, 0, 500));
 			} else {
 				throw new NotSupportedException (name);
 			}
