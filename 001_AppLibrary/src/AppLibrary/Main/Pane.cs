@@ -200,7 +200,7 @@ public class Pane : DockPanel, IResponderController, IsFocusAware,
 		} else {
 			_mOverallStatusStack.Push(_mCurrentOverallStatus);
 		}
-		SetStatus(text);
+		SetOverallStatus(text);
 	}
 
 	public virtual void PushSecondaryStatus(string text)
