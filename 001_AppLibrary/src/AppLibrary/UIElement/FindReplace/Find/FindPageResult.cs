@@ -60,7 +60,9 @@ namespace BELRIDOR.AppLibrary
 			}
 			set
 			{
-				FileSystem.Default.MoveFile(Url, Url.ToExtension(value));
+				var newUrl = Url.ToExtension(value);
+				FileSystem.Default.MoveFile(Url, newUrl);
+				Url = newUrl;
 			}
 		}
 		public string Title
@@ -92,7 +94,9 @@ namespace BELRIDOR.AppLibrary
 			}
 			set
 			{
-				FileSystem.Default.MoveFile(Url, Url.ToName(value));
+				var newUrl = Url.ToName(value);
+				FileSystem.Default.MoveFile(Url, newUrl);
+				Url = newUrl;
 			}
 		}
 		public DateTime LastWriteTime
