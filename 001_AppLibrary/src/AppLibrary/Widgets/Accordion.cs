@@ -219,7 +219,7 @@ namespace BELRIDOR.AppLibrary
                             if (ai.IsChecked == true)
                             {
                                 // Hold onto the old selected
-                                oldsel = Selected;
+                                oldsel = ai;
                             }
 
                             ai.IsChecked = false;
@@ -325,6 +325,9 @@ namespace BELRIDOR.AppLibrary
 
             if (_mItems.Count == 0)
             {
+                BodyItemsPanel.Children.Clear();
+                OverflowBar.Clear();
+                OverflowBar.ContextMenu.Items.Clear();
                 return;
             }
 
@@ -372,6 +375,7 @@ namespace BELRIDOR.AppLibrary
 
             // Lower
             shiii = Math.Min(th, shiii);
+            shiii = Math.Max(shiii, 0);
 
             double hs = shiii * iih;
 
