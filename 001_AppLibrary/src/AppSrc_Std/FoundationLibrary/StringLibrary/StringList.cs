@@ -197,7 +197,7 @@ namespace BELRIDOR.FoundationLibrary
                         {
                             if (last2.IsNull() == false && sr.Peek() != -1)
                             {
-                                if (sr.Peek() != '\r') continue;        // skip only one empty entry
+                                if (sr.Peek() != '\r' && sr.Peek() != '\n') continue;        // skip only one empty entry
                             }
                             this.Add(val);
                             if (sr.Peek() == '\r')
@@ -205,6 +205,7 @@ namespace BELRIDOR.FoundationLibrary
                                 sr.Read();
                                 if (sr.Peek() == '\n') sr.Read();
                             }
+                            else if (sr.Peek() == '\n') sr.Read();
                         }
                     }
                     while (true);
@@ -423,7 +424,10 @@ namespace BELRIDOR.FoundationLibrary
 
         public StringList Clone()
         {
-            return new StringList(this);
+            StringList ret = new StringList(this.Count);
+            ret.ParseMethod = this.ParseMethod;
+            ret.AddRange(this);
+            return ret;
         }
 
         public int GetIntAt(int i, int def)
