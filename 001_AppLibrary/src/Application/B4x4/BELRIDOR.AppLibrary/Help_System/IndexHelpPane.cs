@@ -172,6 +172,7 @@ namespace BELRIDOR.AppLibrary
 					{
 						ListView.SelectedItem = item;
 						ListView.ScrollIntoView(item);
+						break;
 					}
 				}
 			}
