@@ -155,6 +155,10 @@ namespace BELRIDOR.AppLibrary
             {
                 Brush = new RadialGradientBrush(EndColor, StartColor);
             }
+            else if (t == BrushType.Solid)
+            {
+                Brush = new SolidColorBrush(StartColor);
+            }
         }
 
         public override object LookupProperty(SyncPath path, bool useDefault)
