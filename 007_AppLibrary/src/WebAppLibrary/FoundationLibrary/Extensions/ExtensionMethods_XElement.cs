@@ -56,7 +56,7 @@ namespace BELRIDOR.FoundationLibrary
         return root.Element(fullname);
         }
       else
-        return XElements(root, tag).SingleOrDefault();
+        return XElements(root, tag).FirstOrDefault();
       }
     public static IEnumerable<XElement> XDescendants(this XElement root, string tag)
       {

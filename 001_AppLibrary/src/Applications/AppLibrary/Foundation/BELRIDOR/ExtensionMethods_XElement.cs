@@ -113,7 +113,7 @@ namespace BELRIDOR.FoundationLibrary
             return root.Element(xname);
          }
 
-         return root.XElements(tag).SingleOrDefault();
+         return root.XElements(tag).FirstOrDefault();
       }
 
       public static IEnumerable<XElement> XDescendants(this XElement root, string tag)
@@ -146,7 +146,7 @@ namespace BELRIDOR.FoundationLibrary
          if (tag.Contains(':'))
          {
             XName xname = root.ParseName(tag);
-            return root.Descendants(xname).SingleOrDefault();
+            return root.Descendants(xname).FirstOrDefault();
          }
 
          return root.XDescendants(tag).FirstOrDefault();
@@ -335,6 +335,7 @@ namespace BELRIDOR.FoundationLibrary
          {
             t.Value += '\u00A0';
          }
+         root.Add(t);
          return t;
       }
 
