@@ -631,6 +631,11 @@ namespace BELRIDOR.FoundationLibrary
         {
             this.Owner = le.Owner;
             this.PresetDispatcher = le.Dispatcher;
+            this.PresetLog = le.PresetLog;
+            this.PresetProgressBar = le.PresetProgressBar;
+            this.PresetStatusBar = le.PresetStatusBar;
+            this.Silent = le.Silent;
+            this.EnableTracing = le.EnableTracing;
         }
 
         #endregion
@@ -643,6 +648,9 @@ namespace BELRIDOR.FoundationLibrary
         public bool CheckAborted()
         {
             if (Thread.CurrentThread.ThreadState == System.Threading.ThreadState.AbortRequested)
+                return true;
+
+            if (Abort)
                 return true;
 
             GlobalVariables.SlowDown();
