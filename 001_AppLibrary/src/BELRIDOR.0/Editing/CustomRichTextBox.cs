@@ -187,15 +187,17 @@ namespace BELRIDOR.AppLibrary
             else if (dlg.Page.DropAction == DropAction.CreateImage) {
 
                 BeginChange();
-
-                int n = 0;
-                foreach (IUrl file in files) {
-                    InlineUIContainer container = CreateImageContainer(file, where);
-                    where = container.ElementEnd;
-                    n++;
+                try {
+                    int n = 0;
+                    foreach (IUrl file in files) {
+                        InlineUIContainer container = CreateImageContainer(file, where);
+                        where = container.ElementEnd;
+                        n++;
+                    }
                 }
-
-                EndChange();
+                finally {
+                    EndChange();
+                }
             }
         }
         #endregion
@@ -1404,6 +1406,7 @@ namespace BELRIDOR.AppLibrary
             while (where > table.Columns.Count) {
                 table.Columns.Add(new System.Windows.Documents.TableColumn());
             }
+            table.Columns.Insert(where, new System.Windows.Documents.TableColumn());
 
             TableColumn refColumn = table.Columns[columnIndex];
             foreach (TableRowGroup rowGroup in table.RowGroups) {
