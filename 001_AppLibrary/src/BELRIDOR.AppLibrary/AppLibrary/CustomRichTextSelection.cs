@@ -238,6 +238,7 @@ namespace BELRIDOR.AppLibrary
                     return;
                 }
                 var target = InnerSelection.GetPrimaryTable();
+                if (target == null) return;
                 target.SetExtendedProperty("MatrixControlType", Value.GetStringValue(value));
                 this.UpdateElement(target);
             }
@@ -1036,6 +1037,7 @@ namespace BELRIDOR.AppLibrary
                 }
                 var e = InnerSelection.GetPrimaryEmbedded();
                 FrameworkElement fe = e as FrameworkElement;
+                if (fe == null) return;
                 fe.SetExtendedProperty("Action", Value.GetStringValue(value));
             }
         }
@@ -1059,6 +1061,7 @@ namespace BELRIDOR.AppLibrary
                 }
                 var e = InnerSelection.GetPrimaryEmbedded();
                 FrameworkElement fe = e as FrameworkElement;
+                if (fe == null) return;
                 fe.SetExtendedProperty("NextPageLink", Value.GetStringValue(value));
             }
         }
