@@ -22,7 +22,7 @@ namespace BELRIDOR.AppLibrary
 		public static readonly DependencyProperty CommandParameterProperty =
 			DependencyProperty.Register("CommandParameter", typeof(Object), typeof(CustomLabel), new UIPropertyMetadata(CommandParameterChanged));
 
-		static EventHandler CanExecuteChangedHandler;
+		EventHandler CanExecuteChangedHandler;
 
 		void AddCommand(ICommand oldCommand, ICommand newCommand)
 		{
