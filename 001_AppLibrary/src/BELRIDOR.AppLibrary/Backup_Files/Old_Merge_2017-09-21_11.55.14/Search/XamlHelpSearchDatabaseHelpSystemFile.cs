@@ -47,6 +47,7 @@ namespace BELRIDOR.AppLibrary
 		{
 			Root.SetRelativeFileUrls("Topics", Topics, SourceUrl);
 
+			AssureStems();
 			XElement Entries = Root.AcquireElement("Entries");
 			Entries.RemoveNodes();
 
