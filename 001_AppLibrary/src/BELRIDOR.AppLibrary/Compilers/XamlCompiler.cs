@@ -127,7 +127,7 @@ namespace BELRIDOR.AppLibrary
                     text = ( vi.Object as ContentControl ).Content as string;
                 }
 
-                if ( vi.Variable.EqualsIgnoreCase( oldname ) )
+                if ( text != null && vi.Variable.EqualsIgnoreCase( oldname ) )
                 {
                     result++;
 
@@ -268,7 +268,7 @@ namespace BELRIDOR.AppLibrary
 
                     result++;
 
-                    input = this._mUsedRegex.Replace( input, text );
+                    input = input.Replace( m.Value, text );
                 }
 
                 m = m.NextMatch( );
