@@ -28,6 +28,12 @@ namespace BELRIDOR.AppLibrary
         {
             base.OnInitialized(e);
         }
+
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            this.Reconfigure();
+        }
         
         protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
         {
@@ -49,6 +55,10 @@ namespace BELRIDOR.AppLibrary
         public void Reconfigure()
         {
             DockPanel helper = this.GetTemplateChild("Content") as DockPanel;
+            if (helper == null)
+            {
+                return;
+            }
             helper.Children.Clear();
 
             helper.Children.Add(this.OverflowButton);
