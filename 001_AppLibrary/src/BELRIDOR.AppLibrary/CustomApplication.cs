@@ -490,7 +490,8 @@ namespace BELRIDOR.AppLibrary
 
         protected override void OnSessionEnding(SessionEndingCancelEventArgs e)
         {
-            e.Cancel = true;
+            CustomWindow w = MainWindow as CustomWindow;
+            e.Cancel = w != null && w.Pane != null && !w.Pane.ConfirmCanClose();
 
             base.OnSessionEnding(e);
         }
