@@ -8,7 +8,7 @@ namespace BELRIDOR.AppLibrary
 {
     public class CustomComboBox : ComboBox, ICommandSource, IResponderCommandSource
     {
-        private static EventHandler CanExecuteChangedHandler;
+        private EventHandler CanExecuteChangedHandler;
         public static readonly DependencyProperty CommandProperty;
         private void AddCommand(ICommand oldCommand, ICommand newCommand)
         {

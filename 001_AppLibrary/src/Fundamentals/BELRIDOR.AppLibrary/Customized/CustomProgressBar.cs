@@ -8,7 +8,7 @@ namespace BELRIDOR.AppLibrary
 
     public class CustomProgressBar : ProgressBar, ICommandSource, IResponderCommandSource
     {
-        private static EventHandler CanExecuteChangedHandler;
+        private EventHandler CanExecuteChangedHandler;
 
         public static readonly DependencyProperty CommandProperty = DependencyProperty.Register("Command", typeof(ICommand), typeof(CustomProgressBar), new PropertyMetadata((object)null, new PropertyChangedCallback(CommandChanged)));
 
