@@ -124,7 +124,7 @@ namespace BELRIDOR.AppLibrary
 
                     if 
                         (
-                            (uiobj.GetType() == t || uiobj.GetType().IsSubclassOf(t))
+                            uiobj != null && (uiobj.GetType() == t || uiobj.GetType().IsSubclassOf(t))
                         )
                     {
                         var fe = uiobj as FrameworkElement; 
