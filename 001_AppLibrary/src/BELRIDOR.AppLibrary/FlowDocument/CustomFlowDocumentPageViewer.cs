@@ -38,7 +38,13 @@ namespace BELRIDOR.AppLibrary
             {
                 var ctypename = url.ToNoScheme().ToString();
                 var ctype = Type.GetType(ctypename);
-                Command command = (Command)ctype.GetConstructor(Type.EmptyTypes).Invoke(null);
+                var ctor = (ctype != null && !ctype.IsAbstract && typeof(Command).IsAssignableFrom(ctype)) ? ctype.GetConstructor(Type.EmptyTypes) : null;
+                if (ctor == null)
+                {
+                    e.Handled = true;
+                    return;
+                }
+                Command command = (Command)ctor.Invoke(null);
 
                 command.Argument = args.Target;
 

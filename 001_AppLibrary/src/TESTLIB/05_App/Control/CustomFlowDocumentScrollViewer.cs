@@ -44,7 +44,7 @@ namespace BELRIDOR.AppLibrary
                 string cmdName = uri.ToNoScheme().ToString();
 
                 var commandType = Type.GetType(cmdName);
-                if (commandType == null || !typeof(Command).IsAssignableFrom(commandType))
+                if (commandType == null || commandType.IsAbstract || !typeof(Command).IsAssignableFrom(commandType) || commandType.GetConstructor(Type.EmptyTypes) == null)
                     return;
 
                 var command = (Command)commandType.GetConstructor(Type.EmptyTypes).Invoke(null);
