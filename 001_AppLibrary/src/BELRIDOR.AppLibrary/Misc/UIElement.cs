@@ -207,8 +207,9 @@ namespace BELRIDOR.AppLibrary
                 var items = self as ItemsControl;
                 if (items != null)
                 {
-                    foreach (UIElement item in items.Items)
+                    foreach (object entry in items.Items)
                     {
+                        var item = entry as UIElement ?? items.ItemContainerGenerator.ContainerFromItem(entry) as UIElement;
                         ToggleExpand(item, expand, deep);
                         if (deep == Depth.Deep)
                         {
