@@ -359,7 +359,7 @@ namespace BELRIDOR.AppLibrary
 
         public static bool IsCaret(this TextRange self)
         {
-            return self.Start == self.End;
+            return self.Start.CompareTo(self.End) == 0;
         }
         public static bool IsCellSelection(this TextRange self)
         {
@@ -378,7 +378,7 @@ namespace BELRIDOR.AppLibrary
             var startBlock = self.Start.Parent.FindVisualAncestorOrSelf<Block>();
             var endBlock = self.GetLastBlock<Block>();
 
-            return (startBlock == endBlock && self.Start != self.End);
+            return (startBlock == endBlock && self.Start.CompareTo(self.End) != 0);
         }
         public static bool IsMultiBlockSelection(this TextRange self)
         {
@@ -459,7 +459,11 @@ namespace BELRIDOR.AppLibrary
 
             string before = self.Start.GetTextInRun(LogicalDirection.Backward);
             string after = self.Start.GetTextInRun(LogicalDirection.Forward);
-            return before + after;
+            int wordStart = before.Length;
+            while (wordStart > 0 && !Char.IsWhiteSpace(before[wordStart - 1])) wordStart--;
+            int wordEnd = 0;
+            while (wordEnd < after.Length && !Char.IsWhiteSpace(after[wordEnd])) wordEnd++;
+            return before.Substring(wordStart) + after.Substring(0, wordEnd);
         }
         public static TextRange ToWordRange(this TextRange self)
         {
@@ -601,22 +605,22 @@ namespace BELRIDOR.AppLibrary
                 if (b != null && typeof(ConditionProperties).HasStaticFieldValue(d))
                 {
                     object current = b.GetValue(d);
-                    result = current;
-                    if (Value.SafeEquals(current, result) && result != null && count > 0)
+                    if (!Value.SafeEquals(current, result) && result != null && count > 0)
                     {
                         return DependencyProperty.UnsetValue;
                     }
                     result = current;
+                    count++;
                 }
                 else if (b is Paragraph && typeof(ChromeProperties).HasStaticFieldValue(d))
                 {
                     object current = b.GetValue(d);
-                    result = current;
-                    if (Value.SafeEquals(current, result) && result != null && count > 0)
+                    if (!Value.SafeEquals(current, result) && result != null && count > 0)
                     {
                         return DependencyProperty.UnsetValue;
                     }
                     result = current;
+                    count++;
                 }
                 else
                 {
@@ -1066,7 +1070,10 @@ namespace BELRIDOR.AppLibrary
                     {
                         if (Value.GetStringValue(value, "").IsNull())
                         {
-                            container.Child = rootBorder.Child.Clone<UIElement>();
+                            if (rootBorder != null)
+                            {
+                                container.Child = rootBorder.Child.Clone<UIElement>();
+                            }
                         }
                         else
                         {
