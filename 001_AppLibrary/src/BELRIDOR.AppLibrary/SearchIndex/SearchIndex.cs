@@ -31,8 +31,7 @@ namespace BELRIDOR.AppLibrary
 			// a manual scan to download files or from cancelling an automatic scan to recreate the database.
 			if (BackgroundWorker != null) {
 				BackgroundWorker.CancelAsync();
-				while (BackgroundWorker.IsBusy)
-					Thread.Sleep(100);
+				BackgroundWorker = null;
 				}
 
 			Status = SearchIndexStatus.Unloaded;
@@ -82,6 +81,8 @@ namespace BELRIDOR.AppLibrary
 				UtilityDatabase.Dispose();
 				FileSystem.CopyFile(templateUrl, databaseUrl);
 				UtilityDatabase = SqlDatabase.Create(databaseUrl);
+				UtilityDatabase.Connect();
+				IndexContext = new SearchIndexDatabaseModel.SearchIndexDataContext(UtilityDatabase.Connection);
 				}
 
 			// Create admin records if they don't already exist.
@@ -315,7 +316,7 @@ namespace BELRIDOR.AppLibrary
 			// Validate all the file entries in the DB against the file system.
 
 			if (DC != null) {
-				var Files = DC.Files.Where(f => f.ScanDate != CurrentScanTime);
+				var Files = DC.Files.Where(f => f.ScanDate != CurrentScanTime).ToList();
 
 				foreach (File file in Files) {
 					// Check to see if the background thread must exit.
@@ -330,7 +331,7 @@ namespace BELRIDOR.AppLibrary
 					IUrl TestFile = new Url(BaseFolder, file.Path);
 
 					if (!FileSystem.DoesFileExist(TestFile)) {
-						DC.Files.DeleteOnSubmit(file);
+						RemoveFileFromDatabase(file);
 						}
 					}
 				}
@@ -636,6 +637,22 @@ namespace BELRIDOR.AppLibrary
 						return;
 
 					ScanAndNotify(SearchIndexChangeType.FilesRemoved, url);
+					}
+
+				return;
+			}
+			#endregion
+			#region Renamed
+			else if (e.ChangeType == WatcherChangeTypes.Renamed)
+			{
+				var oldUrl = new Url(((RenamedEventArgs) e).OldFullPath);
+
+				lock(DC) {
+					if (GetFile(oldUrl) != null)
+						ScanAndNotify(SearchIndexChangeType.FilesRemoved, oldUrl);
+
+					if (url.DoesFileExist())
+						ScanAndNotify(SearchIndexChangeType.FilesAdded, url);
 					}
 
 				return;
