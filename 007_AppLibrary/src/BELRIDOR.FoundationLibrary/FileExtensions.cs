@@ -435,6 +435,8 @@ namespace BELRIDOR.FoundationLibrary{
 			public static string Extensions{get{ return ExtensionList.Append("zip;xps;epub;xap", FileExtensions.XamlCompressedHelp.Extensions, FileExtensions.RalrarexAnalyticsArchive.Extensions, FileExtensions.RalrarexTwisterProjectExchange.Extensions, FileExtensions.RalrarexTwisterProjectTemplate.Extensions, FileExtensions.RalrarexXamlHelpProjectTemplate.Extensions, FileExtensions.RalrarexXamlHelpProjectExchange.Extensions); }}
 
 			public static string Type{get{ return "ZIP Archive";}}
+
+			public static string GenericType{ get{ return Type; }}
 		} //public class Zip
 
 		public class Silverlight{
@@ -570,6 +572,8 @@ namespace BELRIDOR.FoundationLibrary{
 			}
 
 			public static string Type{get{ return "Binary"; }}
+
+			public static string GenericType{ get{ return Type; }}
 		} //public class Binary
 
 		public class Chm{

@@ -86,10 +86,7 @@ namespace BELRIDOR.FoundationLibrary
                             if (exList.ContainsExtension(ext))
                             {
                                 type = (string)tProp.GetValue(nestedType, null);
-                                foreach (var ex in exList)
-                                {
-                                    CachedFileTypes[ex] = type;
-                                }
+                                CachedFileTypes[ext] = type;
                                 return type;
                             }
                         }
@@ -456,6 +453,7 @@ namespace BELRIDOR.FoundationLibrary
                 set { _smBinaryExtensions = value; }
             }
             public static string Type { get { return "Binary"; } }
+            public static string GenericType { get { return Type; } }
         }
 
         public class Chm
