@@ -167,6 +167,11 @@ namespace BELRIDOR.AppLibrary
         {
             this.Items.Clear();
 
+            if (TextDocument == null)
+            {
+                return;
+            }
+
             foreach (var r in TextDocument.EnumerateResources<Brush>())
             {
                 var name = TextDocument.LookupResourceName(r);
