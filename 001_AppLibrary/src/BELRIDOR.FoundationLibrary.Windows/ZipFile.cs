@@ -202,7 +202,7 @@ namespace BELRIDOR.FoundationLibrary
         {
             using (var memStream = new MemoryStream())
             {
-                using (var sw = new StreamWriter(memStream, encoding, 4096))
+                using (var sw = new StreamWriter(memStream, encoding, 4096, true))
                 {
                     sw.Write(text);
                 }
