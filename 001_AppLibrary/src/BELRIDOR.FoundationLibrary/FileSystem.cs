@@ -481,6 +481,8 @@ namespace BELRIDOR.FoundationLibrary
                 if ((copy == FileCopy.CopyNew && exists) || (copy == FileCopy.CopyChanged && !changed) || (copy == FileCopy.CopyNewAndChanged && exists && !changed))
                     continue;
                 CopyFile(from, to, DeleteOldAction.Delete, readOnly);
+                if (!IsReadOnly(to))
+                    SetLastWriteTime(to, GetLastWriteTime(from));
                 if (post != PostCopyAction.None)
                     SetReadOnly(to, post == PostCopyAction.MakeReadOnly);
             }
