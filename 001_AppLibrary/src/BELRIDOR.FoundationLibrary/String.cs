@@ -813,7 +813,7 @@ namespace BELRIDOR.FoundationLibrary
          var l = self.LastIndexOf('\"');
 
          if (f == -1) return null;
-         if (l == -1) return null;
+         if (l == -1 || l == f) return null;
 
          return self.Substring(f + 1, l - 1 - f);
       }
@@ -958,8 +958,11 @@ namespace BELRIDOR.FoundationLibrary
                   throw new NotSupportedException();
             }
 
-            value.Replace(assign, "\\" + assign);
-            value.Replace(delim, "\\" + delim);
+            if (this.ParseMethod != StringParseMethod.UrlQuery && this.ParseMethod != StringParseMethod.QueryString && this.ParseMethod != StringParseMethod.Ampersand)
+            {
+               value = value.Replace(assign, "\\" + assign);
+               value = value.Replace(delim, "\\" + delim);
+            }
 
             sb.Append(kvp.Key);
             sb.Append(assign);
