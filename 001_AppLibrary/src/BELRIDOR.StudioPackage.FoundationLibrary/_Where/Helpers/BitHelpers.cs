@@ -117,7 +117,7 @@ namespace BELRIDOR.FoundationLibrary
             else
             {
                 int actualBitSize = SizeOf(pValueHigh);
-                int shiftOffset = BIT_SIZE_SHORT - (actualBitSize + 1);
+                int shiftOffset = BIT_SIZE_BYTE;
                 int shiftedHigh = pValueHigh << shiftOffset;
                 return (short)(pValueLow | shiftedHigh);
             }
@@ -140,7 +140,7 @@ namespace BELRIDOR.FoundationLibrary
             {
                 bitCount = 1;
             }
-            else if (pInput < 0)
+            else if (pInput >= 0x80)
             {
                 bitCount = 8;
             }
