@@ -117,10 +117,10 @@ namespace BELRIDOR.AppLibrary
             StackPanel.Children.Add(SearchesNoteExpander);
 
             TopicsDataGridView.AddColumn("Title", "Topic");
-            this.AddHandler(MouseUpEvent, new RoutedEventHandler(OnSelectedItemChanged), false);
+            TopicsDataGridView.AddHandler(MouseUpEvent, new RoutedEventHandler(OnSelectedItemChanged), false);
 
             SearchesDataGridView.AddColumn("Value", "Search Phrase");
-            this.AddHandler(MouseUpEvent, new RoutedEventHandler(OnSelectedItemChanged), false);
+            SearchesDataGridView.AddHandler(MouseUpEvent, new RoutedEventHandler(OnSelectedItemChanged), false);
 
             CustomContextMenu contextMenu = new CustomContextMenu();
             new EditDeleteCommand().AddTo(contextMenu, this);
