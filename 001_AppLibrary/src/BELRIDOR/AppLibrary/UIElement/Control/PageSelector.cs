@@ -174,7 +174,7 @@ namespace BELRIDOR.AppLibrary
 			{
 				Custom.EndLoad(this);
 			}
-			if (x != null) SelectedPage = x;
+			if (x != null && _mPages.Contains(x)) SelectedPage = x;
 			SelectPage(true);
 		}
 		public void SelectPage(bool selectOneIfnecc)
