@@ -104,7 +104,7 @@ namespace BELRIDOR.AppLibrary
 					if (Content._mPrivateGroup.IsVisible && !ValidateNonEmpty(Content._mPrivateCode))
 						return false;
 					Content._mTop.SetVisible(true);
-					if (PrivateMode || PrivateCode.IsNull())
+					if (PrivateMode || Content._mPrivateGroup.IsVisible || PrivateCode.IsNull())
 						PrivateCode = Content._mPrivateCode.GetControlString();
 					StartBackgroundThread(() =>
 						{
