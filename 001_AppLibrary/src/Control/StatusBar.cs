@@ -185,6 +185,7 @@ namespace BELRIDOR.AppLibrary
 					{
 					_mMainClearStatusTimer.Stop();
 					_mMainClearStatusTimer = null;
+					_mClearMainStatus = null;
 					}
 				_mCurrentMainStatus = text;
 				MainPart.Content = _mCurrentMainStatus;
@@ -195,6 +196,7 @@ namespace BELRIDOR.AppLibrary
 					{
 					_mClearSecondaryStatusTimer.Stop();
 					_mClearSecondaryStatusTimer = null;
+					_mClearSecondaryStatus = null;
 					}
 				_mCurrentSecondaryStatus = text;
 				SecondaryPart.Content = _mCurrentSecondaryStatus;
@@ -205,6 +207,7 @@ namespace BELRIDOR.AppLibrary
 					{
 					_mClearOverallStatusTimer.Stop();
 					_mClearOverallStatusTimer = null;
+					_mClearOverallStatus = null;
 					}
 				_mCurrentOverallStatus = text;
 				OverallPart.Content = _mCurrentOverallStatus;

@@ -284,6 +284,7 @@ public class Pane : DockPanel, IResponderController, IsFocusAware,
 			if (_mMainClearStatusTimer != null) {
 				this._mMainClearStatusTimer.Stop();
 				this._mMainClearStatusTimer = null;
+				this._mClearMainStatus = null;
 			}
 			this._mCurrentMainStatus = text;
 			if (this.ConsoleStatusBar != null) {
@@ -294,6 +295,7 @@ public class Pane : DockPanel, IResponderController, IsFocusAware,
 			if (_mClearSecondaryStatusTimer != null) {
 				this._mClearSecondaryStatusTimer.Stop();
 				this._mClearSecondaryStatusTimer = null;
+				this._mClearSecondaryStatus = null;
 			}
 			this._mCurrentSecondaryStatus = text;
 			if (this.SecondaryConsoleStatusBar != null) {
@@ -304,6 +306,7 @@ public class Pane : DockPanel, IResponderController, IsFocusAware,
 			if (this._mClearOverallStatusTimer != null) {
 				this._mClearOverallStatusTimer.Stop();
 				this._mClearOverallStatusTimer = null;
+				this._mClearOverallStatus = null;
 			}
 			this._mCurrentOverallStatus = text;
 			if (this.OverallConsoleStatusBar != null) {
