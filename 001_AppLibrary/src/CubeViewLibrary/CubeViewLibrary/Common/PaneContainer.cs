@@ -928,6 +928,13 @@ namespace BELRIDOR.AppLibrary
               }
             if (pc.UseDock == PaneDockStyle.Left && ContainerStyle == PaneContainerStyle.VerticalSplitter)
               {
+              if (_mSubcontainers.Count == 0)
+                {
+                pc.ParentContainer = this;
+                _mSubcontainers.Insert(0, pc);
+                this.Reconfigure();
+                return this;
+                }
               PaneContainer pc0 = (PaneContainer)_mSubcontainers[0];
               if (pc0.ContainerStyle != PaneContainerStyle.Mdi)
                 {
@@ -969,6 +976,13 @@ namespace BELRIDOR.AppLibrary
               }
             if (pc.UseDock == PaneDockStyle.Right && ContainerStyle == PaneContainerStyle.VerticalSplitter)
               {
+              if (_mSubcontainers.Count == 0)
+                {
+                pc.ParentContainer = this;
+                _mSubcontainers.Add(pc);
+                this.Reconfigure();
+                return this;
+                }
               PaneContainer pc0 = (PaneContainer)_mSubcontainers[_mSubcontainers.Count - 1];
               if (pc0.ContainerStyle != PaneContainerStyle.Mdi)
                 {
@@ -1010,6 +1024,13 @@ namespace BELRIDOR.AppLibrary
               }
             if (pc.UseDock == PaneDockStyle.Top && ContainerStyle == PaneContainerStyle.HorizontalSplitter)
               {
+              if (_mSubcontainers.Count == 0)
+                {
+                pc.ParentContainer = this;
+                _mSubcontainers.Insert(0, pc);
+                this.Reconfigure();
+                return this;
+                }
               PaneContainer pc0 = (PaneContainer)_mSubcontainers[0];
               if (pc0.ContainerStyle != PaneContainerStyle.Mdi)
                 {
@@ -1045,6 +1066,13 @@ namespace BELRIDOR.AppLibrary
               }
             if (pc.UseDock == PaneDockStyle.Bottom && ContainerStyle == PaneContainerStyle.HorizontalSplitter)
               {
+              if (_mSubcontainers.Count == 0)
+                {
+                pc.ParentContainer = this;
+                _mSubcontainers.Add(pc);
+                this.Reconfigure();
+                return this;
+                }
               PaneContainer pc0 = (PaneContainer)_mSubcontainers[_mSubcontainers.Count - 1];
               if (pc0.ContainerStyle != PaneContainerStyle.Mdi)
                 {
