@@ -116,13 +116,18 @@ namespace BELRIDOR.AppLibrary
                 self.Table.Rows.Add();
             }
 
-            var lhs = a.GetProperValues<T>().ToList();
-            var rhs = b.GetProperValues<T>().ToList();
-
-            for (int i = 0; i < lhs.Count(); i++)
+            for (int i = 0; i < a.Table.Rows.Count && i < b.Table.Rows.Count; i++)
             {
-                T l = lhs[i];
-                T r = rhs[i];
+                object lv = a.Table.Rows[i][a];
+                object rv = b.Table.Rows[i][b];
+
+                if (lv is DBNull || rv is DBNull)
+                {
+                    continue;
+                }
+
+                T l = Value.SafeGetValue<T>(lv);
+                T r = Value.SafeGetValue<T>(rv);
                 object diff = null;
 
                 if (l is int)
@@ -156,7 +161,7 @@ namespace BELRIDOR.AppLibrary
                 self.Table.Rows.Add();
             }
 
-            for (int i = 0; i < self.Table.Rows.Count; i++)
+            for (int i = 0; i < src.Table.Rows.Count; i++)
             {
                 self.Table.Rows[i][self] = src.Table.Rows[i][src];
             }
