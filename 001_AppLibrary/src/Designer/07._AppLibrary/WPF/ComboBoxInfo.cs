@@ -46,7 +46,7 @@ namespace BELRIDOR.AppLibrary
 
         public System.Windows.Style PreviewStyle
         {
-            get { return (System.Windows.Style)PreviewDictionary.LookupResource(ResourceName); }
+            get { return PreviewDictionary.LookupResource(ResourceName) as System.Windows.Style; }
         }
 
         public System.Windows.Media.Brush ResourceBrush
@@ -173,7 +173,7 @@ namespace BELRIDOR.AppLibrary
         public override bool SetProperty(SyncPath path, object value)
         {
             bool result = false;
-            base.SetProperty(path, value);
+            result = base.SetProperty(path, value);
             if (result)
                 return result;
 
