@@ -631,7 +631,7 @@ namespace BELRIDOR.AppLibrary
             }
             catch (Exception x)
             {
-                ((CustomWindow)owner).UM.ReportOpenableException("Running dialog", x);
+                ((owner as CustomWindow) ?? w).UM.ReportOpenableException("Running dialog", x);
             }
             finally
             {

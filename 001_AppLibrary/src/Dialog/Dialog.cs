@@ -453,7 +453,7 @@ namespace BELRIDOR.AppLibrary
 			}
 			catch (Exception exc)
 			{
-				((CustomWindow)refw).UM.ReportOpenableException("Running dialog", exc);
+				((refw as CustomWindow) ?? this).UM.ReportOpenableException("Running dialog", exc);
 			}
 			finally
 			{
