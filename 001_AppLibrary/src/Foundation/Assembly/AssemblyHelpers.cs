@@ -114,6 +114,10 @@ namespace BELRIDOR.FoundationLibrary
 
             var uri = "app:" + split[0] + "." + split[1] + ".dll";
             var name = split[2];
+            if (longname.StartsWith("App"))
+            {
+                uri = Url.ExecutablePath.ToFileSystemPath();
+            }
             IUrl p2 = new Url(uri);
             Assembly asm = Assembly.LoadFrom(p2.ToFileSystemPath());
             var type = asm.GetType(longname);
