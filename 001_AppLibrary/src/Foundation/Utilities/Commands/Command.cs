@@ -460,6 +460,7 @@ namespace BELRIDOR.AppLibrary
             else if (GlobalVariables.ApplicationType == ApplicationType.OfficeAddIn) {
                var um = new UserMessenger(null);
                um.ReportOpenableException("command {0}".Fmt(cc.OperationName.Quote()), ex, cc);
+               return;
                }
             }
 
@@ -766,6 +767,7 @@ namespace BELRIDOR.AppLibrary
                      }
                   }
                if (!mActiveEditorAlternateSearchPerformed) {
+                  mActiveEditorAlternateSearchPerformed = true;
                   if (Editor.ActiveEditor != null && cc.OriginalResponder != Editor.ActiveEditor) {
                      if (!Editor.ActiveEditor.IsKeyboardFocusWithin && Editor.ActiveEditor.IsDescendantOf(win)) {
                         r = FindCommandResponder((DependencyObject)Editor.ActiveEditor.GetFirstResponder());
