@@ -23,6 +23,7 @@ using System.Windows.Interop;
 using System.Diagnostics.CodeAnalysis;
 using BELRIDOR.FoundationLibrary;
 using System.Linq.Expressions;
+using System.Xml;
 
 namespace BELRIDOR.AppLibrary
   {
@@ -195,7 +196,7 @@ namespace BELRIDOR.AppLibrary
 
       try
         {
-        var document = XamlReader.Load(ApplicationNewsStream);
+        var document = LoadNewsDocument(ApplicationNewsStream);
         if (document is FlowDocument)
           ApplicationNewsDocument = document as FlowDocument;
         else if (document is Page)
@@ -353,7 +354,7 @@ namespace BELRIDOR.AppLibrary
 
       try
         {
-        var document = XamlReader.Load(CompanyNewsStream);
+        var document = LoadNewsDocument(CompanyNewsStream);
         if (document is FlowDocument)
           CompanyNewsDocument = document as FlowDocument;
         else if (document is Page)
@@ -384,6 +385,35 @@ namespace BELRIDOR.AppLibrary
 
     
     
+    private static object LoadNewsDocument(MemoryStream stream)
+      {
+      const string presentationNs = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
+      var xml = new XmlDocument();
+      xml.XmlResolver = null;
+      using (var reader = XmlReader.Create(stream, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, CloseInput = false }))
+        xml.Load(reader);
+      foreach (XmlElement element in xml.SelectNodes("//*"))
+        {
+        var typeName = element.LocalName.Split('.')[0];
+        var type = new[] { "System.Windows.", "System.Windows.Documents.", "System.Windows.Controls.", "System.Windows.Media." }
+          .SelectMany(ns => new[] { typeof(FlowDocument).Assembly.GetType(ns + typeName), typeof(Brush).Assembly.GetType(ns + typeName) })
+          .FirstOrDefault(t => t != null);
+        if (element.NamespaceURI != presentationNs || type == null
+            || !(typeof(FrameworkContentElement).IsAssignableFrom(type) || type == typeof(Page) || type == typeof(System.Windows.Controls.Image)
+                 || type == typeof(System.Windows.Style) || type == typeof(System.Windows.Setter) || typeof(Freezable).IsAssignableFrom(type)))
+          throw new InvalidDataException("Unsupported element in news document: " + element.Name);
+        foreach (XmlAttribute attribute in element.Attributes)
+          {
+          var value = attribute.Value.Trim();
+          if (value.StartsWith("{") && !value.StartsWith("{}") && value != "{x:Null}" && !value.StartsWith("{x:Type ")
+              && !value.StartsWith("{StaticResource ") && !value.StartsWith("{DynamicResource "))
+            throw new InvalidDataException("Unsupported attribute value in news document: " + attribute.Name);
+          }
+        }
+      stream.Position = 0;
+      return XamlReader.Load(stream);
+      }
+
     DateTime LastCompanyNewsDownload { get; set; }
 
     FlowDocument CompanyNewsDocument { get; set; }
