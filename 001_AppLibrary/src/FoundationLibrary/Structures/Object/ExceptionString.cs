@@ -52,7 +52,7 @@ namespace BELRIDOR.FoundationLibrary
             // Check
             while (loop != null)
             {
-                if (loop.InnerException != null)
+                if (loop.InnerException is T)
                 {
                     yield return loop.InnerException;
                 }
