@@ -727,7 +727,10 @@ namespace BELRIDOR.FoundationLibrary
 				}
 				set
 				{
+					string query = this._mQuery;
+					this._mQuery = null;
 					this._mInternalUri = Url.CreateSystemUri(value + ":" + this.ToNoScheme());
+					this._mQuery = query;
 				}
 			}
 
@@ -842,7 +845,7 @@ namespace BELRIDOR.FoundationLibrary
 				this.OpenAs = other.OpenAs;
 				this.OpenAsTemplate = other.OpenAsTemplate;
 				this.UrlType = other.UrlType;
-				this._mInternalUri = Url.CreateSystemUri(  other.ToString());
+				this._mInternalUri = Url.CreateSystemUri(  ((Url)other).ToInternalString());
 				this.MakeAbsolute(parent);
 				this.IsKnownFolder = other.IsKnownFolder;
 			}
@@ -859,7 +862,7 @@ namespace BELRIDOR.FoundationLibrary
 				this.OpenAs = other.OpenAs;
 				this.OpenAsTemplate = other.OpenAsTemplate;
 				this.UrlType = other.UrlType;
-				this._mInternalUri = Url.CreateSystemUri(other.ToString() );
+				this._mInternalUri = Url.CreateSystemUri(other.ToInternalString() );
 				this.MakeAbsolute(parent);
 				this.IsKnownFolder = other.IsKnownFolder;
 
@@ -882,7 +885,7 @@ namespace BELRIDOR.FoundationLibrary
 				this.OpenAs = other.OpenAs;
 				this.OpenAsTemplate = other.OpenAsTemplate;
 				this.UrlType = other.UrlType;
-				this._mInternalUri = Url.CreateSystemUri( other.ToString());
+				this._mInternalUri = Url.CreateSystemUri( other.ToInternalString());
 				this.MakeAbsolute(parent);
 				this.IsKnownFolder = other.IsKnownFolder;
 			}
@@ -893,7 +896,7 @@ namespace BELRIDOR.FoundationLibrary
 				parentSrc = Url.PatchBadUrlSource(parentSrc);
 				otherSrc = Url.PatchBadUrlSource(otherSrc);
 
-				this._mInternalUri = Url.CreateSystemUri(otherSrc);
+				this._mInternalUri = Url.CreateSystemUri(otherSrc.UpToCharacter('?'));
 
 				var other = new Url(otherSrc);
 
@@ -1305,7 +1308,7 @@ namespace BELRIDOR.FoundationLibrary
 				{
 					if (other != null && other.IsPrefixOf(this))
 					{
-						if (path1.Length < path2.Length)
+						if (path1.Length <= path2.Length)
 							return false;
 						path2 += "/";
 						string strA = path1.Substring(path2.Length);
@@ -1364,15 +1367,11 @@ namespace BELRIDOR.FoundationLibrary
 				if (!this.IsAbsoluteUri)
 					return;
 				
-				StringList sl = new StringList(this.Segments);
-				string path = sl.ToString(StringParseMethod.UrlPath);
+				string path = this._mInternalUri.AbsolutePath;
 
-				UriBuilder builder = new UriBuilder();
-				builder.Query = this.Query;
-				builder.Fragment = this.Fragment;
-				builder.Path = path;
+				string fragment = this.Fragment;
 
-				this._mInternalUri = Url.CreateSystemUri(builder.Uri.ToString());
+				this._mInternalUri = Url.CreateSystemUri(path + fragment);
 			}
 
 			public void PopFile()
