@@ -117,6 +117,7 @@ namespace BELRIDOR.AppLibrary
 						_mCurrentPopup.IsOpen = false;
 						_mCurrentPopup = null;
 						}
+				_mCurrentControl = null;
 				return;
 				}
 			if (c == _mCurrentControl)
@@ -159,6 +160,7 @@ namespace BELRIDOR.AppLibrary
 				_mCurrentPopup = null;
 				p.IsOpen = false;
 				}
+			_mCurrentControl = null;
 			HelpActive = !HelpActive;
 			foreach(var c in el.EnumerateLogicalDecendents<Control>())
 				{
