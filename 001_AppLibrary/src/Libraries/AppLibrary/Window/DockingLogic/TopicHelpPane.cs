@@ -75,7 +75,7 @@ namespace BELRIDOR.AppLibrary
                         cc.Command.ProgressControl.Value = sp;
                     }
                 }
-                else
+                else if (cc.Command.ProgressControl != null)
                 {
                     cc.Command.ProgressControl.Minimum = 0;
                     cc.Command.ProgressControl.Maximum = 0;
