@@ -181,8 +181,8 @@ namespace BELRIDOR.AppLibrary
 					_mTarget.SizeChanged -= _mTarget_SizeChanged;
 					_mTarget.LayoutUpdated -= _mTarget_LayoutUpdated;
 				}
-				_mTarget = value;
 				ReleaseCopy();
+				_mTarget = value;
 				if(_mTarget == null)
 					Visibility = System.Windows.Visibility.Hidden;
 				else
@@ -338,6 +338,8 @@ namespace BELRIDOR.AppLibrary
 			// reset visibility back
 			foreach(SelectionFrameKnobbie knobbie in Knobbies)
 				knobbie.Visibility = Visibility.Visible;
+			foreach(SelectionFrameEdge edge in Edges)
+				edge.Visibility = Visibility.Visible;
 
 			bool isInsideInline = (Target.FindLogicalParent<InlineUIContainer>() != null);
 			bool isIndex = false;
