@@ -70,6 +70,9 @@ namespace BELRIDOR.AppLibrary
       i.Save(ms);
       var ibd = new IconBitmapDecoder(ms, BitmapCreateOptions.None, BitmapCacheOption.Default);
       var result = ibd.Frames[0];
+      foreach (var fr in ibd.Frames)
+        if (size > 0 && fr.PixelWidth == size)
+          result = fr;
       _mIcoFrames[key] = result;
       return result;
     }
@@ -109,7 +112,11 @@ namespace BELRIDOR.AppLibrary
       var i = System.Drawing.Icon.FromHandle(loDummy);
       i.Save(ms2);
       ms2.Position = 0;
-      return new BitmapImage { StreamSource = ms2 };
+      var bi = new BitmapImage();
+      bi.BeginInit();
+      bi.StreamSource = ms2;
+      bi.EndInit();
+      return bi;
     }
     // Large Image Source. Typically a 32x32 icon.
     public ImageSource GetLargeImageSourceForExtension(IUrl url)
@@ -223,9 +230,19 @@ namespace BELRIDOR.AppLibrary
     }
     public ImageSource CreateBitmapSourceFromHBitmap(System.Drawing.Bitmap bm)
     {
-      var loSource = Imaging.CreateBitmapSourceFromHBitmap(bm.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(bm.Width, bm.Height));
-      return loSource;
+      var hBitmap = bm.GetHbitmap();
+      try
+      {
+        var loSource = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(bm.Width, bm.Height));
+        return loSource;
+      }
+      finally
+      {
+        DeleteObject(hBitmap);
+      }
     }
+    [DllImport("gdi32.dll")]
+    private static extern bool DeleteObject(IntPtr hObject);
     // Gets an image source from the specified source.
     public ImageSource GetSource(IUrl url)
     {
