@@ -37,7 +37,8 @@ namespace BELRIDOR.AppLibrary
 
 			Action execu, undo;
 
-			execu = (SelectedElement != null && asChild != false) ? () => Insert(InsertTarget.BeforeTail, SelectedItem, newitem) :
+			TreeEditorItem target = SelectedItem;
+			execu = (SelectedElement != null && asChild != false) ? () => Insert(InsertTarget.BeforeTail, target, newitem) :
 				() => Insert(InsertTarget.BeforeTail, null, newitem);
 
 			undo = () => newitem.Remove();
@@ -428,6 +429,7 @@ namespace BELRIDOR.AppLibrary
 		{
 			TreeView.DragTarget = null;
 			DraggedNodes = null;
+			DraggedFiles = null;
 
 			if (e.Data.GetDataPresent(ClipboardType)) {
 				string xmldata = (string)e.Data.GetData(ClipboardType);
