@@ -119,7 +119,7 @@ namespace BELRIDOR.FoundationLibrary
         }
         public string GetAt(int idx)
         {
-            if (idx >= this.Count)
+            if (idx < 0 || idx >= this.Count)
                 return null;
 
             return this[idx];
