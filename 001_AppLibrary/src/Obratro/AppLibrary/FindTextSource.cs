@@ -80,7 +80,9 @@ namespace BELRIDOR.AppLibrary
 				if (ix == -1)
 					break;
 				count++;
-				start += len;
+				start = ix + Math.Max(len, 1);
+				if (start > text.Length)
+					break;
 			}
 			return count;
 		}
@@ -120,6 +122,10 @@ namespace BELRIDOR.AppLibrary
 				text = text.Remove(start, len);
 				text = text.Insert(start, FindReplaceText);
 				start += FindReplaceText.Length;
+				if (len == 0)
+					start++;
+				if (start > text.Length)
+					break;
 			}
 			return text;
 		}
