@@ -304,14 +304,17 @@ namespace BELRIDOR.AppLibrary
 
         public void TrackCommandException(Exception ex, ExecutedRoutedEventArgs e)
         {
-            if (e.Command is RoutedUICommand cmd)
+            if (IsTrackingEnabled == false)
+                return;
+
+            if (e.Command is RoutedCommand cmd)
             {
                 string cmdname = cmd.OwnerType.FullName + "." + cmd.Name;
                 TrackEvent(ApplicationTrackerCategories.CommandExceptions, "{0}|{1}".Fmt(cmdname, ex.GetType().ToString()), ex.Message);
             }
             else
             {
-                throw new Exception("TrackCommandException: The command is not a RoutedUICommand");
+                throw new Exception("TrackCommandException: The command is not a RoutedCommand");
             }
         }
         #endregion
@@ -320,14 +323,17 @@ namespace BELRIDOR.AppLibrary
 
         public void TrackCommand(ExecutedRoutedEventArgs e)
         {
-            if (e.Command is RoutedUICommand cmd)
+            if (IsTrackingEnabled == false)
+                return;
+
+            if (e.Command is RoutedCommand cmd)
             {
                 string cmdname = cmd.OwnerType.FullName + "." + cmd.Name;
-                TrackEvent(ApplicationTrackerCategories.Command, cmdname, cmd.Text);
+                TrackEvent(ApplicationTrackerCategories.Command, cmdname, (cmd as RoutedUICommand)?.Text);
             }
             else
             {
-                throw new Exception("TrackCommand: The command is not a RoutedUICommand");
+                throw new Exception("TrackCommand: The command is not a RoutedCommand");
             }
         }
         #endregion
