@@ -145,7 +145,7 @@ namespace BELRIDOR.FoundationLibrary
     }
     public static long PointsToEMU( double pt )
     {
-      long result = (long)pt * ( EMUFactor / 72 );
+      long result = (long)( pt * ( EMUFactor / 72 ) );
       return result;
     }
 
@@ -278,11 +278,14 @@ namespace BELRIDOR.FoundationLibrary
 
         return true;
       }
-      if( src.Length > 2 )
+      if( src.Length > 1 )
       {
 
-        string part = src.Substring( 0, src.Length - 2 );
-        string end = src.Substring( src.Length - 2, 2 );
+        int split = src.Length;
+        while( split > 0 && char.IsLetter( src[ split - 1 ] ) )
+          split--;
+        string part = src.Substring( 0, split );
+        string end = src.Substring( split );
         // here we are < 0, but we don't want to do the hyphen, because the hyphen must directly proceed
         // the number with no spaces inbetween
         // note that "-" is shorthand for negative number
@@ -758,7 +761,7 @@ namespace BELRIDOR.FoundationLibrary
         return (int)(decimal)obj;
       var val = obj.ToString();
       double dval = 0;
-      if( !double.TryParse( val, out dval ) )
+      if( !val.TryParse( out dval ) )
         return defV;
       return (int)dval;
     }
