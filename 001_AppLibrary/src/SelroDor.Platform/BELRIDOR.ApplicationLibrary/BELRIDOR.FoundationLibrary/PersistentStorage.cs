@@ -202,10 +202,12 @@ namespace BELRIDOR.FoundationLibrary
 
 			
 			if (UseRegistry)
-			{ s = Registry.Shared.GetString(basepath, defvalue); }
+			{ s = Registry.Shared.GetString(basepath, (string)null); }
 			else
-			{ s = PersistentStorage.Shared.GetString(basepath, defvalue); }
+			{ s = PersistentStorage.Shared.GetString(basepath, (string)null); }
 
+			if (s == null)
+			{ return defvalue; }
 			return Descrypt(s);
 		}
 		public void Set(string pstr, object val)
