@@ -153,14 +153,14 @@ namespace BELRIDOR.AppLibrary {
 		/// <param name="prop">The dependency property to look up.</param>
 		/// <returns>Looked up value or UnsetValue if not found</returns>
 		public static object LookupProperty(this Style self,DependencyProperty prop) {
-			Setter setter = self.Setters.TakeWhile(p => p is Setter).Cast<Setter>().FirstOrDefault(p => p.Property == prop);
+			Setter setter = self.Setters.OfType<Setter>().FirstOrDefault(p => p.Property == prop);
 			if (setter != null) {
 				return setter.Value;
 			};
 			return DependencyProperty.UnsetValue;
 		}
 		public static T LookupProperty<T>(this Style self, DependencyProperty prop) {
-			Setter setter = self.Setters.TakeWhile(p => p is Setter).Cast<Setter>().FirstOrDefault(p => p.Property == prop);
+			Setter setter = self.Setters.OfType<Setter>().FirstOrDefault(p => p.Property == prop);
 			if (setter != null) {
 				return (T)setter.Value;
 			};
@@ -297,7 +297,7 @@ namespace BELRIDOR.AppLibrary {
 		/// <param name="prop">The dependency property to look up.</param>
 		/// <returns>Setter for item or null</returns>
 		public static Setter GetSetter(this Style self, DependencyProperty prop) {
-			Setter setter = self.Setters.TakeWhile(p => p is Setter).Cast<Setter>().FirstOrDefault(p => p.Property == prop);
+			Setter setter = self.Setters.OfType<Setter>().FirstOrDefault(p => p.Property == prop);
 			return setter;
 		}
 		public static Setter GetSetter(this Style self,string d) {
