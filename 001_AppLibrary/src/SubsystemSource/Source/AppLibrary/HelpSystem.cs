@@ -180,7 +180,6 @@ namespace BELRIDOR.AppLibrary
 			get 
 			{ 
 				if(_mRegistryRoot == null) _mRegistryRoot = SourceUrl.GetNameHashCode(); 
-				else return "Shared"; 
 				return _mRegistryRoot; 
 			} 
 			set 
