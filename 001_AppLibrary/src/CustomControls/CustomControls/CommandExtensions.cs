@@ -136,7 +136,7 @@ namespace BELRIDOR.AppLibrary
                 }
                 else if (l is long)
                 {
-                    diff = ((int)(((long)(object)l) - ((long)(object)r)));
+                    diff = ((long)(object)l) - ((long)(object)r);
                 }
                 else if (l is double)
                 {

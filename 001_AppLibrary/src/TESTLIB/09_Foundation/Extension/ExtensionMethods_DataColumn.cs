@@ -35,13 +35,14 @@ namespace BELRIDOR.FoundationLibrary
                 self.Table.Rows.Add(new object[]{});
 
             // This operation only applies to meaningful, non-null values.
-            IList <T> aArray = a.GetProperValues<T>().ToList();
-            IList <T> bArray = b.GetProperValues<T>().ToList();
-
-            for (int i = 0; i < aArray.Count(); ++i)
+            for (int i = 0; i < a.Table.Rows.Count && i < b.Table.Rows.Count; ++i)
                 {
-                T aValue = aArray[i];
-                T bValue = bArray[i];
+                object aRaw = a.Table.Rows[i][a];
+                object bRaw = b.Table.Rows[i][b];
+                if (aRaw is DBNull || bRaw is DBNull)
+                    continue;
+                T aValue = Value.SafeGetValue<T> (aRaw);
+                T bValue = Value.SafeGetValue<T> (bRaw);
 
                 // Handles each supported numeric type separately; any other
                 // type is rejected.
@@ -49,7 +50,7 @@ namespace BELRIDOR.FoundationLibrary
                 if (aValue is int)
                     result = (int)(object)aValue - (int)(object)bValue;
                 else if (aValue is long)
-                    result = (int)((long)(object)aValue - (long)(object)bValue);
+                    result = (long)(object)aValue - (long)(object)bValue;
                 else if (aValue is double)
                     result = (int)((double)(object)aValue - (double)(object)bValue);
                 else if (aValue is decimal)
@@ -67,7 +68,7 @@ namespace BELRIDOR.FoundationLibrary
             for (int i = self.Table.Rows.Count; i < src.Table.Rows.Count; ++i)
                 self.Table.Rows.Add (new object[] { });
 
-            for (int i = 0; i < self.Table.Rows.Count; ++i)
+            for (int i = 0; i < src.Table.Rows.Count; ++i)
                 {
                 self.Table.Rows[i][self] = src.Table.Rows[i][src];
                 }
