@@ -15,7 +15,7 @@ namespace BELRIDOR.AppLibrary
 
             int sstart = 0;
             int send = self.Text.Length - 1;
-            for (int k = Math.Min(start, self.Text.Length - 1); k >= 0; k--)
+            for (int k = Math.Min(start - 1, self.Text.Length - 1); k >= 0; k--)
             {
                 if (Char.IsWhiteSpace(self.Text[k]))
                 {
