@@ -319,6 +319,22 @@ namespace BELRIDOR.AppLibrary
                             op.AddChange(pre, post);
                         }
                     }
+                    // Move end point of single line
+                    else if (SelectedKnobbie != null && SelectedKnobbie == SelectedKnobbie.Frame.EndKnobbie)
+                    {
+                        var fi = SelectedKnobbie.Frame;
+                        var el = fi.Target;
+                        var ls = el as LineShape;
+                        var lst = SelectedKnobbie.Frame.TargetCopy as LineShape;
+                        var oldx = ls.X2;
+                        var oldy = ls.Y2;
+                        pre = () => { ls.X2 = lst.X2; ls.Y2 = lst.Y2; fi.ReleaseCopy(); };
+                        post = () => { ls.X2 = oldx; ls.Y2 = oldy; fi.ReleaseCopy(); };
+                        if (op != null)
+                        {
+                            op.AddChange(pre, post);
+                        }
+                    }
                     // Move multiple controls
                     else if (SelectedKnobbie == null || SelectedKnobbie != SelectedKnobbie.Frame.EndKnobbie)
                     {
