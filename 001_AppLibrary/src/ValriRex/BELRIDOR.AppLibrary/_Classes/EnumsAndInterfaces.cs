@@ -203,7 +203,7 @@ namespace BELRIDOR.AppLibrary
   public struct SHFILEINFO
   {
     public IntPtr hIcon;
-    public IntPtr iIcon;
+    public int iIcon;
     public uint dwAttributes;
     [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
     public string szDisplayName;
