@@ -46,7 +46,16 @@ namespace BELRIDOR.AppLibrary
                 }
                 text = "<root xml:space='preserve'>" + text + "</root>";
 
-                var xe = XElement.Parse(text);
+                XElement xe;
+                try
+                {
+                    xe = XElement.Parse(text);
+                }
+                catch (System.Xml.XmlException)
+                {
+                    coll.Add(argtext);
+                    return;
+                }
                 AddFormat(coll, xe, baseurl);
                 return;
 
