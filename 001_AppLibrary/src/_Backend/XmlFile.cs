@@ -95,7 +95,7 @@ namespace BELRIDOR.FoundationLibrary
                         var link = ex.GetExtendedProperty(epropname);
                         if (link.IsNull()) continue;
                         Url url = new Url(link);
-                        if (url.Scheme != "file") continue;
+                        if (url.Scheme != "") continue;
                         IUrl rel = url.ToResolved(uf);
                         ex.SetExtendedProperty(epropname, rel.ToString());
                         ct++;
@@ -122,7 +122,7 @@ namespace BELRIDOR.FoundationLibrary
 
                 foreach (String propname in this.LinkExtendedAttributes)
                 {
-                    ct += this.PatchLinks(map, ex, propname, false);
+                    ct += this.PatchLinks(map, ex, propname, true);
                 }
             }
 
@@ -157,7 +157,8 @@ namespace BELRIDOR.FoundationLibrary
                 IUrl abs = aos;
                 if (url.IsRelative) abs = aos.ToRelativeFile(this.SourceUrl);
 
-                el.SetAttributeValue(prop, abs.ToString());
+                if (extendedProp) el.SetExtendedProperty(prop, abs.ToString());
+                else el.SetAttributeValue(prop, abs.ToString());
                 ct++;
                 return ct;
             }
