@@ -340,7 +340,10 @@ namespace BELRIDOR.AppLibrary
 				}
 
 				if (item.TablePattern != null)
+				{
+					item.TablePattern.Name = (string)name;
 					ResourceFile.TablePatternCollection.Patterns.Add(item.TablePattern);
+				}
 				else
 					ResourceFile.ResourceDictionary.Add(name, item.Resource);
 
@@ -365,6 +368,8 @@ namespace BELRIDOR.AppLibrary
 
 					yield return r;
 				}
+
+				yield break;
 			}
 
 			XamlResourceFile file = new XamlResourceFile();
@@ -510,8 +515,8 @@ namespace BELRIDOR.AppLibrary
 			}
 			else
 			{
-				ResourceFile.ResourceDictionary.Remove(item.ResourceName);
-				ResourceFile.ResourceDictionary.Add(name, item.Resource);
+				ResourceFile.ResourceDictionary.Remove((object)old ?? item.ResourceName);
+				ResourceFile.ResourceDictionary.Add((object)name ?? item.ResourceName, item.Resource);
 			}
 
 			Reconfigure();
@@ -978,7 +983,7 @@ namespace BELRIDOR.AppLibrary
 			else if (obj is TablePattern)
 			{
 				TablePattern pattern = obj as TablePattern;
-				TablePattern currlicationpattern = ResourceFile.TablePatternCollection.FindPattern(pattern.Name);
+				TablePattern currlicationpattern = ResourceFile.TablePatternCollection.FindPattern(name.ToString());
 
 				redo = () =>
 				{
@@ -996,6 +1001,9 @@ namespace BELRIDOR.AppLibrary
 				undo = () =>
 				{
 					ResourceFile.TablePatternCollection.Patterns.Remove(pattern);
+
+					if (currlicationpattern != null)
+						ResourceFile.TablePatternCollection.Patterns.Add(currlicationpattern);
 
 					RenewPreviewDictionary();
 
