@@ -141,7 +141,7 @@ namespace BELRIDOR.ChartLibrary
             var range = max - min;
 
             if (min > 0)
-                range = max;
+                range = max - min;
 
             foreach (var value in values)
             {
