@@ -208,7 +208,6 @@ namespace BELRIDOR.ChartLibrary
         EnableLegendAutoHide = EnableLegendAutoHide,
         Type = Type,
         MaxDataCount = MaxDataCount,
-        DataTable = DataTable,
         BenchmarkValue = BenchmarkValue,
         BenchmarkSeries = BenchmarkSeries,
         BenchmarkTitle = BenchmarkTitle,
@@ -225,7 +224,8 @@ namespace BELRIDOR.ChartLibrary
         DataAxis2Title = DataAxis2Title,
         DataAxis2StringFormat = DataAxis2StringFormat,
         LabelAxisTitle = LabelAxisTitle,
-        Title = Title
+        Title = Title,
+        DataTable = DataTable
       };
     }
 
@@ -410,11 +410,14 @@ namespace BELRIDOR.ChartLibrary
           var min = double.MaxValue;
           foreach (var s in _mSeries)
           {
-            max = DataTable.Rows.OfType<DataRow>().Take(maxcount).Max(p => p.Get<double>(s));
-            min = DataTable.Rows.OfType<DataRow>().Take(maxcount).Min(p => p.Get<double>(s));
-            var d = (max - min) / 2;
-            l.ItemsSource = DataTable.Rows.OfType<DataRow>().Select(p => new { Data = d, Label = GetLabel(p) }).Take(maxcount).ToArray();
+            foreach (var p in DataTable.Rows.OfType<DataRow>().Take(maxcount))
+            {
+              max = Math.Max(max, p.Get<double>(s));
+              min = Math.Min(min, p.Get<double>(s));
+            }
           }
+          var d = (max + min) / 2;
+          l.ItemsSource = DataTable.Rows.OfType<DataRow>().Select(p => new { Data = d, Label = GetLabel(p) }).Take(maxcount).ToArray();
         }
         else
         {
