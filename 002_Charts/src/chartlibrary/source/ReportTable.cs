@@ -407,6 +407,7 @@ namespace BELRIDOR.ChartLibrary
       ColumnAlignments = e.GetElementDictionary<TextAlignment>("ColumnAlignments");
       ColumnHeaders = e.GetElementDictionary<string>("ColumnHeaders");
       ColumnNumberFormats = e.GetElementDictionary<string>("ColumnNumberFormats");
+      ColumnFormats = e.GetElementDictionary<ValueFormat>("ColumnFormats");
       ColumnSpans = e.GetElementDictionary<int>("ColumnSpans");
       ColumnWidths = e.GetElementDictionary<string>("ColumnWidths");
       ColumnTotalFunctions = e.GetElementDictionary<TotalFunction>("ColumnTotalFunctions");
@@ -875,7 +876,7 @@ namespace BELRIDOR.ChartLibrary
     public void SetGrandTotalRow(int? count)
     {
       var footerRow = FooterRow;
-      int resultCount = DataRows.Count();
+      int resultCount = ProperDataRows.Count();
       if (count != null)
         resultCount = count.Value;
       foreach (var col in DataColumnsIncludingTotals)
@@ -884,7 +885,7 @@ namespace BELRIDOR.ChartLibrary
         if (!col.DataType.Is(typeof(string)))
         {
           int n = 0;
-          foreach (var row in DataRows.Take(resultCount))
+          foreach (var row in ProperDataRows.Take(resultCount))
           {
             if (row != footerRow)
             {
@@ -1095,8 +1096,9 @@ namespace BELRIDOR.ChartLibrary
         }
         i++;
       }
+      if (FooterRow != null && other.FooterRow != null)
       {
-        var footerRow = diff.AddFooterRow(TotalsColumn.ColumnName);
+        var footerRow = diff.AddFooterRow(TotalsColumn?.ColumnName);
         foreach (var col in DataColumnsIncludingTotals)
         {
           double value = FooterRow.Get<double>(col.ColumnName);
