@@ -395,7 +395,7 @@ namespace BELRIDOR.DocSetLibrary
                         {
                             if (result.DoesFileExist(r) == false)
                             {
-                                result.AddFile(r.ToFileOnly(), xap.GetStream(r));
+                                result.AddFile(r, xap.GetStream(r));
                             }
                         }
 
