@@ -51,6 +51,8 @@ namespace BELRIDOR.DocSetLibrary
                 ret.Dispose();
                 FileSystem.CopyFile(embeddeddb, external);
                 ret = SqlDatabase.Create(external);
+                ret.Connect();
+                dc = new DatabaseModel.DocSetDataContext(ret.Connection);
             }
 
 
@@ -505,7 +507,7 @@ namespace BELRIDOR.DocSetLibrary
                         if (prop.Property != name)
                             continue;
                         if (prop.Value == "true")
-                            yield return DocSetUIEntry.GetShared(this, file.Condition);
+                            yield return DocSetUIEntry.GetShared(this, file);
                     }
             }
         }
