@@ -356,8 +356,12 @@ namespace BELRIDOR.DocSetLibrary
                 } // end inline ui container
                 else if (currentinline is LineBreak)
                 {
-                    LineBreak lb = currentinline as LineBreak;
-                    inlinetb.Inlines.Add(lb);
+                    if (inlinetb == null)
+                    {
+                        inlinetb = new TextBlock();
+                        paragraph.Children.Add(inlinetb);
+                    }
+                    inlinetb.Inlines.Add(new LineBreak());
                 }
 
                 else if (currentinline is Span)
@@ -661,8 +665,8 @@ namespace BELRIDOR.DocSetLibrary
 
                                         for (int i = 1; i < tc.RowSpan; i++)
                                         {
-                                            occupied.Add(rowcounter + i, new List<int?>());
-                                            occupied[rowcounter + i].Add(columnCounter);
+                                            if (!occupied.ContainsKey(rowcounter + i)) occupied.Add(rowcounter + i, new List<int?>());
+                                            occupied[rowcounter + i].AddRange(Enumerable.Range(columnCounter, tc.ColumnSpan).Select(c => (int?)c));
                                         }
 
                                         var cellblock = tc.Blocks.FirstBlock;
@@ -679,7 +683,7 @@ namespace BELRIDOR.DocSetLibrary
                                     }
                                     else
                                     {
-                                        columnCounter += 1;
+                                        while (occupythiscell.Contains(columnCounter)) columnCounter += 1;
 
                                         Border tablecellborder = new Border();
                                         tablecellborder.BorderBrush = tc.BorderBrush;
@@ -697,8 +701,8 @@ namespace BELRIDOR.DocSetLibrary
 
                                         for (int i = 1; i < tc.RowSpan; i++)
                                         {
-                                            occupied.Add(rowcounter + i, new List<int?>());
-                                            occupied[rowcounter + i].Add(columnCounter);
+                                            if (!occupied.ContainsKey(rowcounter + i)) occupied.Add(rowcounter + i, new List<int?>());
+                                            occupied[rowcounter + i].AddRange(Enumerable.Range(columnCounter, tc.ColumnSpan).Select(c => (int?)c));
                                         }
 
                                         var cellblock = tc.Blocks.FirstBlock;
@@ -732,8 +736,8 @@ namespace BELRIDOR.DocSetLibrary
 
                                     for (int i = 1; i < tc.RowSpan; i++)
                                     {
-                                        occupied.Add(rowcounter + i, new List<int?>());
-                                        occupied[rowcounter + i].Add(columnCounter);
+                                        if (!occupied.ContainsKey(rowcounter + i)) occupied.Add(rowcounter + i, new List<int?>());
+                                        occupied[rowcounter + i].AddRange(Enumerable.Range(columnCounter, tc.ColumnSpan).Select(c => (int?)c));
                                     }
 
                                     var cellblock = tc.Blocks.FirstBlock;
@@ -748,7 +752,7 @@ namespace BELRIDOR.DocSetLibrary
                                     tablecellborder.Margin = new Thickness(sourcetable.CellSpacing / 2);
                                     tablegrid.Children.Add(tablecellborder);
                                 }
-                                columnCounter += 1;
+                                columnCounter += tc.ColumnSpan;
                             }
                             rowcounter++;
                             columnCounter = 0;
@@ -1024,7 +1028,12 @@ namespace BELRIDOR.DocSetLibrary
             latinalphabets = latinalphabets.Reverse().ToArray();
 
             StringBuilder stringbuilder = new StringBuilder();
-            stringbuilder.Append(latinalphabets[number - 1]);
+            while (number > 0)
+            {
+                number--;
+                stringbuilder.Insert(0, latinalphabets[number % 26]);
+                number /= 26;
+            }
 
             return stringbuilder.ToString() + ".";
         }
