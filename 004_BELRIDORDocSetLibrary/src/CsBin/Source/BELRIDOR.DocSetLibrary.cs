@@ -19,7 +19,7 @@ namespace BELRIDOR.DocSetLibrary
           BELRIDOR.FoundationLibrary.IUrl newpath = tgt.AddFile(file.Name);
           result.Add(newpath);
 
-          if (newpath.DoesExist())
+          if (newpath.DoesExist() && !newpath.Equals(file))
           {
             this.Remove(newpath);
           }
@@ -241,7 +241,7 @@ namespace BELRIDOR.DocSetLibrary
     {
       lock (this.DC)
       {
-        return this.DC.Folders.Where(f => true);
+        return this.DC.Folders.Where(f => true).ToList();
       }
     }
 
@@ -267,7 +267,7 @@ namespace BELRIDOR.DocSetLibrary
       {
         lock (this.DC)
         {
-          return this.DC.Files.Where(f => true);
+          return this.DC.Files.Where(f => true).ToList();
         }
       }
       else
@@ -294,7 +294,7 @@ namespace BELRIDOR.DocSetLibrary
       lock (this.DC)
       {
         string sqlpattern = pattern.Replace("*", "%");
-        return this.DC.Files.Where(f => System.Data.Linq.SqlClient.SqlMethods.Like(f.Name, sqlpattern));
+        return this.DC.Files.Where(f => System.Data.Linq.SqlClient.SqlMethods.Like(f.Name, sqlpattern)).ToList();
       }
     }
 
@@ -307,7 +307,7 @@ namespace BELRIDOR.DocSetLibrary
         lock (this.DC)
         {
           string sqlpattern = pattern.Replace("*", "%");
-          matches = this.DC.Files.Where(f => System.Data.Linq.SqlClient.SqlMethods.Like(f.Name, sqlpattern));
+          matches = this.DC.Files.Where(f => System.Data.Linq.SqlClient.SqlMethods.Like(f.Name, sqlpattern)).ToList();
         }
         foreach (BELRIDOR.DocSetLibrary.DatabaseModel.File f in matches)
         {
@@ -330,7 +330,7 @@ namespace BELRIDOR.DocSetLibrary
       }
       lock (this.DC)
       {
-        return this.DC.Folders.Where(f => f.ParentID == folder.ID);
+        return this.DC.Folders.Where(f => f.ParentID == folder.ID).ToList();
       }
     }
 
