@@ -101,6 +101,7 @@ public class DocSetProjectFile : DocSetBaseFile, IVariableSource {
 	protected override void Cache() {
 		base.Cache();
 		this._mTargets.CollectionChanged -= this._mTargets_CollectionChanged;
+		this._mTargets.Clear();
 		var targetsRoot = this.Root.XElement("Targets");
 		if (targetsRoot != null) {
 			foreach (var target in targetsRoot.XElements("Target")) {
@@ -109,6 +110,7 @@ public class DocSetProjectFile : DocSetBaseFile, IVariableSource {
 			}
 		this._mTargets.CollectionChanged += this._mTargets_CollectionChanged;
 		this._mVariables.CollectionChanged -= this._mVariables_CollectionChanged;
+		this._mVariables.Clear();
 		{
 		var variablesRoot = this.Root.XElement("Variables");
 		if (variablesRoot != null) {
@@ -119,6 +121,7 @@ public class DocSetProjectFile : DocSetBaseFile, IVariableSource {
 		}
 		this._mVariables.CollectionChanged += this._mVariables_CollectionChanged;
 		this._mConditions.CollectionChanged -= this._mConditions_CollectionChanged;
+		this._mConditions.Clear();
 		{
 		var conditionsRoot = this.Root.XElement("Conditions");
 		if (conditionsRoot != null) {
