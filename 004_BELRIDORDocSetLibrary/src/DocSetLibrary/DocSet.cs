@@ -83,19 +83,22 @@ namespace BELRIDOR.DocSetLibrary
 				}
 				ScanFolder(folder);
 			}
-			foreach (var folder in from f in DC.Folders where f.ScanDate != CurrentScanTime select f)
+			lock (DC)
 			{
-				if (oBW.CancellationPending)
+				foreach (var folder in from f in DC.Folders where f.ScanDate != CurrentScanTime select f)
 				{
-					return;
+					if (oBW.CancellationPending)
+					{
+						return;
+					}
+					var url = GetPath(folder);
+					if (!FileSystem.DoesFolderExist(new Url(root, url)))
+					{
+						DC.Folders.DeleteOnSubmit(folder);
+					}
 				}
-				var url = GetPath(folder);
-				if (!FileSystem.DoesFolderExist(new Url(root, url)))
-				{
-					DC.Folders.DeleteOnSubmit(folder);
-				}
+				SubmitDatabaseChanges();
 			}
-			SubmitDatabaseChanges();
 			Dispatcher.BeginInvoke((Action)(() => Status = DocSetStatus.FoldersLoaded));
 
 			var files = FileSystem.EnumerateFiles(root, "*");
@@ -472,10 +475,11 @@ namespace BELRIDOR.DocSetLibrary
 		{
 			if (BackgroundWorker != null)
 			{
-				BackgroundWorker.CancelAsync();
-				while (BackgroundWorker.IsBusy)
+				var worker = BackgroundWorker;
+				worker.CancelAsync();
+				while (worker.IsBusy)
 				{
-					Thread.Sleep(100);
+					Dispatcher.Invoke(DispatcherPriority.Background, new Action(() => { }));
 				}
 			}
 			Status = DocSetStatus.Unloaded;
