@@ -142,6 +142,8 @@ namespace BELRIDOR.DocSetLibrary
                 }
             }
 
+            if (h1 == null) return;
+
             // push the headline out
             {
                 XElement question = topicRoot.AcquireElement("Paragraph");
