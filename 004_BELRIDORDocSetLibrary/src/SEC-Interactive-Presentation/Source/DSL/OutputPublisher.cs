@@ -213,6 +213,7 @@ namespace BELRIDOR.DocSetLibrary
             try
             {
                 FtpWebResponse response = (FtpWebResponse)request.GetResponse();
+                response.Close();
             }
             catch (Exception)
             {
