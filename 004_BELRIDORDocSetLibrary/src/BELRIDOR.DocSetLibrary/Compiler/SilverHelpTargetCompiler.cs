@@ -192,7 +192,7 @@ namespace BELRIDOR.DocSetLibrary
 
                     FlowDocument d = (FlowDocument)XamlReader.Load(pf.AcquireFlowDocument().CreateReader());
 
-                    d.Resources.MergedDictionaries.Add(OutputResourceFile.ResourceDictionary);
+                    if (OutputResourceFile != null) d.Resources.MergedDictionaries.Add(OutputResourceFile.ResourceDictionary);
 
                     XDocument sld = x.ConvertDocument(e, d, SilverlightConverter.TableSizingType.Star);
 
@@ -216,7 +216,7 @@ namespace BELRIDOR.DocSetLibrary
 
                     FlowDocument d = (FlowDocument)XamlReader.Load(e.CreateReader());
 
-                    d.Resources.MergedDictionaries.Add(OutputResourceFile.ResourceDictionary);
+                    if (OutputResourceFile != null) d.Resources.MergedDictionaries.Add(OutputResourceFile.ResourceDictionary);
 
                     XDocument sld = x.ConvertDocument(e, d, SilverlightConverter.TableSizingType.Star);
 
@@ -235,7 +235,7 @@ namespace BELRIDOR.DocSetLibrary
 
                         FlowDocument d = new FlowDocument();
 
-                        d.Resources.MergedDictionaries.Add(OutputResourceFile.ResourceDictionary);
+                        if (OutputResourceFile != null) d.Resources.MergedDictionaries.Add(OutputResourceFile.ResourceDictionary);
 
                         d.PagePadding = new Thickness(0);
 

@@ -148,7 +148,10 @@ namespace BELRIDOR.DocSetLibrary
 			#region apply the CHROMESTYLE
 			/////////////////////////////
 			FlowDocument newChildFlowDocument = file.SaveToFlowDocument();
-			newChildFlowDocument.Resources.MergedDictionaries.Add(this.OutputResourceFile.ResourceDictionary);
+			if (this.OutputResourceFile != null)
+			{
+				newChildFlowDocument.Resources.MergedDictionaries.Add(this.OutputResourceFile.ResourceDictionary);
+			}
 			newChildFlowDocument.SerializeCustomProperties(SerializationLoop.StartingSelf);
 			if (ChromeProperties.GetChromeStyle(newChildFlowDocument) == null)
 			{
