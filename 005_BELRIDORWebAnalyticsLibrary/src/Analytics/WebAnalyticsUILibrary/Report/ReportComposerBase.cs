@@ -257,7 +257,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 
 				var visits = row.Field<int>(dataColumn);
 
-				dicVisits[value] = visits;
+				dicVisits[value] = (dicVisits.ContainsKey(value) ? dicVisits[value] : 0) + visits;
 
 				dic[value] = value;
 			}
@@ -276,7 +276,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 
 					var visits = row.Field<int>(dataColumn);
 
-					dicVisitsForSplit[value] = visits;
+					dicVisitsForSplit[value] = (dicVisitsForSplit.ContainsKey(value) ? dicVisitsForSplit[value] : 0) + visits;
 
 					dic[value] = value;
 				}
