@@ -189,7 +189,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 		{
 			if (a.GenerationTime == null)
 			{
-				return -1;
+				return b.GenerationTime == null ? 0 : -1;
 			}
 			else if (b.GenerationTime == null)
 			{
@@ -211,7 +211,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 		{
 			if (a.SourceUrl == null)
 			{
-				return -1;
+				return b.SourceUrl == null ? 0 : -1;
 			}
 			if (b.SourceUrl == null)
 			{
