@@ -187,6 +187,8 @@ namespace BELRIDOR.WebAnalyticsLibrary
             q.SetQueryPathFilter(path);
 
             var table = DownloadTable(q.ToString(), path.ToString(), "Page - {0}".Fmt(path), null);
+            if (table == null)
+                return null;
             table.Properties["ga:pageTitle"] = DownloadTitle(path);
             return table;
         }

@@ -69,8 +69,10 @@ namespace BELRIDOR.WebAnalyticsLibrary
 				foreach (var qp in AnalyticsFile.PagesAndCategories)
 				{
 					// Grab the data from GoogleDataDownloader
-					var tr = t1.Rows.Add();
 					var dataPage = DownloadPage(qp);
+					if (dataPage == null)
+						continue;
+					var tr = t1.Rows.Add();
 					tr["Page"] = qp.ToLinkString();
 					tr["Title"] = dataPage.Properties["ga:pageTitle"];
 					tr["Pageviews"] = dataPage.SumInt("ga:pageviews");
