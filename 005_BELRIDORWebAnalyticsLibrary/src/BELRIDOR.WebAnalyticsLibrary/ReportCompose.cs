@@ -24,6 +24,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
             }
 
             ReportTable src = new ReportTable(prefix + "Sources and Geo(s)");
+            sourceGeos = src;
 
             if (!LoadSheetTable(src))
             {
@@ -233,6 +234,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
             RestOfMode cmode = RestOfMode.NA;
 
             ReportTable src = new ReportTable(prefix + "Sources and Geo(s)");
+            sourceGeos = src;
 
             if (!LoadSheetTable(src))
             {

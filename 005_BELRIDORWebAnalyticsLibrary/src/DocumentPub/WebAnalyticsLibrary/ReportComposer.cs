@@ -120,7 +120,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 				if (AnalyticsFile.HasGeos)
 				{
 					typeSourceAndGeoPercentsTable.RowSectionHeaders[typeSourceAndGeoPercentsTable.Rows.Count] = "Regions";
-					var intraTableTotal = sourceTimers.SumProperDouble();
+					var intraTableTotal = geoTimers.SumProperDouble();
 
 					foreach (var geoTimerRow in geoTimers.ProperDataRows)
 					{
@@ -248,6 +248,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 			string[] rows = null;
 
 			var sourceAndGeoTable = new ReportTable(prefix + "Sources and Geo(s)");
+			sourceGeos = sourceAndGeoTable;
 
 			if (!LoadSheetTable(sourceAndGeoTable))
 			{
