@@ -101,7 +101,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
                 SetRestOf(cityQuery, ropmode);
                 reportTitle = "Source: {0} - {1}".Fmt(source, cityQuery.Filters.ToUIGeographicString());
 
-                var table = DownloadTable(cityQuery.ToString(), reportTitle, cityName, "ga:region");
+                var table = DownloadTable(cityQuery.ToString(), reportTitle, cityName, "ga:city");
                 if (overtime == OverTime.Period)
                     DownloadAndAddSecondaryDateRange(table);
                 yield return table;
