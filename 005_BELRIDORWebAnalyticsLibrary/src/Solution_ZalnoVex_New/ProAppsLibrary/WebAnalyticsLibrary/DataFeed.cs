@@ -1287,7 +1287,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
                             start = start + increment;
                             continue;
                         }
-                        else if (ex.Status == WebExceptionStatus.ProtocolError)
+                        else if (ex.Status == WebExceptionStatus.ProtocolError && ex.Response is HttpWebResponse && ((HttpWebResponse)ex.Response).StatusCode == HttpStatusCode.Unauthorized)
                         {
                             if (retry > 0)
                             {
