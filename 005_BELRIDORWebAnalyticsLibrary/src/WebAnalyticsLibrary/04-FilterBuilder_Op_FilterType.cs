@@ -290,7 +290,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 			StringBuilder sbOther = new StringBuilder();
 
 			foreach( QueryPath qp in paths ) {
-				if( sbSuffix.Length > 0 ) sbSuffix.Append( "|" );
+				if( sbSuffix.Length > 0 && qp.PathType != QueryPath.Type.Filter ) sbSuffix.Append( "|" );
 
 				if( qp.PathType == QueryPath.Type.Category ) {
 					string expr;
@@ -642,7 +642,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 					sb.Append( "|" );
 				}
 
-				string i = item;
+				string i = Regex.Escape( item );
 				i = i.UrlEscapeDataString();
 
 				sb.Append( "(^{0}$)".Fmt( i ) );
