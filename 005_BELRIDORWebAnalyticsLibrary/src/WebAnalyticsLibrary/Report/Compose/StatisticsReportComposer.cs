@@ -421,7 +421,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
                     continue;
 
                 var n = row.Field<int>(totalEventsCol);
-                dictP2[t] = n;
+                dictP2[t] = dictP2.ContainsKey(t) ? dictP2[t] + n : n;
                 dictP[t] = t;
             }
 
@@ -435,7 +435,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
                         continue;
 
                     var n = row.Field<int>(totalEventsCol);
-                    dictP3[t] = n;
+                    dictP3[t] = dictP3.ContainsKey(t) ? dictP3[t] + n : n;
                     dictP[t] = t;
                 }
             }
