@@ -166,11 +166,11 @@ namespace BELRIDOR.WebAnalyticsLibrary
                     DataRow dr = t.Rows.Add();
                     dr["Hour"] = i;
                     dr["Visits"] = visitsTable.DataRows
-                        .Where(p => p.Field<string>("ga:hour") == "{0}".Fmt(i, 2))
+                        .Where(p => p.Field<int>("ga:hour") == i)
                         .Sum(p => p.Field<int>("ga:visits"));
                     if (splitTable != null)
                         dr["Split"] = splitTable.DataRows
-                            .Where(p => p.Field<string>("ga:hour") == "{0}".Fmt(i, 2))
+                            .Where(p => p.Field<int>("ga:hour") == i)
                             .Sum(p => p.Field<int>("ga:visits"));
                 }
 
@@ -549,6 +549,8 @@ namespace BELRIDOR.WebAnalyticsLibrary
                         {
                             var dr = aggr1.Rows.Add();
                             dr["Area name"] = "Norway";
+                            var dr2 = aggr2.Rows.Add();
+                            dr2["Area name"] = "Norway";
                         }
 
                         if (p.Rows.Count > 0)
@@ -696,6 +698,8 @@ namespace BELRIDOR.WebAnalyticsLibrary
                         {
                             var dr = aggr1.Rows.Add();
                             dr["Area name"] = "Norway";
+                            var dr2 = aggr2.Rows.Add();
+                            dr2["Area name"] = "Norway";
                         }
 
                         if (p.Rows.Count > 0)
