@@ -80,7 +80,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
             if (!result.IsTrue())
                 return false;
             DataFeed.Provider = QueryFile.Provider;
-            if (QueryFile.Feed == null)
+            if (QueryFile.Feed == null && SelectedFeed != null)
                 QueryFile.Feed = SelectedFeed.WebPropertyId;
             page.ReloadFromBag();
             return true;
@@ -105,7 +105,8 @@ namespace BELRIDOR.WebAnalyticsUILibrary
             DataFeed.Provider = QueryFile.Provider;
             var resultPage = PageSelector.GetPage<QueryResultDialogPage>();
             
-            QueryFile.Feed = SelectedFeed.WebPropertyId;
+            if (SelectedFeed != null)
+                QueryFile.Feed = SelectedFeed.WebPropertyId;
             QueryBuilder builder = new QueryBuilder(QueryFile.Query);
             builder.StartDate = QueryFile.RawComputedStartDate;
             builder.EndDate = QueryFile.RawComputedEndDate;
