@@ -116,26 +116,37 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 
 
                 {
-                    a.TryDownloadMediumData(OverTime.EntireRange, file, true);
+                    if (!a.TryDownloadMediumData(OverTime.EntireRange, file, true))
+                        throw a.LastException;
                     Dispatcher.Invoke(delegate { this.MediumTable.Table.ItemsSource = this.GetAllMedia(); });
 
                     {
-                        a.TryDownloadGeoData(OverTime.EntireRange, file, true);
+                        if (!a.TryDownloadGeoData(OverTime.EntireRange, file, true))
+                            throw a.LastException;
                         Dispatcher.Invoke(delegate { this.RegionTable.Table.ItemsSource = this.GetAllRegions(); });
                     }
 
                     //Skip the page step in this selection mode
                     if (!DataFeed.GalsarixSelect)
                     {
-                        a.TryDownloadPageData(OverTime.EntireRange, file, true);
+                        if (!a.TryDownloadPageData(OverTime.EntireRange, file, true))
+                            throw a.LastException;
                         Dispatcher.Invoke(delegate { this.PageTable.Table.ItemsSource = this.GetAllPages(); });
                     }
 
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                if (!Aborting)
+                {
+                    Dispatcher.Invoke(delegate
+                    {
+                        UM.Format("Could not load the data. {0}".Fmt(ex.Message));
+                        UM.ConfirmOK();
+                    });
+                }
                 return false;
             }
 
