@@ -104,6 +104,10 @@ namespace BELRIDOR.WebAnalyticsUILibrary
             get { return AnalyticsFile == null ? null : AnalyticsFile.Root.Element("ColumnChartOptions"); }
             set
             {
+                if (AnalyticsFile == null)
+                {
+                    return;
+                }
                 AnalyticsFile.Root.Elements("ColumnChartOptions").Remove();
                 if (value != null && value.HasElements)
                 {
