@@ -962,9 +962,12 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 			};
 			bool? ok = dlg.Run(this);
 			AnalyticsFile.LastMessages = dlg.Page.Content._mLog.Text;
-			foreach (ReportTable tt in comp.GeneratedTables)
+			if (comp!=null)
 			{
-				LastTables.Add(tt);
+				foreach (ReportTable tt in comp.GeneratedTables)
+				{
+					LastTables.Add(tt);
+				}
 			}
 			if (ok.IsFalse())
 			{
@@ -1134,7 +1137,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 					if (changeTrigger>0)
 					{
 						int dif = afile.SelectionVisits - latest.ReportVisits;
-						int dp = (int)((double)dif/(double)afile.SelectionVisits*100);
+						int dp = afile.SelectionVisits!=0 ? (int)(Math.Abs((double)dif)/(double)afile.SelectionVisits*100) : (dif!=0 ? int.MaxValue : 0);
 						if (dp<changeTrigger)
 						{
 							string msg = "Visits count change trigger ({0}%) not fired: difference is only {1}%.".Fmt(changeTrigger, dp);
