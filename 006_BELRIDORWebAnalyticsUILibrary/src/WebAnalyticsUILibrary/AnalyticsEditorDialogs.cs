@@ -156,6 +156,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 						}
 	
 					ReportType rt=ReportType.Xaml;
+					bool aborted=false;
 					
 					foreach(DateRange date in dates)
 						{
@@ -305,6 +306,8 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 																					ec.LogStandardLine("WARNING: Generation failed: {0}",exc.Message);
 																					ec.LogStandardLine("Stack Trace: {0}",exc.StackTrace);
 																					ec.LogStandardLine("Archive generation aborted");
+																					aborted=true;
+																					goto done;
 																					}
 																				}
 																				finally
@@ -327,6 +330,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 							}
 						}
 					
+					done:
 					DateTime end=DateTime.Now;
 					ec.LogStandardLine("Archive generation ended: {0}" , end.ToLongTimeString());
 					ec.LogStandardLine("Archive generation time: {0}", (end - start).ToPrettyString());
@@ -339,6 +343,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 							{
 							string content=Content._mLog.Text.PatchNewlines();
 							FileSystem.Default.WriteUrl(content, logtext);
+							if(aborted) return;
 							afile.AddLogFile(content);
 							
 							afile.AddArchiveFile(infofile);
