@@ -22,7 +22,8 @@ namespace BELRIDOR.WebAnalyticsUILibrary
         return true;
       }
 
-      Caller.AnalyticsFile.Feed = Caller.SelectedFeed.WebPropertyId;
+      if (Caller.SelectedFeed != null)
+        Caller.AnalyticsFile.Feed = Caller.SelectedFeed.WebPropertyId;
 
       GenericDialog<PickRegionDialogPage> f = new GenericDialog<PickRegionDialogPage>();
       f.InitializeComponent();
@@ -50,7 +51,8 @@ namespace BELRIDOR.WebAnalyticsUILibrary
         return true;
       }
 
-      Caller.AnalyticsFile.Feed = Caller.SelectedFeed.WebPropertyId;
+      if (Caller.SelectedFeed != null)
+        Caller.AnalyticsFile.Feed = Caller.SelectedFeed.WebPropertyId;
 
       GenericDialog<PickPageDialogPage> f = new GenericDialog<PickPageDialogPage>();
       f.InitializeComponent();
@@ -81,7 +83,8 @@ namespace BELRIDOR.WebAnalyticsUILibrary
         return true;
       }
 
-      Caller.AnalyticsFile.Feed = Caller.SelectedFeed.WebPropertyId;
+      if (Caller.SelectedFeed != null)
+        Caller.AnalyticsFile.Feed = Caller.SelectedFeed.WebPropertyId;
 
       GenericDialog<GreatSelectDialogPage> f = new GenericDialog<GreatSelectDialogPage>();
       f.InitializeComponent();

@@ -256,7 +256,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
           m3.Inlines.SetFormat(text, (IUrl)null);
         }
 
-        if (sa.LifetimeUniqueVisits != null)
+        if (sa.LifetimeUniqueVisits != null && sa.LifetimeVisits != null)
         {
           var m4 = new TextBlock() { Foreground = l2Brush, TextAlignment = System.Windows.TextAlignment.Right };
           mid.Children.Add(m4);
@@ -315,7 +315,8 @@ namespace BELRIDOR.WebAnalyticsUILibrary
       }
       else
       {
-        Caller.AnalyticsFile.Feed = Caller.SelectedFeed.WebPropertyId;
+        if (Caller.SelectedFeed != null)
+          Caller.AnalyticsFile.Feed = Caller.SelectedFeed.WebPropertyId;
         var d = new GenericDialog<PickRegionDialogPage>();
         d.InitializeComponent();
         d.Page.DataFeed = Caller.DataFeed;
@@ -352,7 +353,8 @@ namespace BELRIDOR.WebAnalyticsUILibrary
       }
       else
       {
-        Caller.AnalyticsFile.Feed = Caller.SelectedFeed.WebPropertyId;
+        if (Caller.SelectedFeed != null)
+          Caller.AnalyticsFile.Feed = Caller.SelectedFeed.WebPropertyId;
         var d = new GenericDialog<PickPageDialogPage>();
         d.InitializeComponent();
         d.Page.DataFeed = Caller.DataFeed;
@@ -392,7 +394,8 @@ namespace BELRIDOR.WebAnalyticsUILibrary
       }
       else
       {
-        Caller.AnalyticsFile.Feed = Caller.SelectedFeed.WebPropertyId;
+        if (Caller.SelectedFeed != null)
+          Caller.AnalyticsFile.Feed = Caller.SelectedFeed.WebPropertyId;
         var d = new GenericDialog<GreatSelectDialogPage>();
         d.InitializeComponent();
         d.Page.DataFeed = Caller.DataFeed;
