@@ -303,7 +303,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
           block3.Children.Add(views);
           views.Inlines.SetFormat("Total pageviews", null);
         }
-        if (analyticsFile.LifetimePageviews != null)
+        if (analyticsFile.LifetimePageviews != null && analyticsFile.LifetimeVisits != null)
         {
           TextBlock viewsPerPerson = new TextBlock { Foreground = light };
           block3.Children.Add(viewsPerPerson);
@@ -325,7 +325,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
           block4.Children.Add(views);
           views.Inlines.SetFormat("[b]{0}[/b]".Fmt(analyticsFile.LifetimePageviews.Value.ToString("0,0")), null);
         }
-        if (analyticsFile.LifetimePageviews != null)
+        if (analyticsFile.LifetimePageviews != null && analyticsFile.LifetimeVisits != null)
         {
           TextBlock viewsPerPerson = new TextBlock { Foreground = light, TextAlignment = System.Windows.TextAlignment.Right };
           block4.Children.Add(viewsPerPerson);
