@@ -606,6 +606,30 @@ namespace BELRIDOR.FoundationLibrary
                     {
                         ret.Append('-');
                     }
+                    else if (m == StringParseMethod.Colon || m == StringParseMethod.IndexKeyword)
+                    {
+                        ret.Append(':');
+                    }
+                    else if (m == StringParseMethod.Dot)
+                    {
+                        ret.Append('.');
+                    }
+                    else if (m == StringParseMethod.Underline)
+                    {
+                        ret.Append('_');
+                    }
+                    else if (m == StringParseMethod.Ampersand || m == StringParseMethod.UrlQuery || m == StringParseMethod.QueryString || m == StringParseMethod.EscapedAmpersand)
+                    {
+                        ret.Append('&');
+                    }
+                    else if (m == StringParseMethod.IndexKeywordList)
+                    {
+                        ret.Append(';');
+                    }
+                    else if (m == StringParseMethod.WhiteSpace || m == StringParseMethod.WhiteSpaceAllowStrings)
+                    {
+                        ret.Append(' ');
+                    }
                     else if (m == StringParseMethod.None)
                     {
                     }

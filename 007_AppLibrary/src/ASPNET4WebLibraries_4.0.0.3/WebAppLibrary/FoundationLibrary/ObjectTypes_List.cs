@@ -319,9 +319,14 @@ namespace BELRIDOR.FoundationLibrary
                                     else
                                     {
                                         // end of file, or only 1 empty line left
-                                        if (sr.Peek() == -1 || sr.Peek() == '\r')
+                                        if (sr.Peek() == -1 || sr.Peek() == '\r' || sr.Peek() == '\n')
                                         {
                                             this.Add(line);
+
+                                            if (sr.Peek() == '\n')
+                                            {
+                                                sr.Read();
+                                            }
 
                                             // windows
                                             if (sr.Peek() == '\r')
@@ -681,6 +686,30 @@ namespace BELRIDOR.FoundationLibrary
                                                             {
                                                                 sb.Append("-");
                                                             }
+                                                            else if (m == StringParseMethod.Colon || m == StringParseMethod.IndexKeyword)
+                                                            {
+                                                                sb.Append(":");
+                                                            }
+                                                            else if (m == StringParseMethod.Dot)
+                                                            {
+                                                                sb.Append(".");
+                                                            }
+                                                            else if (m == StringParseMethod.Underline)
+                                                            {
+                                                                sb.Append("_");
+                                                            }
+                                                            else if (m == StringParseMethod.Ampersand || m == StringParseMethod.UrlQuery || m == StringParseMethod.EscapedAmpersand)
+                                                            {
+                                                                sb.Append("&");
+                                                            }
+                                                            else if (m == StringParseMethod.IndexKeywordList)
+                                                            {
+                                                                sb.Append(";");
+                                                            }
+                                                            else if (m == StringParseMethod.WhiteSpace || m == StringParseMethod.WhiteSpaceAllowStrings)
+                                                            {
+                                                                sb.Append(" ");
+                                                            }
                                                             else if (m == StringParseMethod.None)
                                                             {
                                                             }
@@ -872,7 +901,9 @@ namespace BELRIDOR.FoundationLibrary
         /// <returns>A copy of the list, disconnected from the original</returns>
         public StringList Clone()
         {
-            return new StringList(this);
+            StringList copy = new StringList(ParseMethod);
+            copy.AddRange(this);
+            return copy;
         }
         #endregion
 
