@@ -57,7 +57,9 @@ namespace BELRIDOR.AppLibrary
       get { if (Url == null) return ""; else return Url.Extension; }
       set
       {
-        FileSystem.Default.MoveFile(Url, Url.ToExtension(value));
+        var target = Url.ToExtension(value);
+        FileSystem.Default.MoveFile(Url, target);
+        this.Url = target;
       }
     }
 
@@ -71,7 +73,9 @@ namespace BELRIDOR.AppLibrary
       get { if (Url == null) return ""; else return Url.Name; }
       set
       {
-        FileSystem.Default.MoveFile(Url, Url.ToName(value));
+        var target = Url.ToName(value);
+        FileSystem.Default.MoveFile(Url, target);
+        this.Url = target;
       }
     }
 
@@ -141,7 +145,7 @@ namespace BELRIDOR.AppLibrary
 
     public override string ToString()
     {
-      return Url.ToString();
+      if (Url == null) return ""; else return Url.ToString();
     }
   }
 }
