@@ -70,7 +70,7 @@ namespace BELRIDOR.FoundationLibrary {
         if (value is Dictionary<string, string>) {
           v.RemoveNodes();
           foreach (var s in value as Dictionary<string, string>) {
-            XElement i = v.AddElement("Item");
+            XElement i = v.AddElement("Value");
             i.SetAttribute("Name", s.Key);
             i.Value = s.Value;
           }
