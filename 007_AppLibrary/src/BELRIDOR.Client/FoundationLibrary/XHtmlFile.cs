@@ -99,7 +99,7 @@ namespace BELRIDOR.FoundationLibrary {
       XElement p = e.AddElement("p");
       p.SetAttribute("xml:space", "preserve");
       XElement a = p.AddElement("a");
-      p.Value += text;
+      a.Value += text;
       a.SetAttribute("href", href);
       return p;
     }
