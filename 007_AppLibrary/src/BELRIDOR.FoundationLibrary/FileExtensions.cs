@@ -668,7 +668,7 @@ namespace BELRIDOR.FoundationLibrary{
 									if(l.ContainsExtension(ext)){
 										val=(string)info2.GetValue(type,null);
 
-										foreach(var extension in l) CachedFileTypes[extension]=val;
+										CachedFileTypes[ext]=val;
 										return val;
 									} //if(l.ContainsExtension(ext))
 								} //if(extensions!=null)
