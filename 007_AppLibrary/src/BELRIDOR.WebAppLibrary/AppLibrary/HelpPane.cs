@@ -457,7 +457,7 @@ namespace BELRIDOR.AppLibrary
 
             var p = FindPane<TopicHelpPane>();
 
-            if (!p.ValidateInput())
+            if (p != null && !p.ValidateInput())
             {
                 cc.IsAborted = true;
                 return true;
