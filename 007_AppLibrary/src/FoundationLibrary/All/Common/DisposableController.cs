@@ -34,7 +34,7 @@ namespace BELRIDOR.FoundationLibrary
 			try
 			{
 #endif
-				Dispose(true);
+				Dispose(false);
 #if DEBUG
 			}
 			catch (Exception ex)
