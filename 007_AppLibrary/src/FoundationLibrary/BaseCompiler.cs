@@ -310,7 +310,7 @@ namespace BELRIDOR.FoundationLibrary
 			}
 			else if (name == "CurrentTime.Long")
 			{
-				return DateTime.Now.ToLongDateString();
+				return DateTime.Now.ToLongTimeString();
 			}
 			else if (name == "CurrentDate.Short")
 			{
