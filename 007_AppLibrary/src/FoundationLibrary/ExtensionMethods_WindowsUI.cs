@@ -48,7 +48,7 @@ namespace BELRIDOR.AppLibrary {
                                 foreach (var chk in chks) {
                                     var bval = chk.GetExtendedProperty("Value");
                                     if (bval.IsNull()) bval = Value.GetStringValue(chk.Content, "novalue");
-                                    x.AddUnique(bval);
+                                    if (chk.IsChecked.IsTrue()) x.AddUnique(bval);
                                     file.Set(index, qs, nam, x);
                                 }
                             }
@@ -509,6 +509,10 @@ namespace BELRIDOR.AppLibrary {
 				var ctb = c as Slider;
 				return ctb.Value;
 			}
+			if (c is TextBlock) {
+				var ctb = c as TextBlock;
+				if (ctb.Text.IsNull()) return null; else return ctb.Text;
+			}
 			throw new NotImplementedException();
 		}
 
@@ -769,7 +773,6 @@ namespace BELRIDOR.AppLibrary {
 						}
 						if (value == DependencyProperty.UnsetValue) ctb.Content = "";
 						else ctb.Content = value.GetStringValue();
-						ctb.Content = value;
 					} else if (c is ToggleButton) {
 						var ctb = c as ToggleButton;
 						if (value == DependencyProperty.UnsetValue) ctb.IsChecked = null;

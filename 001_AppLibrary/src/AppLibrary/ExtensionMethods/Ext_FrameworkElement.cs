@@ -799,6 +799,13 @@ if (path != null)
                 RichTextBox tb = c as RichTextBox;
                 return tb.Document;
             }
+            else if (c is TextBlock)
+            {
+                TextBlock tb = c as TextBlock;
+                if (tb.Text.IsNull())
+                    return null;
+                return tb.Text;
+            }
             throw new NotSupportedException();
         }
 
@@ -1081,7 +1088,6 @@ if (path != null)
                     tb.Content = "";
                 else
                     tb.Content = value.GetStringValue();
-                tb.Content = value;
             }
             else if (c is ToggleButton)
             {
