@@ -69,7 +69,7 @@ namespace BELRIDOR.AppLibrary
         {
             get
             {
-                return RedoStack.Count == 0 && RedoStack.Count > 0 && RedoStack.Peek().IsRepeatable;
+                return RedoStack.Count == 0 && UndoStack.Count > 0 && UndoStack.Peek().IsRepeatable;
             }
         }
         public bool CanUndo
