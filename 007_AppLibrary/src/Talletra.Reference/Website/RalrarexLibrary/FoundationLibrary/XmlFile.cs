@@ -124,7 +124,7 @@ namespace BELRIDOR.FoundationLibrary
 				}
 				foreach (string prop in LinkExtendedAttributes)
 				{
-					count += PatchLinks(map, el, prop, false);
+					count += PatchLinks(map, el, prop, true);
 				}
 			}
 
@@ -160,7 +160,10 @@ namespace BELRIDOR.FoundationLibrary
 				{
 					new_short_link = new_url.ToRelativeFile(SourceUrl);
 				}
-				el.SetAttributeValue(prop, new_short_link.ToString());
+				if (extendedProp)
+					el.SetExtendedProperty(prop, new_short_link.ToString());
+				else
+					el.SetAttributeValue(prop, new_short_link.ToString());
 				++count;
 			}
 			else
