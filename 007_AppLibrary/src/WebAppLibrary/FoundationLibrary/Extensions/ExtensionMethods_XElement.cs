@@ -76,7 +76,7 @@ namespace BELRIDOR.FoundationLibrary
       if (tag.Contains(':'))
         {
         XName fullname = ParseName(root, tag);
-        return root.Descendants(fullname).SingleOrDefault();
+        return root.Descendants(fullname).FirstOrDefault();
         }
       else
         return XDescendants(root, tag).FirstOrDefault();
@@ -219,6 +219,7 @@ namespace BELRIDOR.FoundationLibrary
         {
         val.Value = val.Value + '\u00a0';
         }
+      root.Add(val);
       return val;
       }
     public static XElement AddElement(this XElement root, string name)
