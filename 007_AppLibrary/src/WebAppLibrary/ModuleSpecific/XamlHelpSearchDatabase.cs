@@ -219,6 +219,7 @@ namespace BELRIDOR.AppLibrary
 
         protected override void Uncache()
         {
+            AssureStems();
             Root.SetRelativeFileUrls( "Topics", Topics, SourceUrl );
             XElement entries = Root.AcquireElement( "Entries" );
             entries.RemoveNodes();
