@@ -142,6 +142,7 @@ namespace BELRIDOR.AppLibrary
             {
                 if (!ValidateControls(inner))
                 {
+                    inner.Navigated += new EventHandler(Inner_Navigated);
                     e.Cancel = true;
                     return;
                 }
@@ -337,13 +338,19 @@ namespace BELRIDOR.AppLibrary
                 object checkedItem = root.GetGroupValue(groupName);
                 if (checkedItem == null) // none of the items in this group is checked
                 {
+                    bool mandatory = true;
                     foreach (RadioButton c in root.EnumerateGroupMembers(groupName))
                     {
                         if (!GetMandatory(c))
-                            return true;
+                        {
+                            mandatory = false;
+                            break;
+                        }
 
                         HighlightControl(c, false);
                     }
+                    if (!mandatory)
+                        continue;
                     this.ShowAlert("Please select a value for the highlighted controls");
                     return false;
                 }
