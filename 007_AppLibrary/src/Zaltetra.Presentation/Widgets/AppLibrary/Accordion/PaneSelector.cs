@@ -84,6 +84,11 @@ namespace BELRIDOR.AppLibrary
 
             Selector = Accordion;
 
+            foreach (object oldItem in Accordion.Items)
+            {
+                AccordionItem oldAccordionItem = oldItem as AccordionItem;
+                if (oldAccordionItem != null) oldAccordionItem.Content = null;
+            }
             Accordion.Items.Clear();
 
             foreach (Pane pane in this.Panes)
