@@ -140,6 +140,8 @@ namespace App.Installer
                 process.WindowStyle = ProcessWindowStyle.Normal;
                 process.CreateNoWindow = false;
 
+                int exitCode;
+
                 using (Process installer = new Process())
                 {
                     installer.ErrorDataReceived += new DataReceivedEventHandler(process_ErrorDataReceived);
@@ -152,10 +154,20 @@ namespace App.Installer
                         Thread.Sleep(100);
                         this.WaitForRender();
                     }
+
+                    exitCode = installer.ExitCode;
                 }
 
                 Thread.Sleep(1000);
-                FileSystem.Default.DeleteFile(sourceApplication, true);
+
+                if (exitCode == 0 || exitCode == 3010 || exitCode == 1641) // 3010, 1641: installed, a restart is needed
+                {
+                    FileSystem.Default.DeleteFile(sourceApplication, true);
+                }
+                else
+                {
+                    Messages.LogLine("Installer exited with code {0}.".Fmt(exitCode));
+                }
             }
             else throw new NotSupportedException();
 
