@@ -125,8 +125,9 @@ namespace BELRIDOR.OpenOfficeLibrary
                 var align = block.TextAlignment;
                 if (align != TextAlignment.Left)
                     p.Append(new W.ParagraphProperties(Justification(align.ToString())));
-                if (child != null)
-                    p.Append(new W.Run(ToDrawing(child, width)));
+                var drawing = child != null ? ToDrawing(child, width) : null;
+                if (drawing != null)
+                    p.Append(new W.Run(drawing));
                 container.Append(p);
             }
         }
@@ -181,7 +182,8 @@ namespace BELRIDOR.OpenOfficeLibrary
                     continue;
                 }
 
-                var r = run.Element != null ? new W.Run(ToDrawing((UIElement)run.Element, width)) : ToRun(run);
+                var drawing = run.Element != null ? ToDrawing((UIElement)run.Element, width) : null;
+                var r = run.Element != null ? (drawing != null ? new W.Run(drawing) : new W.Run()) : ToRun(run);
                 if (run.Link != link)
                 {
                     link = run.Link;
@@ -413,7 +415,7 @@ namespace BELRIDOR.OpenOfficeLibrary
                 height = bitmap.Height;
             }
             if (bitmap == null || width <= 0 || height <= 0)
-                return new W.Drawing();
+                return null;
 
             if (width > maxWidth && maxWidth > 0)
             {
