@@ -1,4 +1,5 @@
 using System.IO;
+using BELRIDOR.AppLibrary;
 using BELRIDOR.FoundationLibrary;
 using Xunit;
 
@@ -64,6 +65,64 @@ namespace BELRIDOR.Tests
             var dims = new StringList(args["dimensions"], StringParseMethod.CommaSeparated);
             Assert.Equal(new[] { "ga:week", "ga:medium" }, dims.ToArray());
             Assert.Equal("ga:week,ga:medium", dims.ToString(StringParseMethod.CommaSeparated));
+        }
+
+        [Fact]
+        public void ListsAndDictionariesReadBackWhatTheyWrite()
+        {
+            // Matrix rows typed one per line keep their blank rows, also in a copy
+            var rows = new StringList("a\n\nb", StringParseMethod.NewlinesAllowEmpty);
+            Assert.Equal(new[] { "a", "", "b" }, rows.ToArray());
+            StringList copy = new StringList("a||b", StringParseMethod.EscapedPipeAllowEmpty).Clone();
+            Assert.Equal(new[] { "a", "", "b" }, copy.ToArray());
+            Assert.Equal(StringParseMethod.EscapedPipeAllowEmpty, copy.ParseMethod);
+            Assert.Equal("ga:week", new StringList("ga:week", StringParseMethod.Colon).ToString());
+
+            // A property bag (an element's Tag) keeps a value holding its delimiters; a URL query is escaped as a URL
+            var bag = new CustomStringDictionary();
+            bag["Note"] = "a;b=c";
+            Assert.Equal("a;b=c", new CustomStringDictionary(bag.ToString())["Note"]);
+            var query = new CustomStringDictionary(StringParseMethod.UrlQuery);
+            query["utmcc"] = "__utma=1.2;";
+            Assert.Equal("__utma=1.2;", new CustomStringDictionary(query.ToString(), StringParseMethod.UrlQuery)["utmcc"]);
+        }
+
+        [Fact]
+        public void AQueryIsWrittenOnceWhenTheSchemeChangesOrAnAbsoluteUrlIsResolved()
+        {
+            Assert.Equal("https://a.example/p?q=1", new Url("http://a.example/p?q=1").ToScheme("https").ToString());
+            Assert.Equal("http://b.example/p?q=1", new Url(new Url("http://a.example/x/"), new Url("http://b.example/p?q=1")).ToString());
+            Assert.Equal("http://b.example/p?q=1", new Url(new Url("http://a.example/x/"), "http://b.example/p?q=1").ToString());
+            Assert.False(new Url("docs/topic").MakeRelative(new Url("docs/topic")));
+        }
+
+        [Fact]
+        public void ADifferenceColumnSubtractsTheValuesOfEachRow()
+        {
+            // ReportTable.SetDifferenceColumn: a row with no split value gets no difference
+            var t = new System.Data.DataTable();
+            t.Columns.Add("Split", typeof(double));
+            t.Columns.Add("Period", typeof(double));
+            t.Columns.Add("Difference", typeof(int));
+            t.Rows.Add(System.DBNull.Value, 5.0, System.DBNull.Value);
+            t.Rows.Add(10.0, 4.0, System.DBNull.Value);
+            t.Columns["Difference"].SetDifference<double>("Split", "Period");
+            Assert.Equal(System.DBNull.Value, t.Rows[0]["Difference"]);
+            Assert.Equal(6, (int)t.Rows[1]["Difference"]);
+
+            var big = new System.Data.DataTable();
+            big.Columns.Add("a", typeof(long));
+            big.Columns.Add("b", typeof(long));
+            big.Columns.Add("d", typeof(long));
+            big.Rows.Add(5000000000L, 0L, System.DBNull.Value);
+            big.Columns["d"].SetDifference<long>("a", "b");
+            Assert.Equal(5000000000L, (long)big.Rows[0]["d"]);
+
+            var source = new System.Data.DataTable();
+            source.Columns.Add("Difference", typeof(int));
+            source.Rows.Add(7);
+            t.Columns["Difference"].CopyFrom(source.Columns["Difference"]);
+            Assert.Equal(7, (int)t.Rows[0]["Difference"]);
         }
     }
 }
