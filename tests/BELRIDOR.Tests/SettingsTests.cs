@@ -66,6 +66,12 @@ namespace BELRIDOR.Tests
             settings.Set("Width", "not a number");
             Assert.Null(settings.GetNullableBool("Visible"));
             Assert.Equal(300, settings.GetInt("Width", 300));
+
+            // The sign-in pages read the account from the protected user store before anything is saved there
+            if (GlobalVariables.RegistryRoot == null) GlobalVariables.RegistryRoot = "BELRIDOR.Tests";
+            string account = "Misc/Account/" + Guid.NewGuid().ToString("N");
+            Assert.Equal("", PersistentSettings.SharedUserStore.GetString(account, ""));
+            Assert.Null(PersistentSettings.SharedUserStore.GetString(account));
         }
 
         [Fact]
