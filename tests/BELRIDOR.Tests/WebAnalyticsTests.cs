@@ -64,6 +64,24 @@ namespace BELRIDOR.Tests
             Assert.Equal(new[] { "", ";ga:visitCount!%3D1,ga:pageDepth!%3D1", ";ga:eventCategory%3D~^Custom\\|", ";ga:visitCount%3D%3D1", ";ga:visitCount!%3D1" }, filters);
         }
 
+        // A report's pages and media as filters: a filter path after a category adds no empty alternative
+        // (which matches every page), and the medium "(none)" is matched as written.
+        [Fact]
+        public void PageAndMediaFiltersMatchOnlyWhatIsListed()
+        {
+            var category = new QueryPath(QueryPath.Type.Category, "/news/", null);
+            var filter = new QueryPath(QueryPath.Type.Filter, null, null) { Filters = new[] { new QueryPathFilter(QueryPathFilter.Type.Ends, ".pdf") } };
+            var pages = new FilterBuilder("");
+            pages.AddPagePathFilter(CategoryFilter.Safe, LogOp.And, FilterType.Include, new[] { category, filter });
+            Assert.Equal("(^/news(/|$))|(\\.pdf$)", pages.Filters.Single(f => f.Left == "ga:pagePath").UnescapedRight);
+
+            var q = new QueryBuilder("metrics=ga:visits");
+            q.SetMedia(FilterType.Include, new[] { "(none)", "organic" });
+            var media = q.Filters.Filters.Single(f => f.Left == "ga:medium").UnescapedRight;
+            Assert.Matches(media, "(none)");
+            Assert.DoesNotMatch(media, "none");
+        }
+
         // A data archive as the batch download writes one (analytics file, archive info, log, cached tables)
         // and as the editor opens it again.
         [Fact]
