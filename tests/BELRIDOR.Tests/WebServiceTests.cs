@@ -82,6 +82,7 @@ namespace BELRIDOR.Tests
             var input = new UserInputFile();
             input.DocSetId = "survey-7";
             input.Set(0, "Rating", "Value", "good");
+            input.Set(1, "Topics", "Other", new System.Collections.Generic.Dictionary<string, string> { { "Printing", "too small" } });
 
             using (var server = new BasicServiceStandIn())
             {
@@ -93,6 +94,8 @@ namespace BELRIDOR.Tests
                 arrived.Load(received.Xml);
                 Assert.Equal("survey-7", arrived.DocSetId);
                 Assert.Equal("good", arrived.LookupQuestion("Rating").Element("Value").Value);
+                var other = (System.Collections.Generic.Dictionary<string, object>)arrived.ParseValue(arrived.LookupQuestion("Topics").Element("Value"));
+                Assert.Equal("too small", other["Printing"]);
             }
         }
 
