@@ -44,7 +44,7 @@ namespace BELRIDOR.AppLibrary
                 string cmdName = uri.ToNoScheme().ToString();
 
                 var commandType = Type.GetType(cmdName);
-                if (commandType == null || !typeof(Command).IsAssignableFrom(commandType))
+                if (commandType == null || commandType.IsAbstract || !typeof(Command).IsAssignableFrom(commandType) || commandType.GetConstructor(Type.EmptyTypes) == null)
                     return;
 
                 var command = (Command)commandType.GetConstructor(Type.EmptyTypes).Invoke(null);
@@ -71,7 +71,7 @@ namespace BELRIDOR.AppLibrary
             {
             if (cc.InUpdate)
                 {
-                cc.IsEnabled = true;
+                cc.IsEnabled = this.Document != null;
                 return true;
                 }
             this.Selection.Select(this.Document.ContentStart, this.Document.ContentEnd);

@@ -69,7 +69,7 @@ namespace BELRIDOR.AppLibrary
         {
             get
             {
-                return RedoStack.Count == 0 && RedoStack.Count > 0 && RedoStack.Peek().IsRepeatable;
+                return RedoStack.Count == 0 && UndoStack.Count > 0 && UndoStack.Peek().IsRepeatable;
             }
         }
         public bool CanUndo
@@ -241,9 +241,10 @@ namespace BELRIDOR.AppLibrary
                     Owner.ModifiedStatus += 1;
                 }
             }
+            CurrentOperation = null;
             try
             {
-                CurrentOperation.Originator.OnAfterDoOperation(op);
+                op.Originator.OnAfterDoOperation(op);
                 if (_afterDo != null)
                 {
                     _afterDo(this, new OperationEventArgs(op));
