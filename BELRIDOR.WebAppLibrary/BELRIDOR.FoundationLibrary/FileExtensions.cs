@@ -502,7 +502,7 @@ namespace BELRIDOR.FoundationLibrary{
 		public class DotNetHelp{
 			public static string Extensions{get{ return "mchelp";}}
 
-			public static string Type{get{ return "TorbeTra DotNet Help";}}
+			public static string Type{get{ return "MadCap DotNet Help";}}
 		} //public class DotNetHelp
 
 		public class XamlHelp{
