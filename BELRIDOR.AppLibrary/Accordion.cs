@@ -356,12 +356,12 @@ namespace BELRIDOR.AppLibrary
             th = Math.Min(th, _mItems.Count);
 
             // Default    
-            double shiii = 0;
+            double visibleItemCount = 0;
 
             // Based on
             if (_mItems.Count > 0)
             {
-                shiii = Math.Round(ll / iih);
+                visibleItemCount = Math.Round(ll / iih);
 
                 // Check
                 if (Splitter.IsDragging)
@@ -369,15 +369,15 @@ namespace BELRIDOR.AppLibrary
                     Point p = Mouse.GetPosition(this);
 
                     ll = ActualHeight - (p.Y + oh);
-                    shiii = Math.Round(ll / iih);
+                    visibleItemCount = Math.Round(ll / iih);
                 }
             }
 
             // Lower
-            shiii = Math.Min(th, shiii);
-            shiii = Math.Max(shiii, 0);
+            visibleItemCount = Math.Min(th, visibleItemCount);
+            visibleItemCount = Math.Max(visibleItemCount, 0);
 
-            double hs = shiii * iih;
+            double hs = visibleItemCount * iih;
 
             // Format the panel
             double hm = ActualHeight - (hs + sh + oh);
@@ -392,7 +392,7 @@ namespace BELRIDOR.AppLibrary
             BodyItemsPanel.Children.Clear();
 
             // Add the items that fit
-            for (int i = 0; i < shiii; i++)
+            for (int i = 0; i < visibleItemCount; i++)
             {
                 AccordionItem ai = _mItems[i];
                 ai.Height = iih;
@@ -403,7 +403,7 @@ namespace BELRIDOR.AppLibrary
             OverflowBar.Clear();
 
             // Check if there are too many
-            for (int i = (int) shiii; i < _mItems.Count; i++)
+            for (int i = (int) visibleItemCount; i < _mItems.Count; i++)
             {
                 AccordionItem ai = _mItems[i];
 

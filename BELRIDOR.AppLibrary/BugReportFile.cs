@@ -267,8 +267,8 @@ namespace BELRIDOR.AppLibrary
             catch (Exception) { }
 
 
-            XDocument eromisDoc = new XDocument(root);
-            return eromisDoc;
+            XDocument exceptionDocument = new XDocument(root);
+            return exceptionDocument;
         }
 
         public static string GetErrorReport(Exception ex, string action, IUrl badurl)

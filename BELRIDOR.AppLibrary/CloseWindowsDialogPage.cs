@@ -24,7 +24,7 @@ public class CloseWindowsDialogPage : DialogPage<CloseWindowsPageContent>
 	public void LoadList(IEnumerable<Pane> panes)
 	{
 		var sortp = panes.OrderBy(p => p.Title);
-		var selected = sortp.Select(pane => new fr<string, string, Pane>(pane.CurrentUrl != null ? pane.CurrentUrl.ToFileSystemPath() : "", pane.ComputeTitle(), pane));
+		var selected = sortp.Select(pane => new WindowListItem<string, string, Pane>(pane.CurrentUrl != null ? pane.CurrentUrl.ToFileSystemPath() : "", pane.ComputeTitle(), pane));
 		foreach(var item in selected)
 		{
 			var row = Content.Table.AddRow();

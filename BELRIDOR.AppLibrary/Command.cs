@@ -1011,29 +1011,29 @@ namespace BELRIDOR.AppLibrary
 
       private void UpdateText(CommandContext cc) {
 
-         var demoText = Text;
-         if (cc.IsChecked) demoText = CheckedText;
+         var text = Text;
+         if (cc.IsChecked) text = CheckedText;
 
          // Icon-only controls other than menu items show no text
          if (!(Control is CustomMenuItem) && this.IconLabelRelationship == BELRIDOR.AppLibrary.IconLabelRelationship.Icon && ImageControl != null) return;
 
          if (cc.Command.HasDynamicText && cc.NewTitle == null) return;
 
-         if (cc.NewTitle != null) demoText = cc.NewTitle;
-         if (demoText != null) {
+         if (cc.NewTitle != null) text = cc.NewTitle;
+         if (text != null) {
             
 
             if (TextControl is HeaderedContentControl) {
                var hh2 = TextControl as HeaderedContentControl;
-               hh2.Header = demoText;
+               hh2.Header = text;
                }
             else if (TextControl is ContentControl) {
                var hhh2 = TextControl as ContentControl;
-               hhh2.Content = demoText;
+               hhh2.Content = text;
                }
             else if (TextControl is HeaderedItemsControl) {
                var hh = TextControl as HeaderedItemsControl;
-               hh.Header = demoText;
+               hh.Header = text;
                }
 
             }
@@ -1175,8 +1175,8 @@ namespace BELRIDOR.AppLibrary
             }
 
          if (InputGestureText != null) {
-            var kubj = new KeyBinding(this, (KeyGesture)(new KeyGestureConverter()).ConvertFromString(InputGestureText));
-            owner.InputBindings.Add(kubj);
+            var keyBinding = new KeyBinding(this, (KeyGesture)(new KeyGestureConverter()).ConvertFromString(InputGestureText));
+            owner.InputBindings.Add(keyBinding);
             }
 
          this.ParentControl = menu;

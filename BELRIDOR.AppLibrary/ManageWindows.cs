@@ -27,7 +27,7 @@ public class ManageWindowsDialogPage : DialogPage<ManageWindowsContent>
     public void LoadList(IEnumerable<Pane> panes)
     {
         var items = from p in panes.OrderBy(p => p.Title)
-                    select new fr<string, string, Pane>(p.CurrentUrl != null ? p.CurrentUrl.ToFileSystemPath() : "", p.ComputeTitle(), p);
+                    select new WindowListItem<string, string, Pane>(p.CurrentUrl != null ? p.CurrentUrl.ToFileSystemPath() : "", p.ComputeTitle(), p);
         foreach (var i in items)
         {
             DataGridViewRow row = Content.Table.AddRow();

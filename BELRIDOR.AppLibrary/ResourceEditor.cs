@@ -983,7 +983,7 @@ namespace BELRIDOR.AppLibrary
 			else if (obj is TablePattern)
 			{
 				TablePattern pattern = obj as TablePattern;
-				TablePattern currlicationpattern = ResourceFile.TablePatternCollection.FindPattern(name.ToString());
+				TablePattern existingPattern = ResourceFile.TablePatternCollection.FindPattern(name.ToString());
 
 				redo = () =>
 				{
@@ -1002,8 +1002,8 @@ namespace BELRIDOR.AppLibrary
 				{
 					ResourceFile.TablePatternCollection.Patterns.Remove(pattern);
 
-					if (currlicationpattern != null)
-						ResourceFile.TablePatternCollection.Patterns.Add(currlicationpattern);
+					if (existingPattern != null)
+						ResourceFile.TablePatternCollection.Patterns.Add(existingPattern);
 
 					RenewPreviewDictionary();
 

@@ -32,14 +32,14 @@ namespace BELRIDOR.AppLibrary
                     }
                 }
             }
-            var swhat = value.GetStringValue();
+            var text = value.GetStringValue();
 
             if (value is IUrl)
             {
-                swhat = (value as IUrl).ToUIString();
+                text = (value as IUrl).ToUIString();
             }
 
-            var newItem = self.AddItem(swhat, value);
+            var newItem = self.AddItem(text, value);
             self.SelectedItem = newItem;
 
             return newItem;

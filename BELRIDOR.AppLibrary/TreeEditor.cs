@@ -35,15 +35,15 @@ namespace BELRIDOR.AppLibrary
 			TreeEditorItem newitem = CreateItem(newroot, false);
 			Operation op = BeginOperation(cc);
 
-			Action execu, undo;
+			Action redo, undo;
 
 			TreeEditorItem target = SelectedItem;
-			execu = (SelectedElement != null && asChild != false) ? () => Insert(InsertTarget.BeforeTail, target, newitem) :
+			redo = (SelectedElement != null && asChild != false) ? () => Insert(InsertTarget.BeforeTail, target, newitem) :
 				() => Insert(InsertTarget.BeforeTail, null, newitem);
 
 			undo = () => newitem.Remove();
 
-			op.AddChange(new ActionChange(execu, undo));
+			op.AddChange(new ActionChange(redo, undo));
 
 			op.Run();
 		}
@@ -138,13 +138,13 @@ namespace BELRIDOR.AppLibrary
 				item.IsSelected = true;
 			};
 
-			Action execu = () => {
+			Action redo = () => {
 				item.Remove();
 				Insert(InsertTarget.After, pitem, item);
 				item.IsSelected = true;
 			};
 
-			op.AddChange(new ActionChange(execu, undo));
+			op.AddChange(new ActionChange(redo, undo));
 
 			op.Run();
 
@@ -168,7 +168,7 @@ namespace BELRIDOR.AppLibrary
 			TreeEditorItem pitem = item.PreviousItem;
 			int index = item.ItemIndex;
 
-			Action execu = () => {
+			Action redo = () => {
 				item.Remove();
 				Insert(InsertTarget.BeforeTail, pitem, item);
 				item.IsSelected = true;
@@ -180,7 +180,7 @@ namespace BELRIDOR.AppLibrary
 				item.IsSelected = true;
 			};
 
-			op.AddChange(new ActionChange(execu, undo));
+			op.AddChange(new ActionChange(redo, undo));
 
 			op.Run();
 
@@ -898,7 +898,7 @@ namespace BELRIDOR.AppLibrary
 			TreeEditorItem pitem = item.ParentItem;
 			int index = item.ItemIndex;
 
-			Action execu = () => {
+			Action redo = () => {
 				item.Remove();
 				Insert(where, target, source);
 				item.IsSelected = true;
@@ -914,7 +914,7 @@ namespace BELRIDOR.AppLibrary
 				RefreshList();
 			};
 
-			op.AddChange(new ActionChange(execu, undo));
+			op.AddChange(new ActionChange(redo, undo));
 
 			op.Run();
 		}
@@ -929,7 +929,7 @@ namespace BELRIDOR.AppLibrary
 		protected void Paste(string opName, InsertTarget pos, TreeEditorItem target, List<TreeEditorItem> newitems)
 		{
 			Operation op = BeginOperation(opName);
-			Action execu = () => {
+			Action redo = () => {
 				foreach (TreeEditorItem i in newitems) {
 					Insert(pos, target, i);
 				}
@@ -941,7 +941,7 @@ namespace BELRIDOR.AppLibrary
 				}
 				RefreshList();
 			};
-			op.AddChange(new ActionChange(execu, undo));
+			op.AddChange(new ActionChange(redo, undo));
 			op.Run();
 		}
 
@@ -1023,7 +1023,7 @@ namespace BELRIDOR.AppLibrary
 				.Select(item => (new { Item = item, ItemIndex = item.ItemIndex, ParentItems = item.ParentItems }))
 				.ToArray();
 			var items = SelectedItems.ToArray();
-			Action execu = () => {
+			Action redo = () => {
 				foreach (var i in items) {
 					i.Remove();
 				}
@@ -1038,7 +1038,7 @@ namespace BELRIDOR.AppLibrary
 				RefreshList();
 			};
 
-			op.AddChange(new ActionChange(execu, undo));
+			op.AddChange(new ActionChange(redo, undo));
 
 			op.Run();
 

@@ -213,20 +213,20 @@ namespace BELRIDOR.WebAnalyticsLibrary
 			var first = entries.FirstOrDefault();
 			if (first != null)
 			{
-				foreach (var all in first.Elements())
+				foreach (var field in first.Elements())
 				{
-					if (all.Name == dimnm || all.Name == metnm)
+					if (field.Name == dimnm || field.Name == metnm)
 					{
-						string nm = all.GetString("name");
-						all.GetString("value");
-						string ty = all.GetString("type");
-						if (all.Name == dimnm)
+						string nm = field.GetString("name");
+						field.GetString("value");
+						string ty = field.GetString("type");
+						if (field.Name == dimnm)
 						{
 							DataColumn dc = new DataColumn(nm);
 							dc.DataType = ParseType(nm, ty);
 							LastDataTable.Columns.Add(dc);
 						}
-						else if (all.Name == metnm)
+						else if (field.Name == metnm)
 						{
 							DataColumn dc = new DataColumn(nm);
 							dc.DataType = ParseType(nm, ty);
@@ -239,13 +239,13 @@ namespace BELRIDOR.WebAnalyticsLibrary
 			foreach (var entry in entries)
 			{
 				DataRow dr = LastDataTable.Rows.Add();
-				foreach (var all in entry.Elements())
+				foreach (var field in entry.Elements())
 				{
-					if (all.Name == dimnm || all.Name == metnm)
+					if (field.Name == dimnm || field.Name == metnm)
 					{
-						string nm = all.GetString("name");
-						string valu = all.GetString("value");
-						string ty = all.GetString("type");
+						string nm = field.GetString("name");
+						string valu = field.GetString("value");
+						string ty = field.GetString("type");
 						if (valu == "(not set)")
 							valu = null;
 
@@ -1060,11 +1060,11 @@ namespace BELRIDOR.WebAnalyticsLibrary
                     qb.StartIndex = null;
 
 
-            string rihl = qb.ToString().GetHashCode().ToString("X");
-            file = GetCacheFolder(this.CacheId).AddFile(rihl, TableCacheFile.DataExtension);
-            cachefile = GetCacheFolder(this.CacheId).AddFile(rihl, TableCacheFile.Extension);
+            string cacheName = qb.ToString().GetHashCode().ToString("X");
+            file = GetCacheFolder(this.CacheId).AddFile(cacheName, TableCacheFile.DataExtension);
+            cachefile = GetCacheFolder(this.CacheId).AddFile(cacheName, TableCacheFile.Extension);
 
-            return rihl;
+            return cacheName;
         }
 
         public void SaveCache(ReportTable table)
@@ -1073,7 +1073,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
             {
                 IUrl file, cachefile;
 
-                var rihl = GetCacheFiles(table.SourceQuery, out file, out cachefile);
+                var cacheName = GetCacheFiles(table.SourceQuery, out file, out cachefile);
 
                 table.SaveData(file);
 				var tfi = new TableCacheFile();
@@ -1103,7 +1103,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
             {
                 IUrl file, cachefile;
 
-                var rihl = GetCacheFiles(rawquery, out file, out cachefile);
+                var cacheName = GetCacheFiles(rawquery, out file, out cachefile);
 
                 var newFile = ReadArchive.GetCacheFile(file);
 
@@ -1137,7 +1137,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 			{
                 IUrl file, cachefile;
 
-                var rihl = GetCacheFiles(rawquery, out file, out cachefile);
+                var cacheName = GetCacheFiles(rawquery, out file, out cachefile);
 
                 if (file.DoesFileExist())
                 {

@@ -45,12 +45,12 @@ namespace BELRIDOR.WebAnalyticsLibrary
                         DataColumn srcCol = src.AcquireDataColumn<double>(gsrc.ShortTableName);
                         int srcVisits = gsrc.SumInt("ga:visits");
                         int srcPageviews = gsrc.SumInt("ga:pageviews");
-                        double srcVisitpercent = 0.0;
+                        double pageviewsPerVisit = 0.0;
                         if (srcVisits!=0)
                         {
-                            srcVisitpercent = ((double)srcPageviews)/((double)srcVisits);
+                            pageviewsPerVisit = ((double)srcPageviews)/((double)srcVisits);
                         }
-                        srcRow[srcCol] = srcVisitpercent;
+                        srcRow[srcCol] = pageviewsPerVisit;
                         src.AcquireCellStyle(srcCol, srcRow).Properties["ga:visits"] = srcVisits;
                         src.AcquireCellStyle(srcCol, srcRow).Properties["ga:pageviews"] = srcPageviews;
                     }
@@ -89,12 +89,12 @@ namespace BELRIDOR.WebAnalyticsLibrary
                         DataColumn tmrCol = timers.AcquireDataColumn<double>(gtmr.ShortTableName);
                         int tmrVisits = gtmr.SumInt("ga:visits");
                         int tmrPageviews = gtmr.SumInt("ga:pageviews");
-                        double tmrVisitpercent = 0.0;
+                        double timerPageviewsPerVisit = 0.0;
                         if (tmrVisits != 0)
                         {
-                            tmrVisitpercent = ((double)tmrPageviews) / ((double)tmrVisits);
+                            timerPageviewsPerVisit = ((double)tmrPageviews) / ((double)tmrVisits);
                         }
-                        tmrRow[tmrCol] = tmrVisitpercent;
+                        tmrRow[tmrCol] = timerPageviewsPerVisit;
                         timers.AcquireCellStyle(tmrCol, tmrRow).Properties["ga:visits"] = tmrVisits;
                         timers.AcquireCellStyle(tmrCol, tmrRow).Properties["ga:pageviews"] = tmrPageviews;
                     }

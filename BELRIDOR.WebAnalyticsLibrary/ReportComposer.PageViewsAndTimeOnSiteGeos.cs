@@ -14,21 +14,21 @@ namespace BELRIDOR.WebAnalyticsLibrary
     {
         private ReportTable GenerateTimeOnSiteGeos(OverTime overtime, bool semiIntermediate, out ReportTable timerSources, out ReportTable geoSources )
         {
-            String oogo = GetSection7Prefix(overtime);
+            String prefix = GetSection7Prefix(overtime);
             timerSources = geoSources = null;
-            String ssum = "ga:visits";
-            RestOfMode reatOfMode = RestOfMode.NA;
+            String unitMetric = "ga:visits";
+            RestOfMode restOfMode = RestOfMode.NA;
 
             if ( !AnalyticsFile.IncludeROP )
             {
-                reatOfMode = RestOfMode.ExcludeROP;
-                ssum = "ga:pageviews";
+                restOfMode = RestOfMode.ExcludeROP;
+                unitMetric = "ga:pageviews";
             }
             
             String[] geoAr = null;
 
             // Visits % / Time OnSite --
-            var tts = timerSources = new ReportTable(oogo + "Visit Types and Sources");
+            var tts = timerSources = new ReportTable(prefix + "Visit Types and Sources");
             
             if ( !LoadSheetTable( tts) )
             {            
@@ -44,35 +44,35 @@ namespace BELRIDOR.WebAnalyticsLibrary
                 // fill    
                 foreach (QueryMedium collectorMedium in AnalyticsFile.QueryMediaWithROS)
                 {
-                    foreach (QueryBuilder location in GetTimersPerMedium(collectorMedium, overtime, reatOfMode, geoAr))
+                    foreach (QueryBuilder timerQuery in GetTimersPerMedium(collectorMedium, overtime, restOfMode, geoAr))
                     {
-                        String name = location.Name;
+                        String name = timerQuery.Name;
 
                         DataRow r = tts.AcquireLabelRow(name);
 
                         String title = "{0} - {1}".Fmt(name, collectorMedium.UIName);
 
-                        ReportTable table = DownloadTable(location.ToString(), title, name, collectorMedium.Name);
+                        ReportTable table = DownloadTable(timerQuery.ToString(), title, name, collectorMedium.Name);
 
-                        Double pagevievsSum = table.SumDouble(ssum);
+                        Double unitsSum = table.SumDouble(unitMetric);
                         Double timeSum = table.SumDouble("ga:timeOnSite");
 
                         Double result = 0.0;
 
-                        if ( pagevievsSum != 0.0 )
+                        if ( unitsSum != 0.0 )
                         {
-                            result = (Double)timeSum / (Double)pagevievsSum;
+                            result = (Double)timeSum / (Double)unitsSum;
                         }
 
                         r[collectorMedium.Name] = (result / 60.0);
 
-                        tts.AcquireCellStyle(collectorMedium.Name, r).Properties[ssum] = pagevievsSum;
+                        tts.AcquireCellStyle(collectorMedium.Name, r).Properties[unitMetric] = unitsSum;
                         tts.AcquireCellStyle(collectorMedium.Name, r).Properties["ga:timeOnSite"] = timeSum;
 
                     }
                 }
 
-                AddAverageColumnAndRow(tts, ssum, "ga:timeOnSite");
+                AddAverageColumnAndRow(tts, unitMetric, "ga:timeOnSite");
             }
             
             if (semiIntermediate && IncludeAllIntermediateTables)
@@ -81,12 +81,12 @@ namespace BELRIDOR.WebAnalyticsLibrary
             }
 
 
-            GenerateAverageTable(timerSources, oogo + "Visit Types and Sources - Visits/TimeOnSite", ssum, "ga:timeOnSite" );
+            GenerateAverageTable(timerSources, prefix + "Visit Types and Sources - Visits/TimeOnSite", unitMetric, "ga:timeOnSite" );
 
             // Regions % / Time OnSite --
             if (AnalyticsFile.HasGeos)
             {
-                var gs = geoSources = new ReportTable(oogo + "Geo(s) and Sources");
+                var gs = geoSources = new ReportTable(prefix + "Geo(s) and Sources");
 
                 if (!LoadSheetTable(gs))
                 {                
@@ -104,13 +104,13 @@ namespace BELRIDOR.WebAnalyticsLibrary
                     foreach (QueryMedium collectorMedium in AnalyticsFile.QueryMediaWithROS)
                     {
 
-                       foreach ( ReportTable location in  DownloadGeographicAreasDataForMedium(collectorMedium, overtime, reatOfMode, geoAr ) )
+                       foreach ( ReportTable location in  DownloadGeographicAreasDataForMedium(collectorMedium, overtime, restOfMode, geoAr ) )
                        {
                         String name = location.ShortTableName;
 
                         DataRow r = gs.AcquireLabelRow( name );
 
-                        Double pageViewsSum = location.SumDouble(ssum);
+                        Double pageViewsSum = location.SumDouble(unitMetric);
                         Double timeSum = location.SumDouble("ga:timeOnSite");
                     
                         Double result = 0.0;
@@ -122,13 +122,13 @@ namespace BELRIDOR.WebAnalyticsLibrary
 
                         r[collectorMedium.Name] = (result / 60.0);
                         
-                        gs.AcquireCellStyle(collectorMedium.Name, r).Properties[ssum] = pageViewsSum;
+                        gs.AcquireCellStyle(collectorMedium.Name, r).Properties[unitMetric] = pageViewsSum;
                         gs.AcquireCellStyle(collectorMedium.Name, r).Properties["ga:timeOnSite"] = timeSum;
                        }
                     
                     }
 
-                    AddAverageColumnAndRow(gs, ssum, "ga:timeOnSite");
+                    AddAverageColumnAndRow(gs, unitMetric, "ga:timeOnSite");
                 }
                 
                 if (semiIntermediate && IncludeAllIntermediateTables)
@@ -139,7 +139,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 
             ReportTable table11 = new ReportTable("Time - Sources/Visit types and Geo(s)");
 
-            table11.LongTableName = oogo + table11.TableName;
+            table11.LongTableName = prefix + table11.TableName;
 
             
             if( !LoadSheetTable(table11) )
@@ -582,7 +582,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
         {
             String name = GetSection7Prefix(overtime);
             timerSources = geoSources = null;
-            RestOfMode reatOfMode = RestOfMode.NA;
+            RestOfMode restOfMode = RestOfMode.NA;
 
             // Visit Types -------------------------- 
             var tab1 = timerSources = new ReportTable(name + "Visit Types and Sources");
@@ -600,15 +600,15 @@ namespace BELRIDOR.WebAnalyticsLibrary
 
                 foreach (QueryMedium collectorMedium in AnalyticsFile.QueryMediaWithROS)
                 {
-                    foreach (QueryBuilder location in GetTimersPerMedium(collectorMedium, overtime, RestOfMode.NA))
+                    foreach (QueryBuilder timerQuery in GetTimersPerMedium(collectorMedium, overtime, RestOfMode.NA))
                     {
-                        String tname = location.Name;
+                        String tname = timerQuery.Name;
         
                         DataRow r = tab1.AcquireLabelRow(tname);
 
                         var title = "{0} - {1}".Fmt(tname, collectorMedium );
                     
-                        ReportTable table = DownloadTable(location.ToString(), title, tname, collectorMedium.Name);
+                        ReportTable table = DownloadTable(timerQuery.ToString(), title, tname, collectorMedium.Name);
 
                         r[collectorMedium.Name] = table.SumInt("ga:visits");
                     }
@@ -645,7 +645,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
 
                     foreach (QueryMedium collectorMedium in AnalyticsFile.QueryMediaWithROS)
                     {
-                        foreach ( ReportTable location in  DownloadGeographicAreasDataForMedium(collectorMedium, overtime, reatOfMode ) )
+                        foreach ( ReportTable location in  DownloadGeographicAreasDataForMedium(collectorMedium, overtime, restOfMode ) )
                         {
                             String gname = location.ShortTableName;
 

@@ -496,14 +496,14 @@ namespace BELRIDOR.WebAnalyticsLibrary
             zipf_dt.MaxOutputCount = Math.Min(src.ProperDataRows.Count(), AnalyticsFile.NumberOfObservations);
             foreach (DataRow src_row in src.ProperDataRows.Take(zipf_dt.MaxOutputCount.Value))
             {
-                DataRow nrww = zipf_dt.Rows.Add();
-                nrww[zipf_dt.LabelsColumn] = src_row[src.LabelsColumn];
+                DataRow zipfRow = zipf_dt.Rows.Add();
+                zipfRow[zipf_dt.LabelsColumn] = src_row[src.LabelsColumn];
                 double zipf_visist = 0;
                 foreach (string col in cols)
                 {
                     zipf_visist += src_row.Get<double>(col);
                 }
-                nrww["Visits"] = zipf_visist;
+                zipfRow["Visits"] = zipf_visist;
             }
             double zipf_total = zipf_dt.SumProperDouble("Visits");
             foreach (DataRow zipf_row in zipf_dt.ProperDataRows)

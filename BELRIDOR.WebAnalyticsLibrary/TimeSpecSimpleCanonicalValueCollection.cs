@@ -156,7 +156,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
     public enum GenerationType { User, OnDemand, DataArchive,
         Batch, // RunBatchTestDialogPage
         // the names the TELDEDOR user interface gives the types above
-        Interactive = User, Unattended = OnDemand, Continent = DataArchive }
+        Interactive = User, Unattended = OnDemand }
     public enum ReportType { Xps, Xaml, Pdf, Word, PowerPoint, Spreadsheet }
     public enum RequestStatus { None, Uploaded, Downloaded, Done }
 

@@ -239,50 +239,50 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 																		
 																		file.IncludeROW=row;
 																		
-																		string prettylong="";
+																		string setupText="";
 																		
 																		if(sm!=SplitMethod.NoSplit)
 																			{
-																			if(prettylong.Length>0) prettylong+=", ";
-																			prettylong+="[b]Split on {0}[/b]".Fmt(new SplitMethodUIValueCollection().ToUI(sm));
+																			if(setupText.Length>0) setupText+=", ";
+																			setupText+="[b]Split on {0}[/b]".Fmt(new SplitMethodUIValueCollection().ToUI(sm));
 																			}
 																		
-																		if(prettylong.Length>0) prettylong+=", ";
-																		prettylong+="[b]{0}[/b]".Fmt(granularity);
+																		if(setupText.Length>0) setupText+=", ";
+																		setupText+="[b]{0}[/b]".Fmt(granularity);
 																		
 																		if(stats) 
 																			{
-																			if(prettylong.Length>0) prettylong+=", ";
-																			prettylong+="[b]Statistics[/b]";
+																			if(setupText.Length>0) setupText+=", ";
+																			setupText+="[b]Statistics[/b]";
 																			}
 																		
 																		if(rop)
 																			{
-																			if(prettylong.Length>0) prettylong+=", ";
-																			prettylong+="[b]ROP[/b]";
+																			if(setupText.Length>0) setupText+=", ";
+																			setupText+="[b]ROP[/b]";
 																			}
 																			
 																		if(row)
 																			{
-																			if(prettylong.Length>0) prettylong+=", ";
-																			prettylong+="[b]ROW[/b]";
+																			if(setupText.Length>0) setupText+=", ";
+																			setupText+="[b]ROW[/b]";
 																			}
 																		
 																		if(ros)
 																			{
-																			if(prettylong.Length>0) prettylong+=", ";
-																			prettylong+="[b]ROS[/b]";
+																			if(setupText.Length>0) setupText+=", ";
+																			setupText+="[b]ROS[/b]";
 																			}
 																		
-																		prettylong="Current pass: {0} of {1}: {2}".Fmt(count+1,total,prettylong);
+																		setupText="Current pass: {0} of {1}: {2}".Fmt(count+1,total,setupText);
 																		
 																		ec.Dispatcher.Invoke(delegate()
 																			{
-																			Content._mCurrentSetup.Inlines.SetFormat(prettylong);
+																			Content._mCurrentSetup.Inlines.SetFormat(setupText);
 																			});
 																			
 																		IUrl temp=new Url("temp",rt.GetExtension());
-																		using(IReportComposer comp=Caller.CreateComposer(GenerationType.Continent,ec,rt,temp,file))
+																		using(IReportComposer comp=Caller.CreateComposer(GenerationType.DataArchive,ec,rt,temp,file))
 																			{
 																			try
 																				{

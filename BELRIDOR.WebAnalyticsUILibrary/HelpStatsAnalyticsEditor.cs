@@ -72,8 +72,8 @@ namespace BELRIDOR.WebAnalyticsUILibrary
             HelpSectionsDialogPage helpSections = new HelpSectionsDialogPage(this);
             selector.AddPage(helpSections);
 
-            TeldedorAccountDialogPage waccountm = new TeldedorAccountDialogPage(this);
-            selector.AddPage(waccountm);
+            TeldedorAccountDialogPage accountPage = new TeldedorAccountDialogPage(this);
+            selector.AddPage(accountPage);
 
             SchedulerDialogPage schMgm = new SchedulerDialogPage(this);
             selector.AddPage(schMgm);

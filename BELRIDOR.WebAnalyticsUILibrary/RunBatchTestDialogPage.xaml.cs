@@ -270,32 +270,32 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 							
 														var	tag = String.Format ("{0}-{1}-{2}-{3}-{4}-{5}-{6}-{7}-{8}-{9}-{10}obs", name, reportType, splitMethod, bROP ? "ROP" : "", bROW ? "ROW" : "", bROS ? "ROS" : "", stats ? "STATISTICS" : "", bInfo ? "INFO" : "", granularityType, range, n);
 														
-														var	prettylong = String.Format ("Current setup: [b]{0}[/b]", ((object) reportType).ToString ());
-														prettylong += ", " + String.Format ("[b]{0}[/b]", ((UIValueCollection) new DateRangeUIValueCollection ()).ToUI (range, ((object) range).ToString ()));
-														prettylong += ", " + String.Format ("[b]{0}[/b]", ((UIValueCollection) new SplitMethodUIValueCollection ()).ToUI (splitMethod));
-														prettylong += ", " + String.Format ("[b]{0}[/b]", granularityType);
+														var	setupText = String.Format ("Current setup: [b]{0}[/b]", ((object) reportType).ToString ());
+														setupText += ", " + String.Format ("[b]{0}[/b]", ((UIValueCollection) new DateRangeUIValueCollection ()).ToUI (range, ((object) range).ToString ()));
+														setupText += ", " + String.Format ("[b]{0}[/b]", ((UIValueCollection) new SplitMethodUIValueCollection ()).ToUI (splitMethod));
+														setupText += ", " + String.Format ("[b]{0}[/b]", granularityType);
 														
 														if (stats)
-															prettylong += ", [b]Statistics[/b]";
+															setupText += ", [b]Statistics[/b]";
 														
 														if (bInfo)
-															prettylong += ", [b]Report Information[/b]";
+															setupText += ", [b]Report Information[/b]";
 														
 														if (bROP)
-															prettylong += ", [b]ROP[/b]";
+															setupText += ", [b]ROP[/b]";
 														
 														if (bROW)
-															prettylong += ", [b]ROW[/b]";
+															setupText += ", [b]ROW[/b]";
 														
 														if (bROS)
-															prettylong += ", [b]ROS[/b]";
+															setupText += ", [b]ROS[/b]";
 														
 														if (bROS)
-															prettylong += String.Format (", [b]{0}[/b] observations", n);
+															setupText += String.Format (", [b]{0}[/b] observations", n);
 														
 														c.Dispatcher.Invoke (delegate
 														{
-															Content._mCurrentSetup.Inlines.SetFormat (prettylong);
+															Content._mCurrentSetup.Inlines.SetFormat (setupText);
 														});
 														
 														var	url = folder.AddFile (tag, reportType.GetExtension ());

@@ -55,15 +55,15 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 
         protected override void InitializePageSelector(BELRIDOR.AppLibrary.PageSelector selector)
         {
-            TeldedorAccountDialogPage waccountm = new TeldedorAccountDialogPage(this);
-            selector.AddPage(waccountm);
+            TeldedorAccountDialogPage accountPage = new TeldedorAccountDialogPage(this);
+            selector.AddPage(accountPage);
 
 
-            ServerSettingsDialogPage serverSettm = new ServerSettingsDialogPage(this);
-            selector.AddPage(serverSettm);
+            ServerSettingsDialogPage serverSettingsPage = new ServerSettingsDialogPage(this);
+            selector.AddPage(serverSettingsPage);
 
-            ReportSettingsDialogPage repSettm = new ReportSettingsDialogPage(this);
-            selector.AddPage(repSettm);
+            ReportSettingsDialogPage reportSettingsPage = new ReportSettingsDialogPage(this);
+            selector.AddPage(reportSettingsPage);
 
             SettingsContainerDialogPage settConMgm = new SettingsContainerDialogPage(this);
             selector.AddPage(settConMgm);

@@ -159,13 +159,13 @@ namespace BELRIDOR.FoundationLibrary
          return LookupChildValue(root, tag, null);
       }
 
-      public static string LookupChildValue(this XElement root, string tag, string defdef)
+      public static string LookupChildValue(this XElement root, string tag, string defaultValue)
       {
          XElement x = XElement(root, tag);
 
          if (x == null)
          {
-            return defdef;
+            return defaultValue;
          }
 
          return x.Value;
@@ -199,13 +199,13 @@ namespace BELRIDOR.FoundationLibrary
 
 
 
-      public static string LookupPathValue(this XElement root, string pstr, string defdef)
+      public static string LookupPathValue(this XElement root, string pstr, string defaultValue)
       {
          SyncPath sp = new SyncPath(pstr);
          XElement result = LookupPath(root, sp);
          if (result == null)
          {
-            return defdef;
+            return defaultValue;
          }
 
          return result.Value;

@@ -477,15 +477,15 @@ namespace BELRIDOR.FoundationLibrary
             return exe;
         }
 
-        public static IUrl GetApplicationPath(string sexe)
+        public static IUrl GetApplicationPath(string exeName)
         {
-            if ((sexe == "XPSViewer") || (sexe == "xpsrchvw.exe"))
+            if ((exeName == "XPSViewer") || (exeName == "xpsrchvw.exe"))
             {
                 IUrl rxps = new Url(System.Environment.SpecialFolder.System).AddFile("xpsrchvw.exe");
                 return rxps;
             }
 
-            string path = "\\LocalMachine\\Software\\Microsoft\\Windows\\CurrentVersion\\App Paths\\{0}".Fmt(sexe);
+            string path = "\\LocalMachine\\Software\\Microsoft\\Windows\\CurrentVersion\\App Paths\\{0}".Fmt(exeName);
             using (Registry areg = new Registry(RegistryMode.ReadOnly, path))
             {
                 string xpp = areg.GetDefaultString("", null);
@@ -857,17 +857,17 @@ namespace BELRIDOR.FoundationLibrary
             RegistryKey mKey = rootKey;
             for (int idx = i; idx < spath.Count; idx++)
             {
-                string fola = spath[idx];
+                string subKeyName = spath[idx];
                 RegistryKey key = mKey;
 
-                mKey = mKey.OpenSubKey(fola, writable);
+                mKey = mKey.OpenSubKey(subKeyName, writable);
                 this.CacheKey(mKey);
                 if (mKey == null)
                 {
                     if (!writable)
                         break;
 
-                    mKey = key.CreateSubKey(fola);
+                    mKey = key.CreateSubKey(subKeyName);
                     this.CacheKey(mKey);
                 }
             }
@@ -989,12 +989,12 @@ namespace BELRIDOR.FoundationLibrary
         public static void RegisterFileExtensionIcon(string ext, string filetype, IUrl icourl)
         {
             string iconpath = icourl.ToFileSystemPath();
-            string appkey = "." + ext;
+            string extensionKeyName = "." + ext;
             string iconkey = string.Format(@"{0}\DefaultIcon", filetype);
 
-            using (RegistryKey firef = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(appkey))
+            using (RegistryKey extensionKey = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(extensionKeyName))
             {
-                firef.SetValue(null, filetype);
+                extensionKey.SetValue(null, filetype);
             }
 
             using (RegistryKey key = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(iconkey))

@@ -438,10 +438,10 @@ namespace BELRIDOR.FoundationLibrary
             if (_mInnerFile != null)
             {
                 var zn = inzip.ToString();
-                var winzn = zn.Replace('/', '\\');
+                var windowsEntryName = zn.Replace('/', '\\');
                 foreach (var fn in _mInnerFile.EntryFileNames)
                 {
-                    if (fn.EqualsIgnoreCase(zn) || fn.EqualsIgnoreCase(winzn))
+                    if (fn.EqualsIgnoreCase(zn) || fn.EqualsIgnoreCase(windowsEntryName))
                         return true;
                 }
                 return false;

@@ -87,10 +87,10 @@ namespace BELRIDOR.FoundationLibrary
       {
       return root.LookupChildValue(tag, null);
       }
-    public static string LookupChildValue(this XElement root, string tag, string defdef)
+    public static string LookupChildValue(this XElement root, string tag, string defaultValue)
       {
       XElement el = root.XElement(tag);
-      if (el == null) return defdef;
+      if (el == null) return defaultValue;
       return el.Value;
       }
 
@@ -115,11 +115,11 @@ namespace BELRIDOR.FoundationLibrary
       }
 
 
-    public static string LookupPathValue(this XElement root, string pstr, string defdef)
+    public static string LookupPathValue(this XElement root, string pstr, string defaultValue)
       {
       SyncPath spath = new SyncPath(pstr);
       XElement el = root.LookupPath(spath);
-      if (el == null) return defdef;
+      if (el == null) return defaultValue;
       return el.Value;
       }
 
@@ -275,11 +275,11 @@ namespace BELRIDOR.FoundationLibrary
       {
       IUrlList list = new IUrlList();
 
-      foreach (XElement on in self.XElements("Url"))
+      foreach (XElement urlElement in self.XElements("Url"))
         {
-        IUrl url = on.GetResolvedUrl("Source", refurl);
+        IUrl url = urlElement.GetResolvedUrl("Source", refurl);
         Url url0 = (Url)url;
-        url0.ReadElement(on);
+        url0.ReadElement(urlElement);
         list.Add(url0);
         }
       return list;
@@ -296,9 +296,9 @@ namespace BELRIDOR.FoundationLibrary
       {
       IUrlList result = new IUrlList();
 
-      foreach (XElement on in self.XElements("Url"))
+      foreach (XElement urlElement in self.XElements("Url"))
         {
-        IUrl url1 = Url.FromElement(on, refurl);
+        IUrl url1 = Url.FromElement(urlElement, refurl);
         result.Add(url1);
         }
       return result;
@@ -334,10 +334,10 @@ namespace BELRIDOR.FoundationLibrary
 
     public static void SetChild(this XElement self, string tag, XElement el)
       {
-      XElement tagold = self.XElement(tag);
-      if (tagold != null)
+      XElement existing = self.XElement(tag);
+      if (existing != null)
         {
-        tagold.Remove();
+        existing.Remove();
         }
       if (el != null)
         {
@@ -347,20 +347,20 @@ namespace BELRIDOR.FoundationLibrary
 
     public static XElement RemoveChild(this XElement self, string tag)
       {
-      XElement tagold = self.XElement(tag);
-      if (tagold != null)
+      XElement existing = self.XElement(tag);
+      if (existing != null)
         {
-        tagold.Remove();
+        existing.Remove();
         }
-      return tagold;
+      return existing;
       }
 
     public static XElement SetChild(this XElement self, string tag, string innerxml)
       {
-      XElement tagold = self.XElement(tag);
-      if (tagold != null)
+      XElement existing = self.XElement(tag);
+      if (existing != null)
         {
-        tagold.Remove();
+        existing.Remove();
         }
 
       XElement prototype = System.Xml.Linq.XElement.Parse(innerxml);
@@ -372,17 +372,17 @@ namespace BELRIDOR.FoundationLibrary
 
     public static XElement GetChildWithAttribute(this XElement root, string name, string att, object value)
       {
-      foreach (XElement ok in root.Elements())
+      foreach (XElement child in root.Elements())
         {
-        if (ok.Name.LocalName == name || name == null)
+        if (child.Name.LocalName == name || name == null)
           {
-          foreach (XAttribute attill in ok.Attributes())
+          foreach (XAttribute attribute in child.Attributes())
             {
-            if (attill.Name.LocalName == att || att == null)
+            if (attribute.Name.LocalName == att || att == null)
               {
-              if (value == null || attill.Value.EqualStringValue(value))
+              if (value == null || attribute.Value.EqualStringValue(value))
                 {
-                return ok;
+                return child;
                 }
               }
             }
@@ -526,24 +526,24 @@ namespace BELRIDOR.FoundationLibrary
 
     public static string GetExtendedProperty(this XElement self, string name)
       {
-      string etprop = self.GetString("Tag", "");
-      if (etprop.IsNull())  return null;
+      string tag = self.GetString("Tag", "");
+      if (tag.IsNull())  return null;
 
-      if (etprop == "{x:Null}") etprop = "";
-      CustomStringDictionary strs = new CustomStringDictionary(etprop);
+      if (tag == "{x:Null}") tag = "";
+      CustomStringDictionary strs = new CustomStringDictionary(tag);
       return strs.GetString(name, null);
       }
 
 
     public static void SetExtendedProperty(this XElement self, string name, object val)
       {
-      string etprop = self.GetString("Tag", "");
+      string tag = self.GetString("Tag", "");
 
       string value = val.GetStringValue(null);
-      if (value.IsNull() && etprop.IsNull()) return;
+      if (value.IsNull() && tag.IsNull()) return;
 
-      if (etprop == "{x:Null}") etprop = "";
-      CustomStringDictionary strs = new CustomStringDictionary(etprop);
+      if (tag == "{x:Null}") tag = "";
+      CustomStringDictionary strs = new CustomStringDictionary(tag);
       if (value.IsNull())
         {
         if (strs.ContainsKey(name)) strs.Remove(name);

@@ -3,9 +3,9 @@ namespace BELRIDOR.AppLibrary
     /// <summary>
     /// A row of the window lists (manage windows, close windows): the file path, the title and the pane.
     /// </summary>
-    public class fr<TPath, TName, TPane>
+    public class WindowListItem<TPath, TName, TPane>
     {
-        public fr(TPath path, TName name, TPane pane)
+        public WindowListItem(TPath path, TName name, TPane pane)
         {
             Path = path;
             Name = name;
