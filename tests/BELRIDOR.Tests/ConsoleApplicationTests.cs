@@ -5,7 +5,7 @@ namespace BELRIDOR.Tests
 {
     public class ConsoleApplicationTests
     {
-        // A console program as 009 writes one: Run() reads its arguments.
+        // A console program as Console.WebAnalytics writes one: Run() reads its arguments.
         class ArgumentsApplication : ConsoleApplication
         {
             public string Account, Missing, Trailing;

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace BELRIDOR.Tests
 {
-    // The TELDEDOR library (005) under Mono: queries, data archives and the Google Analytics sign-in and
+    // The TELDEDOR library (BELRIDOR.WebAnalyticsLibrary) under Mono: queries, data archives and the Google Analytics sign-in and
     // account feed through the stand-in. (Downloading a data table builds a ReportTable, whose fields are
     // of WPF types: that part does not load under Mono.)
     public class WebAnalyticsTests
@@ -220,7 +220,7 @@ namespace BELRIDOR.Tests
             }
         }
 
-        // Sign-in as the console program (009) does it: ClientLogin hands out the token the feeds need.
+        // Sign-in as the console program (Console.WebAnalytics) does it: ClientLogin hands out the token the feeds need.
         [Fact]
         public void TryLoginKeepsTheTokenOrTheError()
         {
