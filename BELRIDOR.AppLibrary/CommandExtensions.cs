@@ -140,11 +140,11 @@ namespace BELRIDOR.AppLibrary
                 }
                 else if (l is double)
                 {
-                    diff = ((int)(((double)(object)l) - ((double)(object)r)));
+                    diff = ((double)(object)l) - ((double)(object)r);
                 }
                 else if (l is decimal)
                 {
-                    diff = ((int)(((decimal)(object)l) - ((decimal)(object)r)));
+                    diff = ((decimal)(object)l) - ((decimal)(object)r);
                 }
                 else
                 {

@@ -199,8 +199,8 @@ namespace BELRIDOR.AppLibrary
 
                     string vcrstyle = v;
 
-                    string ioldstyle = "{{" + v + "}}";
-                    string inewstyle = "[[" + vcrstyle + "]]";
+                    string ioldstyle = "[[" + v + "]]";
+                    string inewstyle = "{{" + vcrstyle + "}}";
 
                     string ioldstyle2 = "{{" + v + "}}";
                     string inewstyle2 = "[[" + vcrstyle + "]]";

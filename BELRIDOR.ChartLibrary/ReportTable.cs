@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows;
 using System.Xml.Linq;
@@ -1278,7 +1279,7 @@ namespace BELRIDOR.ChartLibrary
       FileSystem.Default.CreateFolder(file.ToFolder());
       using (Stream file2 = new FileStream(file.ToFileSystemPath(), FileMode.Open))
       {
-        var bf = new BinaryFormatter();
+        var bf = new BinaryFormatter { Binder = new DataTableBinder() };
         _mDataTable = (DataTable)bf.Deserialize(file2);
         file2.Close();
       }
@@ -1551,6 +1552,18 @@ namespace BELRIDOR.ChartLibrary
     private string _mLongTableName;
 
     #endregion
+  }
+
+  // Binds only the types that SaveBinaryData writes for a table, so a file can't make the formatter create others.
+  class DataTableBinder : SerializationBinder
+  {
+    public override Type BindToType(string assemblyName, string typeName)
+    {
+      foreach (var type in new[] { typeof(DataTable), typeof(Version) })
+        if (type.FullName == typeName)
+          return type;
+      throw new SerializationException("Unexpected type in table data: " + typeName);
+    }
   }
 
 }

@@ -270,7 +270,7 @@ namespace BELRIDOR.WebAnalyticsLibrary
                 {
                     table.EstimatedData = null;
                     PrepareEstimatedData(table);
-                    if (p.Field<bool>("SAMPLED") && table.EstimatedData != null)
+                    if (table.Columns.Contains("SAMPLED") && p.Field<bool>("SAMPLED") && table.EstimatedData != null)
                     {
                         yield return table.EstimatedData.Rows[table.Rows.IndexOf(p)];
                         continue;

@@ -17,7 +17,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 	/// </summary>
 	public static class AnalyticsServiceAddresses
 	{
-		public static string WebAnalysisServer = Setting("BELRIDOR_ANALYTICS_SERVER", "http://www.reportservice.example/analyticsservice/AnalyticsService.asmx");
+		public static string WebAnalysisServer = Setting("BELRIDOR_ANALYTICS_SERVER", "https://www.reportservice.example/analyticsservice/AnalyticsService.asmx");
 
 		public static string LocalServer = Setting("BELRIDOR_ANALYTICS_LOCAL_SERVER", "http://localhost/analyticsservice/AnalyticsService.asmx");
 
@@ -77,7 +77,7 @@ namespace BELRIDOR.WebAnalyticsUILibrary
 			{
 				if (_mChannel == null)
 				{
-					BasicHttpBinding binding = new BasicHttpBinding();
+					BasicHttpBinding binding = new BasicHttpBinding(_mEndPoint.StartsWith("https:", StringComparison.OrdinalIgnoreCase) ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None);
 					binding.Name = "AnalyticsServiceSoap";
 					binding.MaxReceivedMessageSize = int.MaxValue;
 					binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;

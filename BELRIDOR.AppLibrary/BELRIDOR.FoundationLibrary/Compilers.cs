@@ -24,7 +24,7 @@ namespace BELRIDOR.FoundationLibrary
 		}
 		public int ResolveConditions(XmlFile file)
 		{
-			if (ExcludeConditions.Count == 0)
+			if (ExcludeConditions.Count == 0 && IncludeConditions.Count == 0)
 			{ return 0; }
 
 			int count = 0;

@@ -52,9 +52,9 @@ namespace BELRIDOR.FoundationLibrary
                 else if (aValue is long)
                     result = (long)(object)aValue - (long)(object)bValue;
                 else if (aValue is double)
-                    result = (int)((double)(object)aValue - (double)(object)bValue);
+                    result = (double)(object)aValue - (double)(object)bValue;
                 else if (aValue is decimal)
-                    result = (int)((decimal)(object)aValue - (decimal)(object)bValue);
+                    result = (decimal)(object)aValue - (decimal)(object)bValue;
                 else
                     throw new NotImplementedException();
 

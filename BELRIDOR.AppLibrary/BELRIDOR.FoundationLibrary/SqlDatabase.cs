@@ -128,7 +128,7 @@ namespace BELRIDOR.FoundationLibrary
                 }
                 catch ( SqlException e )
                 {
-                    if ( e.ErrorCode == -2146232060 )
+                    if ( e.Number == 15010 )
                     {
                         return;
                     }

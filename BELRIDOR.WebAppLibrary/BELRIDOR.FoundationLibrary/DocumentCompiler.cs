@@ -25,7 +25,7 @@ namespace BELRIDOR.FoundationLibrary
 
 		public int ResolveConditions (XmlFile file)
 		{
-			if (ExcludeConditions.Count == 0) return 0;
+			if (ExcludeConditions.Count == 0 && IncludeConditions.Count == 0) return 0;
 
 			int count = 0;
 			foreach (var el in file.Root.Elements().ToArray())
@@ -149,10 +149,10 @@ namespace BELRIDOR.FoundationLibrary
 					string runtimeToken2 = "[[" + runtimeString + "]]";
 
 					if(Conversion == VariableConversion.CompileTimeToRuntime) { 
-						temp = value.Replace(compileToken1, compileToken2);
+						temp = value.Replace(compileToken2, compileToken1);
 					}
 					else if(Conversion == VariableConversion.RuntimeTimeToCompileTime) {
-						temp = value.Replace(runtimeToken2, runtimeToken1);
+						temp = value.Replace(runtimeToken1, runtimeToken2);
 					}
 					
 					if (temp != value)

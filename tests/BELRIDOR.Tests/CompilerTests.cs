@@ -59,6 +59,10 @@ namespace BELRIDOR.Tests
             Assert.False(compiler.Exclude(new ConditionList()));
             Assert.True(compiler.Exclude(new ConditionList("Split")));
             Assert.True(compiler.Exclude(new ConditionList(new[] { "Statistics", "Split" })));
+
+            XamlFile topic = Topic("<StackPanel><TextBlock Tag='Conditions=Split'>split</TextBlock><TextBlock Tag='Conditions=Statistics'>statistics</TextBlock></StackPanel>");
+            compiler.Compile(topic);
+            Assert.Equal(new[] { "statistics" }, topic.Root.Descendants(topic.Root.Name.Namespace + "TextBlock").Select(e => e.Value));
         }
 
         [Fact]

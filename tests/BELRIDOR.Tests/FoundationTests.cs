@@ -109,6 +109,11 @@ namespace BELRIDOR.Tests
             t.Columns["Difference"].SetDifference<double>("Split", "Period");
             Assert.Equal(System.DBNull.Value, t.Rows[0]["Difference"]);
             Assert.Equal(6, (int)t.Rows[1]["Difference"]);
+            // a percentage difference keeps its fraction
+            t.Columns.Add("Difference%", typeof(double));
+            t.Rows[1]["Period"] = 3.75;
+            t.Columns["Difference%"].SetDifference<double>("Split", "Period");
+            Assert.Equal(6.25, (double)t.Rows[1]["Difference%"]);
 
             var big = new System.Data.DataTable();
             big.Columns.Add("a", typeof(long));
